@@ -16,7 +16,7 @@ namespace IXVEVO.Manageability.Core.Cva.Sections
         /// <summary>
         ///     The Return Code key result
         /// </summary>
-        public ReturnCode.Result InstallationResult { get; set; }
+        public ReturnCodeResultType InstallationResult { get; set; }
 
         /// <summary>
         /// Whether this exit code means a reboot is needed.
