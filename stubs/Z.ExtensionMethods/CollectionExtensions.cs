@@ -1,4 +1,5 @@
 // Stand-in for the Z.ExtensionMethods library: collection helpers the parts call (global namespace).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,5 +11,33 @@ public static class CollectionExtensions
     public static bool ContainsAnyKey<TKey, TValue>(this IDictionary<TKey, TValue> @this, params TKey[] keys)
     {
         return keys.Any(@this.ContainsKey);
+    }
+
+    public static T Find<T>(this T[] @this, Predicate<T> match)
+    {
+        return Array.Find(@this, match);
+    }
+
+    public static bool IsEmpty<T>(this IEnumerable<T> @this)
+    {
+        return !@this.Any();
+    }
+
+    public static bool IsNotNullOrEmpty<T>(this IEnumerable<T> @this)
+    {
+        return @this != null && @this.Any();
+    }
+
+    public static bool IsNullOrEmpty<T>(this IEnumerable<T> @this)
+    {
+        return @this == null || !@this.Any();
+    }
+
+    /// <summary>
+    /// Joins the items' text with the separator.
+    /// </summary>
+    public static string StringJoin<T>(this IEnumerable<T> @this, string separator)
+    {
+        return string.Join(separator, @this);
     }
 }

@@ -1,5 +1,9 @@
 // Stand-in for the Z.ExtensionMethods library: string helpers the parts call (global namespace).
 using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Serialization;
 
 public static class StringExtensions
 {
@@ -31,5 +35,99 @@ public static class StringExtensions
         }
 
         return @this;
+    }
+
+    /// <summary>
+    /// Compares two strings by their character codes (string.CompareOrdinal).
+    /// </summary>
+    public static int CompareOrdinal(this string strA, string strB)
+    {
+        return string.CompareOrdinal(strA, strB);
+    }
+
+    /// <summary>
+    /// True when value occurs in the string under the given comparison.
+    /// </summary>
+    public static bool Contains(this string @this, string value, StringComparison comparisonType)
+    {
+        return @this.IndexOf(value, comparisonType) != -1;
+    }
+
+    /// <summary>
+    /// Reads the string as XML of type T.
+    /// </summary>
+    public static T DeserializeXml<T>(this string @this)
+    {
+        var serializer = new XmlSerializer(typeof(T));
+        using (var reader = new StringReader(@this))
+        {
+            return (T)serializer.Deserialize(reader);
+        }
+    }
+
+    /// <summary>
+    /// The first run of digits in the string as a number; FormatException when there is none.
+    /// </summary>
+    public static int ExtractInt32(this string @this)
+    {
+        string digits = new string(@this.SkipWhile(c => c < '0' || c > '9').TakeWhile(c => c >= '0' && c <= '9').ToArray());
+        return int.Parse(digits);
+    }
+
+    /// <summary>
+    /// string.Format with the string as the format.
+    /// </summary>
+    public static string Format(this string @this, params object[] args)
+    {
+        return string.Format(@this, args);
+    }
+
+    /// <summary>
+    /// True for "" only (not for null).
+    /// </summary>
+    public static bool IsEmpty(this string @this)
+    {
+        return @this == string.Empty;
+    }
+
+    public static bool IsNotNullOrEmpty(this string @this)
+    {
+        return !string.IsNullOrEmpty(@this);
+    }
+
+    public static bool IsNullOrEmpty(this string @this)
+    {
+        return string.IsNullOrEmpty(@this);
+    }
+
+    /// <summary>
+    /// True when every character is a digit 0-9; "" counts as numeric.
+    /// </summary>
+    public static bool IsNumeric(this string @this)
+    {
+        return @this.All(c => c >= '0' && c <= '9');
+    }
+
+    public static bool IsValidLong(this string @this)
+    {
+        return long.TryParse(@this, out _);
+    }
+
+    /// <summary>
+    /// Splits at each occurrence of the separator text.
+    /// </summary>
+    public static string[] Split(this string @this, string separator, StringSplitOptions option = StringSplitOptions.None)
+    {
+        return @this.Split(new[] { separator }, option);
+    }
+
+    public static DirectoryInfo ToDirectoryInfo(this string @this)
+    {
+        return new DirectoryInfo(@this);
+    }
+
+    public static FileInfo ToFileInfo(this string @this)
+    {
+        return new FileInfo(@this);
     }
 }

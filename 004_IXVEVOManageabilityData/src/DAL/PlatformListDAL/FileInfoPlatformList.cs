@@ -52,6 +52,15 @@ namespace IXVEVO.Manageability.Data.DAL.PlatformListDAL
             }
         }
 
+        /// <summary>
+        /// Serves a list already loaded elsewhere (a database row); Save is left to that source.
+        /// </summary>
+        public FileInfoPlatformList(PlatformListRoot platformList, ILogger logger = null)
+        {
+            _logger = logger ?? NullLogger.Instance;
+            _platformList = platformList ?? throw new ArgumentNullException(nameof(platformList));
+        }
+
         #endregion Constructors
 
         #region Public API

@@ -38,6 +38,15 @@ namespace IXVEVO.Manageability.Data.DAL.SdmModelCatalogDAL
             _modelCatalog.Filename = modelCatalogFile.FullName;
         }
 
+        /// <summary>
+        /// Serves a catalog already loaded elsewhere (a database row); Save is left to that source.
+        /// </summary>
+        public XmlModelCatalog(ModelCatalogRoot modelCatalog, ILogger logger = null)
+        {
+            _logger = logger ?? NullLogger.Instance;
+            _modelCatalog = modelCatalog ?? throw new ArgumentNullException(nameof(modelCatalog));
+        }
+
         public List<Language> GetAllLanguage() => _modelCatalog.ProductCatalog.Languages;
 
         public List<OS> GetAllOS() => _modelCatalog.ProductCatalog.OperatingSystems;

@@ -13,26 +13,26 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     /// </summary>
     [Serializable]
     [XmlRoot(ElementName="BDE")]
-    [System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
+    [global::System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
     public class BitLockerDriveEncryption : IEquatable<BitLockerDriveEncryption>, IComparable<BitLockerDriveEncryption>, IComparable
     {
         [JsonProperty("deviceId")]
-        [System.Text.Json.Serialization.JsonPropertyName("deviceId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("deviceId")]
         [XmlElement(ElementName="DeviceID")]
         public string? DeviceId {get;set;}
 
         [JsonProperty("persistentVolumeId")]
-        [System.Text.Json.Serialization.JsonPropertyName("persistentVolumeId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("persistentVolumeId")]
         [XmlElement(ElementName="PersistentVolumeID")]
         public string? PersistentVolumeId {get;set;}
 
         [JsonProperty("driveLetter")]
-        [System.Text.Json.Serialization.JsonPropertyName("driveLetter")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("driveLetter")]
         [XmlElement(ElementName="DriveLetter")]
         public string? DriveLetter {get;set;}
 
         [JsonProperty("protectionStatus")]
-        [System.Text.Json.Serialization.JsonPropertyName("protectionStatus")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("protectionStatus")]
         [XmlElement(ElementName="ProtectionStatus")]
         public string? ProtectionStatus {get;set;}
                 

@@ -14,26 +14,26 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     /// </summary>
     [Serializable]
     [XmlRoot(ElementName="Cert")]
-    [System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
+    [global::System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
     public class Certificate : IEquatable<Certificate>, IComparable<Certificate>, IComparable
     {
         [JsonProperty("name")]
-        [System.Text.Json.Serialization.JsonPropertyName("name")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("name")]
         [XmlElement(ElementName="Name")]
         public string? Name {get;set;}
 
         [JsonProperty("issuer")]
-        [System.Text.Json.Serialization.JsonPropertyName("issuer")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("issuer")]
         [XmlElement(ElementName="Issuer")]
         public string? Issuer {get;set;}
 
         [JsonProperty("thumbprint")]
-        [System.Text.Json.Serialization.JsonPropertyName("thumbprint")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("thumbprint")]
         [XmlElement(ElementName="Thumbprint")]
         public string? Thumbprint {get;set;}
 
         [JsonProperty("hasPrivateKey")]
-        [System.Text.Json.Serialization.JsonPropertyName("hasPrivateKey")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("hasPrivateKey")]
         [XmlElement(ElementName="HasPrivateKey")]
         public bool? HasPrivateKey {get;set;} 
                 

@@ -14,17 +14,17 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     /// </summary>
     [Serializable]
     [XmlRoot("DetailFileInformation")]
-    [System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
+    [global::System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
     public class DetailFileInformation : IEquatable<DetailFileInformation>
     {
         [JsonProperty("fileDetail")]
-        [System.Text.Json.Serialization.JsonPropertyName("fileDetail")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("fileDetail")]
         [XmlElement("FileDetail")] 
         // ReSharper disable once CollectionNeverUpdated.Global
         public List<FileDetail>? FileDetails {get;set;}
 
         [JsonProperty("biosDetail")]
-        [System.Text.Json.Serialization.JsonPropertyName("biosDetail")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("biosDetail")]
         [XmlElement("BiosDetail")] 
         // ReSharper disable once CollectionNeverUpdated.Global
         public List<BiosDetail>? BiosDetails {get;set;}

@@ -15,92 +15,92 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     /// </summary>
     [Serializable]
     [XmlRoot(ElementName = "Device")]
-    [System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
+    [global::System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
     public class Device : IEquatable<Device>, IComparable<Device>
     {
         [JsonProperty("classGuid")]
-        [System.Text.Json.Serialization.JsonPropertyName("classGuid")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("classGuid")]
         [XmlElement(ElementName="ClassGuid")]
         public string? ClassGuid {get;set;}
         
         [JsonProperty("className")]
-        [System.Text.Json.Serialization.JsonPropertyName("className")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("className")]
         [XmlElement(ElementName="ClassName")]
         public string? ClassName { get; set; }
         
         [JsonProperty("classDesc")]
-        [System.Text.Json.Serialization.JsonPropertyName("classDesc")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("classDesc")]
         [XmlElement(ElementName="ClassDesc")] 
         public string? ClassDesc { get; set; }
         
         [JsonProperty("friendlyName")]
-        [System.Text.Json.Serialization.JsonPropertyName("friendlyName")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("friendlyName")]
         [XmlElement(ElementName="FriendlyName")]
         public string? FriendlyName { get; set; }
         
         [JsonProperty("deviceId")]
-        [System.Text.Json.Serialization.JsonPropertyName("deviceId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("deviceId")]
         [XmlElement(ElementName="DeviceId")]
         public DeviceIdentifier? DeviceId { get; set; }
         
         [JsonProperty("hardwareId")]
-        [System.Text.Json.Serialization.JsonPropertyName("hardwareId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("hardwareId")]
         [XmlElement(ElementName="HardwareId")] 
         public DeviceIdentifier? HardwareId { get; set; }
         
         [JsonProperty("compHardwareId")]
-        [System.Text.Json.Serialization.JsonPropertyName("compHardwareId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("compHardwareId")]
         [XmlElement(ElementName="CompHardwareId")]
         public List<DeviceIdentifier>? CompHardwareId {get;set;}
         
         [JsonProperty("offline")]
-        [System.Text.Json.Serialization.JsonPropertyName("offline")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("offline")]
         [XmlElement(ElementName="Offline")] 
         public string? Offline { get; set; }
         
         [JsonProperty("manufacturer")]
-        [System.Text.Json.Serialization.JsonPropertyName("manufacturer")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("manufacturer")]
         [XmlElement(ElementName="Manufacturer")]
         public string? Manufacturer { get; set; }
         
         [JsonProperty("driverProvider")]
-        [System.Text.Json.Serialization.JsonPropertyName("driverProvider")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("driverProvider")]
         [XmlElement(ElementName="DriverProvider")] 
         public string? DriverProvider { get; set; }
         
         [JsonProperty("driverDate")]
-        [System.Text.Json.Serialization.JsonPropertyName("driverDate")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("driverDate")]
         [XmlElement(ElementName="DriverDate")]
         public string? DriverDate {get;set;}
         
         [JsonProperty("driverVersion")]
-        [System.Text.Json.Serialization.JsonPropertyName("driverVersion")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("driverVersion")]
         [XmlElement(ElementName="DriverVersion")]
         public SerializableVersion? DriverVersion {get;set;}
         
         [JsonProperty("flags")]
-        [System.Text.Json.Serialization.JsonPropertyName("flags")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("flags")]
         [XmlElement(ElementName="Flags")]
         public string? Flags {get;set;}
         
         [JsonProperty("signedFor")]
-        [System.Text.Json.Serialization.JsonPropertyName("signedFor")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("signedFor")]
         [XmlElement(ElementName="SignedFor")]
         public string? SignedFor {get;set;}
         
         [JsonProperty("ifExistDeviceIds")]
-        [System.Text.Json.Serialization.JsonPropertyName("ifExistDeviceIds")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("ifExistDeviceIds")]
         [XmlElement(ElementName="IfExistDeviceIds")]
         public string? IfExistDeviceIds {get;set;}
         
         [JsonProperty("Extensions")]
-        [System.Text.Json.Serialization.JsonPropertyName("Extensions")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("Extensions")]
         [XmlArray("Extensions")]
         [XmlArrayItem("Extension")]
         public List<DeviceExtension>? Extensions{get;set;}
 
         [JsonProperty("solutions")]
-        [System.Text.Json.Serialization.JsonPropertyName("solutions")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("solutions")]
         [XmlArray(ElementName = "Solutions")]
         [XmlArrayItem(ElementName = "UpdateInfo")]
         public List<ReferenceUpdateInfo>? Solutions { get; set; }

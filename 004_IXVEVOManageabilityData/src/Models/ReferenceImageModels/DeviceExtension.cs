@@ -12,46 +12,46 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     /// </summary>
     [Serializable]
     [XmlRoot("Extension")] 
-    [System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
+    [global::System.Diagnostics.DebuggerDisplay("{DebuggerDisplay,nq}")]
     public class DeviceExtension : IEquatable<DeviceExtension>, IComparable<DeviceExtension>, IComparable
     {
         [JsonProperty("friendlyName")]
-        [System.Text.Json.Serialization.JsonPropertyName("friendlyName")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("friendlyName")]
         [XmlElement("FriendlyName")]
         public string? FriendlyName {get;set;}
         
         [JsonProperty("deviceId")]
-        [System.Text.Json.Serialization.JsonPropertyName("deviceId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("deviceId")]
         [XmlElement("DeviceId")]
         public DeviceIdentifier? DeviceId {get;set;}
         
         [JsonProperty("extensionId")]
-        [System.Text.Json.Serialization.JsonPropertyName("extensionId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("extensionId")]
         [XmlElement("ExtensionId")]
         public string? ExtensionId {get;set;}
         
         [JsonProperty("catalogFile")]
-        [System.Text.Json.Serialization.JsonPropertyName("catalogFile")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("catalogFile")]
         [XmlElement("CatalogFile")]
         public string? CatalogFile {get;set;}
         
         [JsonProperty("driverVersion")]
-        [System.Text.Json.Serialization.JsonPropertyName("driverVersion")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("driverVersion")]
         [XmlElement("DriverVersion")]
         public SerializableVersion? DriverVersion {get;set;}
         
         [JsonProperty("driverDate")]
-        [System.Text.Json.Serialization.JsonPropertyName("driverDate")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("driverDate")]
         [XmlElement("DriverDate")]
         public string? DriverDate {get;set;}
         
         [JsonProperty("driverProvider")]
-        [System.Text.Json.Serialization.JsonPropertyName("driverProvider")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("driverProvider")]
         [XmlElement("DriverProvider")]
         public string? DriverProvider {get;set;}
         
         [JsonProperty("extensionInfo")]
-        [System.Text.Json.Serialization.JsonPropertyName("extensionInfo")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("extensionInfo")]
         [XmlElement("ExtensionInfo")]
         public string? ExtensionInfo {get;set;}
                 

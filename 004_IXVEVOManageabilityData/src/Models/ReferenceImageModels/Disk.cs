@@ -19,34 +19,34 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     {
         [XmlElement(ElementName = "ModelNumber")]
         [JsonProperty("modelNumber")]
-        [System.Text.Json.Serialization.JsonPropertyName("modelNumber")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("modelNumber")]
         public string ModelNumber { get; set; }
         [XmlElement(ElementName = "SerialNumber")]
         [JsonProperty("serialNumber")]
-        [System.Text.Json.Serialization.JsonPropertyName("serialNumber")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("serialNumber")]
         public string SerialNumber { get; set; }
         [XmlElement(ElementName = "FirmwareRevision")]
         [JsonProperty("firmwareRevision")]
-        [System.Text.Json.Serialization.JsonPropertyName("firmwareRevision")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("firmwareRevision")]
         public string FirmwareRevision { get; set; }
         [XmlElement(ElementName = "Trim")]
         [JsonProperty("trim")]
-        [System.Text.Json.Serialization.JsonPropertyName("trim")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("trim")]
         public string Trim { get; set; }
         [XmlElement("PartitionStyle")]
         [JsonProperty("partitionStyle")]
-        [System.Text.Json.Serialization.JsonPropertyName("partitionStyle")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("partitionStyle")]
         public string PartitionStyle { get; set; }
         /// <summary>
         /// Size is a string, so ordering is textual: "1000" sorts before "256".
         /// </summary>
         [XmlElement("Size")]
         [JsonProperty("size")]
-        [System.Text.Json.Serialization.JsonPropertyName("size")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("size")]
         public string Size { get; set; }
         [XmlElement(ElementName = "Partition")]
         [JsonProperty("partition")]
-        [System.Text.Json.Serialization.JsonPropertyName("partition")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("partition")]
         public List<Partition> Partitions { get; set; }
 
         /// <inheritdoc />

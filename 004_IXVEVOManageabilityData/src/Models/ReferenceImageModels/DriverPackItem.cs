@@ -18,11 +18,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     {
         [XmlElement(ElementName = "Name")]
         [JsonProperty("name")]
-        [System.Text.Json.Serialization.JsonPropertyName("name")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("name")]
         public string Name { get; set; }
         [XmlElement(ElementName = "Version")]
         [JsonProperty("version")]
-        [System.Text.Json.Serialization.JsonPropertyName("version")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("version")]
         public SerializableVersion Version { get; set; }
 
         /// <inheritdoc />

@@ -19,11 +19,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     {
         [XmlElement(ElementName = "BDE")]
         [JsonProperty("bde")]
-        [System.Text.Json.Serialization.JsonPropertyName("bde")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("bde")]
         public List<BitLockerDriveEncryption> BitLockerDriveEncryptions { get; set; }
         [XmlElement(ElementName = "WinMagic")]
         [JsonProperty("winMagic")]
-        [System.Text.Json.Serialization.JsonPropertyName("winMagic")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("winMagic")]
         public List<WinMagic> WinMagic { get; set; }
 
         /// <inheritdoc />

@@ -18,11 +18,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     {
         [XmlElement("FileName")]
         [JsonProperty("fileName")]
-        [System.Text.Json.Serialization.JsonPropertyName("fileName")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("fileName")]
         public string FileName { get; set; }
         [XmlElement("Directory")]
         [JsonProperty("directory")]
-        [System.Text.Json.Serialization.JsonPropertyName("directory")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("directory")]
         public string Directory { get; set; }
         /// <summary>
         /// Version is a plain string here, unlike the SerializableVersion used elsewhere, so "1.0"
@@ -30,11 +30,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         /// </summary>
         [XmlElement("Version")]
         [JsonProperty("version")]
-        [System.Text.Json.Serialization.JsonPropertyName("version")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("version")]
         public string Version { get; set; }
         [XmlElement("OS")]
         [JsonProperty("os")]
-        [System.Text.Json.Serialization.JsonPropertyName("os")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("os")]
         public string Os { get; set; }
 
         public override string ToString()

@@ -20,19 +20,19 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     {
         [XmlElement(ElementName = "Type")]
         [JsonProperty("type")]
-        [System.Text.Json.Serialization.JsonPropertyName("type")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("type")]
         public string Type { get; set; }
         [XmlElement(ElementName = "ModelId")]
         [JsonProperty("modelId")]
-        [System.Text.Json.Serialization.JsonPropertyName("modelId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("modelId")]
         public string ModelId { get; set; }
         [XmlElement(ElementName = "DeviceId")]
         [JsonProperty("deviceId")]
-        [System.Text.Json.Serialization.JsonPropertyName("deviceId")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("deviceId")]
         public string DeviceId { get; set; }
         [XmlElement(ElementName = "Subtype")]
         [JsonProperty("subtype")]
-        [System.Text.Json.Serialization.JsonPropertyName("subtype")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("subtype")]
         public string Subtype { get; set; }
         /// <summary>
         /// ClassGuid is compared as text, so differences in braces or formatting make two otherwise
@@ -40,11 +40,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         /// </summary>
         [XmlElement(ElementName = "ClassGuid")]
         [JsonProperty("classGuid")]
-        [System.Text.Json.Serialization.JsonPropertyName("classGuid")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("classGuid")]
         public string ClassGuid { get; set; }
         [XmlElement(ElementName = "Version")]
         [JsonProperty("version")]
-        [System.Text.Json.Serialization.JsonPropertyName("version")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("version")]
         public SerializableVersion Version { get; set; }
         /// <summary>
         /// In XML, Solutions is a wrapper element named Solutions holding UpdateInfo children,
@@ -53,7 +53,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         [XmlArray(ElementName = "Solutions")]
         [XmlArrayItem(ElementName = "UpdateInfo")]
         [JsonProperty("solutions")]
-        [System.Text.Json.Serialization.JsonPropertyName("solutions")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("solutions")]
         public List<ReferenceUpdateInfo> Solutions { get; set; }
 
         /// <inheritdoc />

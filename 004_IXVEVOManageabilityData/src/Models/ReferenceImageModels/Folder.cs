@@ -20,11 +20,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     {
         [XmlElement(ElementName = "Path")]
         [JsonProperty("path")]
-        [System.Text.Json.Serialization.JsonPropertyName("path")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("path")]
         public string Path { get; set; }
         [XmlElement(ElementName = "File")]
         [JsonProperty("file")]
-        [System.Text.Json.Serialization.JsonPropertyName("file")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("file")]
         public List<FolderFile> Files { get; set; }
 
         /// <inheritdoc />

@@ -18,11 +18,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     {
         [XmlElement(ElementName = "SubPath")]
         [JsonProperty("subPath")]
-        [System.Text.Json.Serialization.JsonPropertyName("subPath")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("subPath")]
         public string SubPath { get; set; }
         [XmlElement(ElementName = "Version")]
         [JsonProperty("version")]
-        [System.Text.Json.Serialization.JsonPropertyName("version")]
+        [global::System.Text.Json.Serialization.JsonPropertyName("version")]
         public SerializableVersion Version { get; set; }
 
         /// <inheritdoc />

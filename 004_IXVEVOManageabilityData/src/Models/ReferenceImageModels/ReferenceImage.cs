@@ -43,7 +43,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         /// </summary>		
         [XmlIgnore]
         [Newtonsoft.Json.JsonIgnore]
-        [System.Text.Json.Serialization.JsonIgnore]
+        [global::System.Text.Json.Serialization.JsonIgnore]
         public string FileName { get; set; }
 
         /// <summary>

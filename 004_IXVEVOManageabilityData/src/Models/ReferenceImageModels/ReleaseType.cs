@@ -6,13 +6,13 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
     /// </summary>
     public enum ReleaseType
     {
-        [System.Xml.Serialization.XmlEnum(Name = "Critical")]
+        [global::System.Xml.Serialization.XmlEnum(Name = "Critical")]
         CRITICAL,
 
-        [System.Xml.Serialization.XmlEnum(Name = "Recommended")]
+        [global::System.Xml.Serialization.XmlEnum(Name = "Recommended")]
         RECOMMENDED,
 
-        [System.Xml.Serialization.XmlEnum(Name = "Routine")]
+        [global::System.Xml.Serialization.XmlEnum(Name = "Routine")]
         ROUTINE
     }
 }
