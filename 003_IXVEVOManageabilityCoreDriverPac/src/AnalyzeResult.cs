@@ -104,10 +104,9 @@ namespace IXVEVO.Manageability.Core.DriverPack
                 }
             }
 
-            // Runs even when the package is not a SoftPaq. In that case ExePath was never set and
-            // the hash check is made against no file. On a mismatch StatusDescription keeps the
-            // text set inside IsSha256Match.
-            if (!IsSha256Match())
+            // Only a SoftPaq has an exe to check. On a mismatch StatusDescription keeps the text
+            // set inside IsSha256Match.
+            if (IsSoftPaq && !IsSha256Match())
             {
                 Status = AnalyzeStatus.SoftPaqSha256NotMatch;
                 return;

@@ -34,7 +34,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
                 // detailed lists.
                 WriteWarnings(writer, resultList, numFailedCopy);
                 WriteStatus(writer, resultList);
-                WritePathList(writer, resultList);
+                WritePathList(writer, resultList, numFailedCopy);
                 WriteFooter(writer);
                 writer.Close();
             }
@@ -125,7 +125,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
 
         }
 
-        private void WritePathList(StreamWriter writer, List<AnalyzeResult> resultList)
+        private void WritePathList(StreamWriter writer, List<AnalyzeResult> resultList, int numFailedCopy)
         {
             writer.WriteLine();
             writer.WriteLine();
@@ -146,8 +146,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
                 }
             }
             writer.WriteLine("");
-            // This count is written as zero no matter what numFailedCopy holds.
-            writer.WriteLine($"{Constants.ReadmeFailToCopyPathLabel}:0");
+            writer.WriteLine($"{Constants.ReadmeFailToCopyPathLabel}:{numFailedCopy}");
             writer.WriteLine("");
         }
 

@@ -94,6 +94,8 @@ public class DetailFileInformation
         return biosFamilyList.ToArray();
     }
 
+    private static string Disk(string path) => path.Length < 2 ? path : path.Substring(0, 2);
+
     /// <summary>
     /// Resolved once per process from the running machine's special folders; disk entries keep only
     /// the first two characters, for example "C:".
@@ -103,9 +105,9 @@ public class DetailFileInformation
         { "<WINDIR>", Environment.GetFolderPath(Environment.SpecialFolder.Windows) },
         { "<WINSYSDIR>", Environment.GetFolderPath(Environment.SpecialFolder.System) },
         { "<WINSYSDIRX86>", Environment.GetFolderPath(Environment.SpecialFolder.SystemX86) },
-        { "<WINDISK>", Environment.GetFolderPath(Environment.SpecialFolder.Windows).Substring(0, 2) },
-        { "<WINSYSDISK>", Environment.GetFolderPath(Environment.SpecialFolder.System).Substring(0, 2) },
-        { "<WINSYSDISKX86>", Environment.GetFolderPath(Environment.SpecialFolder.SystemX86).Substring(0, 2) },
+        { "<WINDISK>", Disk(Environment.GetFolderPath(Environment.SpecialFolder.Windows)) },
+        { "<WINSYSDISK>", Disk(Environment.GetFolderPath(Environment.SpecialFolder.System)) },
+        { "<WINSYSDISKX86>", Disk(Environment.GetFolderPath(Environment.SpecialFolder.SystemX86)) },
         { "<PROGRAMFILESDIR>", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) },
         { "<PROGRAMFILES>", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) },
         { "<PROGRAMFILESDIRX86>", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) },

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace IXVEVO.Manageability.Core.Cva.Sections;
 
@@ -19,7 +20,7 @@ public class DevicesInfPath : IEnumerable<KeyValuePair<string, string[]>>
     {
         foreach ((string Key, string Value) kv in keyValues)
         {
-            string key = kv.Key.ReplaceByEmpty(OsArchitectureSuffix).ToUpper();
+            string key = Regex.Replace(kv.Key, OsArchitectureSuffix + "$", string.Empty, RegexOptions.IgnoreCase).ToUpper();
             if (!_dictionary.ContainsKey(key))
             {
                 _dictionary.Add(key, new HashSet<string>(StringComparer.CurrentCultureIgnoreCase));
@@ -78,7 +79,7 @@ public class DevicesInfPath : IEnumerable<KeyValuePair<string, string[]>>
         // Strips the suffix so callers can pass either form of the code.
         if (targetOs.EndsWith(OsArchitectureSuffix, StringComparison.CurrentCultureIgnoreCase))
         {
-            targetOs = targetOs.Replace(OsArchitectureSuffix, string.Empty);
+            targetOs = targetOs.Substring(0, targetOs.Length - OsArchitectureSuffix.Length);
         }
 
         return _dictionary.Any(entry => entry.Key.Equals(targetOs, StringComparison.CurrentCultureIgnoreCase));
