@@ -34,6 +34,7 @@ public static class SerializationExtensions
             serializer.Serialize(xmlWriter, value!);
         }
 
-        return encoding.GetString(stream.ToArray());
+        // The writer puts the encoding's byte order mark first; it is no part of the text.
+        return encoding.GetString(stream.ToArray()).TrimStart('\uFEFF');
     }
 }

@@ -96,12 +96,55 @@ namespace IXVEVO.Manageability.Data.DAL.PlatformListDAL
         }
 
         /// <summary>
-        /// For .zip sources Filename is the archive, yet this writes the plain XML over the
-        /// original file, whatever its type.
+        /// Writes the list back in the form it was read from: the platformList.xml entry of a
+        /// .zip, the XML extracted beside a .cab packed again into it, or the plain XML file.
         /// </summary>
         public void Save()
         {
-            _fileInfo.WriteAllText(_platformList.Serialize());
+            string xml = _platformList.Serialize();
+            switch (_fileInfo.Extension.ToLower())
+            {
+                case ".zip":
+                    SaveZip(xml);
+                    break;
+                case ".cab":
+                    SaveCab(xml);
+                    break;
+                default:
+                    _fileInfo.WriteAllText(xml);
+                    break;
+            }
+        }
+
+        private void SaveZip(string xml)
+        {
+            using (var archive = ZipFile.Open(_fileInfo.FullName, ZipArchiveMode.Update))
+            {
+                var entry = archive.Entries.First(q => q.FullName.Contains("platformList.xml", StringComparison.OrdinalIgnoreCase));
+                string name = entry.FullName;
+                entry.Delete();
+                using (var writer = new StreamWriter(archive.CreateEntry(name).Open()))
+                {
+                    writer.Write(xml);
+                }
+            }
+        }
+
+        private void SaveCab(string xml)
+        {
+            var xmlFile = _platformList.Filename.ToFileInfo();
+            xmlFile.WriteAllText(xml);
+            // The cab is packed from a folder holding only that XML.
+            var packDirectory = Path.GetTempPath().ToDirectoryInfo().PathCombineDirectory(Path.GetRandomFileName()).EnsureDirectoryExists();
+            try
+            {
+                xmlFile.CopyTo(packDirectory.PathCombineFile(xmlFile.Name).FullName);
+                new Microsoft.Deployment.Compression.Cab.CabInfo(_fileInfo.FullName).Pack(packDirectory.FullName, false, Microsoft.Deployment.Compression.CompressionLevel.Normal, null);
+            }
+            finally
+            {
+                packDirectory.Delete(true);
+            }
         }
 
         private void ExtractCab()

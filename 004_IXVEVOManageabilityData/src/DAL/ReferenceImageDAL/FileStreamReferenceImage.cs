@@ -52,7 +52,7 @@ namespace IXVEVO.Manageability.Data.DAL.ReferenceImageDAL
                 {
                     // Reads whatever the unpack attempt left of the stream, so this branch depends
                     // on the stream position at that point.
-                    string xml = _stream.ReadToEnd(Encoding.UTF7);
+                    string xml = _stream.ReadToEnd(Encoding.UTF8);
 
                     if (xml.IsNotNullOrEmpty())
                     {

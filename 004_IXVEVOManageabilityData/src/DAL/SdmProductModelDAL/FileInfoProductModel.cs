@@ -103,8 +103,8 @@ namespace IXVEVO.Manageability.Data.DAL.SdmProductModelDAL
         }
 
         /// <summary>
-        /// Matches by substring of the full entry name, so id 12 also matches "123.xml"; the first
-        /// hit in archive order wins. Returns null when no entry matches.
+        /// Matches the entry named "&lt;Id&gt;.xml" (case-insensitive), as Save does; the first hit
+        /// in archive order wins. Returns null when no entry matches.
         /// </summary>
         private SdmProductModel GetProductModelFromZip(long modelId)
         {
@@ -112,7 +112,7 @@ namespace IXVEVO.Manageability.Data.DAL.SdmProductModelDAL
             {
                 foreach (ZipArchiveEntry entry in zipper.Entries)
                 {
-                    if (entry.FullName.Contains(modelId.ToString()))
+                    if (entry.Name.EqualsIgnoreCase($"{modelId}.xml"))
                     {
                         var productModel = entry.Open().ReadToEnd().DeserializeXml<ProductModelRoot>();
                         // Filename here is the bare entry name, whereas Save stores the full path

@@ -28,7 +28,7 @@ internal sealed class DirectoryInfoSoftpaqInfo : ISoftpaqInfoApi
     /// its block.
     /// </summary>
     private const int BLOCK_SIZE = 500;
-    private const string SOFTPAQ_INFO_WILD_CARD = "spinfo*.xml";
+    private const string SOFTPAQ_INFO_WILD_CARD = "Spinfo*.xml";
     private const double CACHE_TIMEOUT_VALUE = 15.0;
     private readonly DirectoryInfo _directory;
     private readonly IEnumerable<FileInfo> _files;
@@ -110,15 +110,17 @@ internal sealed class DirectoryInfoSoftpaqInfo : ISoftpaqInfoApi
     /// <returns>IEnumerable&lt;SoftpaqInfo&gt;.</returns>
     public IEnumerable<SoftpaqInfo?> GetSoftpaqInfos(Func<SoftpaqInfo, bool> predicate)
     {
-        // Never filled, so the Contains check below never excludes any file record.
+        // Filled with the cached matches, so the Contains check below skips file records already
+        // yielded.
         List<SoftpaqInfo> selectedItems = new();
         MemoryCache cache = MemoryCache.Default;
-        // Cached matches are yielded first, and the same records may be yielded again from the
-        // files below, so callers can get duplicates.
+        // Cached matches are yielded first; the same records are not yielded again from the files
+        // below.
         foreach (KeyValuePair<string, object?> kv in cache)
         {
             if (kv.Key.StartsWith(CACHE_PREFIX, StringComparison.OrdinalIgnoreCase) && predicate.Invoke((kv.Value as SoftpaqInfo)!))
             {
+                selectedItems.Add((kv.Value as SoftpaqInfo)!);
                 yield return kv.Value as SoftpaqInfo;
             }
         }

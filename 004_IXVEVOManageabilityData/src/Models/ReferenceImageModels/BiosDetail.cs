@@ -58,10 +58,10 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         public override int GetHashCode()
         {
             var hashCode = new HashCode();
-            hashCode.Add(BinFile, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(BiosDate, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(BiosFamily, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(BiosVersion, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(BinFile ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(BiosDate ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(BiosFamily ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(BiosVersion ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             return hashCode.ToHashCode();
         }
 

@@ -58,10 +58,10 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         public override int GetHashCode()
         {
             var hashCode = new HashCode();
-            hashCode.Add(Name, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(Value, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(Path, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(Class, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(Name ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(Value ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(Path ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(Class ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             return hashCode.ToHashCode();
         }
 

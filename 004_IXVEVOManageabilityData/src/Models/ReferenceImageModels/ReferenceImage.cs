@@ -342,8 +342,9 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 
         /// <summary>
         /// Turns an eight-character compact date into dashed form, for example "12345678" becomes
-        /// "1234-56-78". Input of any other length, including a value that is already dashed,
-        /// yields an empty string. The characters are not checked to be digits.
+        /// "1234-56-78". A value already in dashed form is kept, so a saved image reads back with
+        /// its dates; input of any other length yields an empty string. The characters are not
+        /// checked to be digits.
         /// </summary>
         private string FixDate(string date)
         {
@@ -351,6 +352,9 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             // The length is read before any check, so the input is expected to be non-null.
             if (date.Length == 8) {
                 returnValue = date.Substring(0, 4) + "-" + date.Substring(4, 2) + "-" + date.Substring(6, 2);
+            }
+            else if (date.Length == 10 && date[4] == '-' && date[7] == '-') {
+                returnValue = date;
             }
             return returnValue;
         }

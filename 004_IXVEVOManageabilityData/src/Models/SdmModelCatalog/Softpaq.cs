@@ -59,8 +59,8 @@ namespace IXVEVO.Manageability.Data.Models.SdmModelCatalog
         {
             var hashCode = default(HashCode);
 
-            hashCode.Add(this.Id, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(this.SupportedOS, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(this.Id ?? string.Empty, StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(this.SupportedOS ?? string.Empty, StringComparer.OrdinalIgnoreCase);
 
             return hashCode.ToHashCode();
         }
