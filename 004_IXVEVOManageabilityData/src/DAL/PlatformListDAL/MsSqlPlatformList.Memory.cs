@@ -28,7 +28,8 @@ namespace IXVEVO.Manageability.Data.DAL.PlatformListDAL
 
         public void Save()
         {
-            var platformList = PlatformList;
+            // Reads the row first when nothing was read yet, so Save writes back to it.
+            _ = PlatformList;
             SqlDocumentTable.Write(_sqlConnection.ConnectionString, TABLE, _root.Filename, _root.Serialize());
         }
 

@@ -48,7 +48,8 @@ namespace IXVEVO.Manageability.Data.DAL.SdmModelCatalogDAL
 
         public void Save()
         {
-            var modelCatalog = ModelCatalog;
+            // Reads the row first when nothing was read yet, so Save writes back to it.
+            _ = ModelCatalog;
             SqlDocumentTable.Write(_sqlConnection.ConnectionString, TABLE, _root.Filename, _root.Serialize());
         }
 
