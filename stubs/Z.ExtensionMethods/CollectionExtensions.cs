@@ -40,4 +40,12 @@ public static class CollectionExtensions
     {
         return string.Join(separator, @this);
     }
+
+    public static void ForEach<T>(this IEnumerable<T> @this, Action<T> action)
+    {
+        foreach (var item in @this)
+        {
+            action(item);
+        }
+    }
 }

@@ -32,4 +32,9 @@ public static class FileInfoExtensions
     {
         File.WriteAllText(@this.FullName, contents);
     }
+
+    public static string GetFileNameWithoutExtension(this FileInfo @this)
+    {
+        return Path.GetFileNameWithoutExtension(@this.FullName);
+    }
 }

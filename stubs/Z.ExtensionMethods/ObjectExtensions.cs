@@ -70,4 +70,12 @@ public static class ObjectExtensions
     {
         public override Encoding Encoding => Encoding.UTF8;
     }
+
+    /// <summary>
+    /// True for DBNull.Value, the value of an empty data cell.
+    /// </summary>
+    public static bool IsDBNull(this object @this)
+    {
+        return Convert.IsDBNull(@this);
+    }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Serialization;
 
 public static class StringExtensions
@@ -128,5 +129,26 @@ public static class StringExtensions
     public static FileInfo ToFileInfo(this string @this)
     {
         return new FileInfo(@this);
+    }
+
+    /// <summary>
+    /// True when the text contains at least one of the values (ordinal comparison).
+    /// </summary>
+    public static bool ContainsAny(this string @this, params string[] values)
+    {
+        return values.Any(v => @this.IndexOf(v, StringComparison.Ordinal) >= 0);
+    }
+
+    public static string FormatWith(this string @this, params object[] args)
+    {
+        return string.Format(@this, args);
+    }
+
+    /// <summary>
+    /// The ASCII bytes of the text.
+    /// </summary>
+    public static byte[] ToByteArray(this string @this)
+    {
+        return Encoding.ASCII.GetBytes(@this);
     }
 }

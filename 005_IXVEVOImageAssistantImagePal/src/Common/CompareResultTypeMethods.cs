@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using IXVEVO.ImageAssistant.ImagePal.ViewModels;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Common
 {

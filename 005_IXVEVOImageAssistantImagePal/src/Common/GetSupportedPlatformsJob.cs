@@ -8,7 +8,6 @@ using System.ComponentModel;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
 using System.Threading;
-using IXVEVO.ImageAssistant.ImagePal.Miscellaneous;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 
@@ -132,7 +131,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     Logger.Default.WriteLine("Connecting to IXVEVO.com...");
                 }
                 ReportProgress(current, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.RETRIEVING_HP_DATA);
-                Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.RETRIEVING_HP_DATA, 
+                Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.RETRIEVING_HP_DATA, 
                     NONINTERACTIVE_STEP);
                 Connect(Settings.Default.HPSign ? PLATFORM_LIST_FILE_SIGNED : PLATFORM_LIST_FILE);
 
@@ -159,7 +158,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     {
                         current += 10;
                         ReportProgress(current, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_PLATFORMLIST);
-                        Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_PLATFORMLIST,
+                        Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_PLATFORMLIST,
                             NONINTERACTIVE_STEP);
 
                         using (Stream receiveStream = Job.GetResponseStream())
@@ -174,7 +173,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         Logger.Default.WriteLine("Download completed");
 
                         ReportProgress(100, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.COMPLETED);
-                        Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADED,
+                        Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADED,
                             NONINTERACTIVE_STEP);
                     }
                 }

@@ -150,7 +150,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 
                     Logger.Default.WriteLine(_useRepository ? "Connecting to Offline Repository... : " + DownloadJob.LogOfflineRepositoryFile :
                         "Connecting to IXVEVO.com...");
-                    Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.RETRIEVING_HP_DATA, 
+                    Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.RETRIEVING_HP_DATA, 
                         NONINTERACTIVE_STEP);
 
                     #region Try to get KB
@@ -180,7 +180,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     {
                         i += 10;
                         ReportProgress(i, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB);
-                        Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB,
+                        Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB,
                             NONINTERACTIVE_STEP);
 
                         PlatformSpecificKB = new MemoryStream(INITIAL_MEMORY_STREAM_SIZE);
@@ -228,7 +228,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                             else
                             {
                                 ReportProgress(i, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB);
-                                Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB,
+                                Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB,
                                     NONINTERACTIVE_STEP);
 
                                 CommonKB = new MemoryStream(INITIAL_MEMORY_STREAM_SIZE);
@@ -272,7 +272,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             // always closes at 100.
             Logger.Default.WriteLine("Download completed");
             ReportProgress(100, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.COMPLETED);
-            Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADED,
+            Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADED,
                 NONINTERACTIVE_STEP);
         }
 

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using IXVEVO.ImageAssistant.ImagePal.Views;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
-using IXVEVO.ImageAssistant.ImagePal.Miscellaneous;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 
@@ -145,7 +144,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 #endregion
                 Logger.Default.WriteLine(_useRepository ? "Connecting to Offline Repository... : " + DownloadJob.LogOfflineRepositoryFile : "Connecting to IXVEVO.com...");
                 ReportProgress(ProgressPercent, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.RETRIEVING_HP_DATA);
-                Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.RETRIEVING_HP_DATA,
+                Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.RETRIEVING_HP_DATA,
                     NONINTERACTIVE_STEP);
 
 
@@ -199,7 +198,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         /// try downloading reference file form IXVEVO.com
                         OutXML = new StringBuilder();
                         ReportProgress(ProgressPercent, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_CONFIG_INFO);
-                        Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_CONFIG_INFO,
+                        Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_CONFIG_INFO,
                             NONINTERACTIVE_STEP);
 
                       
@@ -219,7 +218,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                             OutXMLCDS = new StringBuilder();
 
                             ReportProgress(ProgressPercent, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_CONFIG_INFO);
-                            Miscellaneous.Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_CONFIG_INFO,
+                            Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_CONFIG_INFO,
                                 NONINTERACTIVE_STEP);
 
 

@@ -1,4 +1,3 @@
-using IXVEVO.ImageAssistant.ImagePal.Common.HpCcsCatalogQuery.ContentItem;
 using System;
 using System.IO;
 using System.Linq;

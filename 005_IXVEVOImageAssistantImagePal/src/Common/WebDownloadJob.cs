@@ -14,7 +14,7 @@ using IXVEVO.ImageAssistant.Interface.Telemetry;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Models.Analytics;
-using IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
+using static IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
 using IXVEVO.ImageAssistant.ImagePal.Views;
 using IXVEVO.ImageAssistant.Service.Client;
 

@@ -4,18 +4,15 @@ using System.Linq;
 using System.Text;
 using IXVEVO.ImageAssistant.ImagePal.Common;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
-using IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
-using IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions.DriverPack;
+using static IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
 using System.IO;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using T = IXVEVO.ImageAssistant.ImagePal.Resources.Strings;
 using System.Windows;
-using RI = IXVEVO.ImageAssistant.ImagePal.Resources.RI;
 using IXVEVO.Common.Utils.Compression;
 using IXVEVO.Manageability.Data.Enums;
 using static IXVEVO.ImageAssistant.ImagePal.ViewModels.WhatIfViewModel;
 using System.Web;
-using IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions.BIOS;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Reports
 {

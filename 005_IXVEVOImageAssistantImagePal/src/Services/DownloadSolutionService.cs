@@ -10,7 +10,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Services
     using IXVEVO.ImageAssistant.ImagePal.Interfaces;
     using IXVEVO.ImageAssistant.ImagePal.Properties;
     using IXVEVO.ImageAssistant.ImagePal.ViewModels;
-    using IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
+    using static IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
     using IXVEVO.ImageAssistant.ImagePal.Views;
     using Resources=IXVEVO.ImageAssistant.ImagePal.Resources;
 

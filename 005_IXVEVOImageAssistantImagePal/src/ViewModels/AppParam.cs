@@ -1,4 +1,3 @@
-using IXVEVO.Common.UI.Wpf;
 using IXVEVO.ImageAssistant.ImagePal.Common;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
@@ -12,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using static IXVEVO.ImageAssistant.ImagePal.Common.InterProc;
 using Application = System.Windows.Application;
+using TR = IXVEVO.ImageAssistant.ImagePal.Common.TR;
 
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 {

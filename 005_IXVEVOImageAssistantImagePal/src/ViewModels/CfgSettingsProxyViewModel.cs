@@ -6,7 +6,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using IXVEVO.ImageAssistant.ImagePal.Common;
-using IXVEVO.ImageAssistant.ImagePal.Common.CfgSettings;
+using static IXVEVO.ImageAssistant.ImagePal.Common.CfgSettings;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
 
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels

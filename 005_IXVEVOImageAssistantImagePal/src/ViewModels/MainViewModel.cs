@@ -23,7 +23,6 @@ using IXVEVO.ImageAssistant.ImagePal.Views;
 using System.Threading;
 using System.Reflection;
 using System.Diagnostics;
-using Z.ExtensionMethods;
 using System.Globalization;
 
 

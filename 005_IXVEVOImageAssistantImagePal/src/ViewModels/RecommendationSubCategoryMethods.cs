@@ -72,7 +72,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels {
         /// <param name="cvaCategory">The CVA category to check.</param>
         /// <param name="subCategories">An array of subcategories to check against.</param>
         /// <returns><c>true</c> if the CVA category matches any of the subcategories; otherwise, <c>false</c>.</returns>
-        public static bool MatchesCvaSubCategory(string cvaCategory, RecommendationSubCategory[] subCategories) {
+        public static bool MatchesCvaSubCategory(this string cvaCategory, RecommendationSubCategory[] subCategories) {
             // If cvaCategory is null or empty or subCategories is null or empty , return true.
             if (string.IsNullOrEmpty(cvaCategory) || subCategories == null || subCategories.Length == 0) {
                 // A missing category or an empty filter means no filtering, so every item is

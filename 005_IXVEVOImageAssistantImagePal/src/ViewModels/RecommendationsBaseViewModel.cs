@@ -19,7 +19,8 @@ using IXVEVO.ImageAssistant.ImagePal.Controls;
 using IXVEVO.ImageAssistant.ImagePal.Interfaces;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using IXVEVO.ImageAssistant.ImagePal.Events;
-using Solutions = IXVEVO.ImageAssistant.ImagePal.Common.Solutions;
+using Solutions = IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
+using TR = IXVEVO.ImageAssistant.ImagePal.Common.TR;
 
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 {

@@ -10,17 +10,18 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using IXVEVO.ImageAssistant.ImagePal.Common;
-using IXVEVO.ImageAssistant.ImagePal.Common.CfgSettings;
+using static IXVEVO.ImageAssistant.ImagePal.Common.CfgSettings;
 using IXVEVO.ImageAssistant.ImagePal.Controls;
 using IXVEVO.ImageAssistant.ImagePal.Interfaces;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
 using IXVEVO.ImageAssistant.ImagePal.Reports;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
-using IXVEVO.ImageAssistant.ImagePal.Solutions;
+using static IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
 using IXVEVO.ImageAssistant.ImagePal.Views;
 using Microsoft.Extensions.DependencyInjection;
 using static IXVEVO.ImageAssistant.ImagePal.Common.Extensions;
+using TR = IXVEVO.ImageAssistant.ImagePal.Common.TR;
 
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 {

@@ -1,6 +1,6 @@
 using IXVEVO.ImageAssistant.ImagePal;
 using IXVEVO.ImageAssistant.ImagePal.Common;
-using IXVEVO.ImageAssistant.ImagePal.Common.KnowledgeBase;
+using static IXVEVO.ImageAssistant.ImagePal.Common.KnowledgeBase;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;

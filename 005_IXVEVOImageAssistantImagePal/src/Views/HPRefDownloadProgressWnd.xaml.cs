@@ -2,6 +2,7 @@ using IXVEVO.ImageAssistant.ImagePal.Common;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using System.Text;
 using System.Windows.Media.Animation;
+using TR = IXVEVO.ImageAssistant.ImagePal.Common.TR;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Views
 {

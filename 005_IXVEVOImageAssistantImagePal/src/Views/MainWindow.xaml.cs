@@ -7,7 +7,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Views
     using System.Windows.Controls;
     using System.Windows.Input;
     using CommunityToolkit.Mvvm.Messaging;
-    using IXVEVO.Common.UI.Wpf;
     using IXVEVO.ImageAssistant.ImagePal.Common;
     using IXVEVO.ImageAssistant.ImagePal.Properties;
     using IXVEVO.ImageAssistant.ImagePal.ViewModels;

@@ -3,7 +3,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
     /// <summary>
     /// Defines the Exit Codes to be used for command line interface.
     /// </summary>
-    public enum ExitCode
+    public enum ExitCodeType
     {
         NoError = 0,
         NotFound = 1,
@@ -17,6 +17,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         /// </summary>
         NoRecommendations = 0x100,
         NoRecommendationsSelected = 0x101,
+        // Runs whose analysis found recommendations, all of them or those selected.
+        WithRecommendations = 0x200,
+        WithSelectedRecommendations = 0x201,
         /// <summary>
         /// These are decimal, unlike the hex groups around them. 3010 is the value Windows
         /// installers return for success that needs a reboot.
@@ -30,6 +33,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         NoInternetConnection = 0x1002,
         InvalidSPNumberInSPList = 0x1003,
         EmptyMyProductList = 0x1004,
+        ParameterNoLongerSupported = 0x1005,
+        InvalidArg = 0x1006,
+        NotValidParam = 0x1007,
+        SecureChannelError = 0x1008,
+        SendFailError = 0x1009,
+        CorruptedConfigFile = 0x100A,
+        GenericOs = 0x100B,
 
         FailedOperation = 0x2000,
         FailedImageCapture = 0x2001,
@@ -40,6 +50,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         FailedToCreateExtractFolder = 0x2006,
         FailedToDownloadSoftpaq = 0x2007,
         FailedToExtractSoftpaq = 0x2008,
+        FailedToCreateBiosAdminPasswordFile = 0x2009,
+        BiosPasswordCannotBeRemoved = 0x200A,
+        DownloadFailed = 0x200B,
+        UnpackFailed = 0x200C,
 
         /// <summary>
         /// Each 0x1000 block groups one kind of failure, so the high digit gives the category:
@@ -50,6 +64,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         ReferenceFileOpenFailed = 0x4000,
         ReferenceFileInvalid = 0x4001,
         ReferenceFileUnsupportedWin10Release = 0x4002,
+        ReferenceFileViaCommandLineInvalidPath = 0x4003,
 
         OSMigrationOSArchitectureNotSupported = 0x5000,
         Continue = 0x8000,
