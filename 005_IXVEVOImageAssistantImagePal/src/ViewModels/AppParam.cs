@@ -324,7 +324,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 				}
 				else if (arg.StartsWith("/UnpackFolder:", StringComparison.CurrentCultureIgnoreCase) || arg.StartsWith("/SoftpaqExtractFolder:", StringComparison.CurrentCultureIgnoreCase))
 				{
+					OrigUnpackFolder = Settings.Default.UnpackFolder;
 					Settings.Default.UnpackFolder = param;
+					UnpackFolderForSPList = param;
 				}
 				else if (arg.StartsWith("/TargetFile:", StringComparison.CurrentCultureIgnoreCase))
 				{
@@ -484,7 +486,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 					}
 					else if (splits.Length > 2)
 					{
-						Settings.Default.HTTPURL2 = "https:" + string.Join(string.Empty, splits.Skip(2));
+						Settings.Default.HTTPURL2 = "https:" + string.Join(":", splits.Skip(2));
 					}
 					if (!Settings.Default.HTTPURL2.EndsWith("/"))
 					{
@@ -500,7 +502,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 					}
 					else if (splits.Length > 2)
 					{
-						proxyURL = (string.Join(string.Empty, splits.Skip(2))).Substring(2); // Drop the leading slashes
+						proxyURL = (string.Join(":", splits.Skip(2))).Substring(2); // Drop the leading slashes
 					}
 					else
 					{
