@@ -1,4 +1,3 @@
-using IXVEVO.ImageAssistant.ImagePal.Helpers;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using System;

@@ -65,7 +65,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             string filePath = Path.Combine(settings.OfflineRepositoryPath, settings.OfflinePlatformListRelativePath);
             string serverPath = string.Empty;
             serverPath += "ref" + '/';
-            SetConnectionInfo(filePath, settings.HTTPURL2 + serverPath, toBeRoot:true);
+            SetConnectionInfo(filePath, settings.HTTPURL2 + serverPath, useHttps: true);
             SetProxyInfo(settings.ProxyURL, settings.ProxyPort, settings.ProxyUser, ProtectedString.Decrypt(settings.ProxyPassword), settings.ProxyDomain);
         }
 

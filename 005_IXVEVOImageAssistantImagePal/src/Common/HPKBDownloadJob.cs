@@ -94,7 +94,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             OfflineProductCatalogRelativePath = settings.OfflinePlatformListRelativePath;
             string serverPath = string.Empty;
             serverPath += KB_SUBDIR + '/';
-            SetConnectionInfo(Path.Combine(settings.OfflineRepositoryPath, settings.OfflineKBRelativePath), settings.HTTPURL2 + serverPath, toBeRoot: true);
+            SetConnectionInfo(Path.Combine(settings.OfflineRepositoryPath, settings.OfflineKBRelativePath), settings.HTTPURL2 + serverPath, useHttps: true);
             SetProxyInfo(settings.ProxyURL, settings.ProxyPort, settings.ProxyUser, ProtectedString.Decrypt(settings.ProxyPassword), settings.ProxyDomain);
         }
         #endregion Public Methods

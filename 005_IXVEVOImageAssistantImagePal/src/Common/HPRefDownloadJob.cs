@@ -60,7 +60,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 
             string serverPath = string.Empty;
             serverPath += "ref" + '/';
-            SetConnectionInfo(string.Empty, settings.HTTPURL2 + serverPath, toBeRoot: true);
+            SetConnectionInfo(string.Empty, settings.HTTPURL2 + serverPath, useHttps: true);
 
             SetProxyInfo(settings.ProxyURL, settings.ProxyPort, settings.ProxyUser, ProtectedString.Decrypt(settings.ProxyPassword), settings.ProxyDomain);
         }

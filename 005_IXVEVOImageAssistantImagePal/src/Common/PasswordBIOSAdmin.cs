@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Security;
 using System.Security.Cryptography;
-using IpcAppInterface;
-using IXVEVO.ImageAssistant.ImagePal.Common.ExternalToolKitIntegration;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Common
 {

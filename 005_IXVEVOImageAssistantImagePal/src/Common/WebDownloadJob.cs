@@ -10,13 +10,11 @@ using System.Security;
 using System.Security.Cryptography;
 using System.Text;
 
-using IXVEVO.ImageAssistant.Interface.Telemetry;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
 using IXVEVO.ImageAssistant.ImagePal.Models;
-using IXVEVO.ImageAssistant.ImagePal.Models.Analytics;
+using AccessType = IXVEVO.ImageAssistant.ImagePal.Models.Softpaq.AccessType;
 using static IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
 using IXVEVO.ImageAssistant.ImagePal.Views;
-using IXVEVO.ImageAssistant.Service.Client;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Common
 {

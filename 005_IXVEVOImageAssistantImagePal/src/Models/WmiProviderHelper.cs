@@ -180,7 +180,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
             {
                 // The failure is logged and rethrown, so a failed JSON save stops the XML save in
                 // WriteBeforeExit.
-                Logger.Default.HandledException(e, rethrow: true);
+                Logger.Default.HandledException(e);
+                throw;
             }
         }
 
@@ -196,7 +197,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
             }
             catch (Exception e)
             {
-                Logger.Default.HandledException(e, rethrow: true);
+                Logger.Default.HandledException(e);
+                throw;
             }
         }
     }

@@ -189,7 +189,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Reports
         {
             var installationComment = string.Empty;
             // UNKNOWN and any status not listed below give an empty comment.
-            if (sol.InstallationStatus != Solution.InstallStatus.UNKNOWN)
+            if (sol.InstallationStatus != Solution.InstallStatus.INSTALL_UNKNOWN)
             {
                 if (sol.InstallationStatus == Solution.InstallStatus.INSTALL_PREREQ_NOT_MET)
                 {

@@ -9,8 +9,6 @@ using System.IO;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using T = IXVEVO.ImageAssistant.ImagePal.Resources.Strings;
 using System.Windows;
-using IXVEVO.Common.Utils.Compression;
-using IXVEVO.Manageability.Data.Enums;
 using static IXVEVO.ImageAssistant.ImagePal.ViewModels.WhatIfViewModel;
 using System.Web;
 

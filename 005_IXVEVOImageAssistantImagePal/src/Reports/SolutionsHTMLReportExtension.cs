@@ -23,7 +23,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Reports
                 if (string.IsNullOrEmpty(s.Info.Id) || processedSoftpaqIds.Contains(s.Info.Id.ToUpper()))
                     continue;
                 // Only solutions of type SP get a row; other types are skipped.
-                if (s.Type != Solution.SolutionType.SP)
+                if (s.Type != Solution.SolutionType.Softpaq)
                     continue;
 
                 StringBuilder sb = new StringBuilder();

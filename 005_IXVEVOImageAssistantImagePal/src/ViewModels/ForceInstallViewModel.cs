@@ -346,13 +346,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             }
             // No password input is needed when the BIOS version is locked, Sure Admin is active,
             // or no credentials are required; otherwise a password is taken from settings.
-            int forcePassword = (isLockBiosVersion || isSureAdmin || !requireBiosCredentials) ? (int)PasswordBIOSAdmin.Usage.DisablePasswordEdit : (int)PasswordBIOSAdmin.Usage.NoPasswordInput;
+            int forcePassword = (isLockBiosVersion || isSureAdmin || !requireBiosCredentials) ? (int)PasswordBIOSAdmin.Usage.None : (int)PasswordBIOSAdmin.Usage.Use;
             PasswordBIOSAdmin passwordBIOSAdmin = new PasswordBIOSAdmin((PasswordBIOSAdmin.Usage)forcePassword, null, null);
-            if (forcePassword != (int)PasswordBIOSAdmin.Usage.DisablePasswordEdit)
+            if (forcePassword != (int)PasswordBIOSAdmin.Usage.None)
             {
                 // Silent mode cannot prompt, so the password file setting is validated here before
                 // it is used.
-                Utilities.ValidateBiosPasswordFileForSilentMode(Settings.Default.BIOSPwdFile);
+                Utilities.ValidateBiosPasswordFileForSilentMode(Settings.Default.BIOSPwdFile, requireBiosCredentials);
 
                 // Record BIOS admin password as file if create in UI mode BIOS pass filename
                 if (Settings.Default.UseBIOSPwdData)

@@ -167,7 +167,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 BIOSAdminPassword = null!;
                 if (BIOSAdminPasswordUsage == PasswordBIOSAdmin.Usage.Use)
                 {
-                    BIOSAdminPassword = new PasswordBIOSAdmin(PasswordBIOSAdmin.Usage.Use, currentPwd);
+                    BIOSAdminPassword = new PasswordBIOSAdmin(PasswordBIOSAdmin.Usage.Use, currentPwd, null);
                 }
                 else if (BIOSAdminPasswordUsage == PasswordBIOSAdmin.Usage.Set)
                 {

@@ -1571,7 +1571,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             {
                 try
                 {
-                    using (var downloadKB = new HPKBDownloadJob(null))
+                    using (var downloadKB = new HPKBDownloadJob(null, null))
                     {
                         downloadKB.SetConnectionInfo(Settings.Default);
                         downloadKB.Start();

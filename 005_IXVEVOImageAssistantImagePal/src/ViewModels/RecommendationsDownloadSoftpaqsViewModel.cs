@@ -265,7 +265,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                                             wnd.ViewModel.JobOperation,
                                             ref successfullyDownloaded,
                                             ref failedToDownload,
-                                            downloadOnly: false,
+                                            cvaHtmlOnly: false,
                                             wnd.ViewModel.BIOSAdminPassword, true))
                                     {
                                         StringBuilder systemInfoSummaryHtml = new StringBuilder();
