@@ -61,6 +61,15 @@ namespace IXVEVO.ImageAssistant.ImagePal.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Added.
+        /// </summary>
+        internal static string ADDED {
+            get {
+                return ResourceManager.GetString("ADDED", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Advisories.
         /// </summary>
         internal static string ADVISORIES {
@@ -1272,6 +1281,24 @@ namespace IXVEVO.ImageAssistant.ImagePal.Resources {
         internal static string MICROSOFT_UPDATE_RECOMMENDED {
             get {
                 return ResourceManager.GetString("MICROSOFT_UPDATE_RECOMMENDED", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mismatched.
+        /// </summary>
+        internal static string MISMATCHED {
+            get {
+                return ResourceManager.GetString("MISMATCHED", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Missing.
+        /// </summary>
+        internal static string MISSING {
+            get {
+                return ResourceManager.GetString("MISSING", resourceCulture);
             }
         }
         

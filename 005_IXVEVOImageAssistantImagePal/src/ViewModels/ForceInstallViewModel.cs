@@ -303,7 +303,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
             // Solutions are ordered by the install-sequence rules before the job starts, since
             // BIOS and driver packages may depend on each other's order.
-            _solutions = GetSolutions(_baseReferenceImage, Settings.Default.OfflineRepositoryPath).SortByKbInstallSequence();
+            _solutions = KnowledgeBase.SortByKbInstallSequence(GetSolutions(_baseReferenceImage, Settings.Default.OfflineRepositoryPath));
 
             Logger.Default.Verbose($"--- Checking BIOS credentials: _isBiosSetupPasswordSet = {_isBiosSetupPasswordSet}, _biosUpdateCredentialPolicy = {_biosUpdateCredentialPolicy}");
             bool requireBiosCredentials = BiosCredentialPolicyHelper.ShouldRequireBiosCredentials(_biosUpdateCredentialPolicy, _isBiosSetupPasswordSet);

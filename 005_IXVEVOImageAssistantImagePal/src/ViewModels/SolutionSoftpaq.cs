@@ -460,6 +460,19 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             return null;
         }
 
+        /// <summary>
+        /// Takes the IsApplicable conditions of this solution's UpdateInfo (found by its Id) from
+        /// the configuration's XML.
+        /// </summary>
+        public void SetSolutionIsApplicable(XmlDocument xml)
+        {
+            XmlNode node = xml.SelectSingleNode($"//{Solution.COL_UPDATEINFO}[{UpdateInfoFields.COL_UPDATEINFO_ID}='{this.Info.Id}']/{Solution.COL_ISAPPLICABLE}");
+            if (node != null)
+            {
+                this.Info.IsApplicable = InfoBase.DeserializeNode<ConditionItems>(node);
+            }
+        }
+
         public void SetContents(DataRow row, StreamReader xml)
         {
             // Contents is cleared first, so it stays null whenever the XML, the relation or the

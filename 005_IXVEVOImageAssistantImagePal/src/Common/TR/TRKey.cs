@@ -95,6 +95,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             }
         }
 
+        /// <summary>
+        /// The key of the configuration being analysed (the last one read for image analysis);
+        /// the knowledge base decides by it which of its rules apply.
+        /// </summary>
+        internal static TRKey AnalysisTarget { get; private set; }
+
         public string SystemID { get; private set; }
 
         public string ProductName { get; private set; }
@@ -167,6 +173,20 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         public string ServicePack { get; private set; }
 
         /// <summary>
+        /// The BIOS family, the first word of a free-form BIOS version such as "F10 Ver. 01.10.00";
+        /// empty when the BIOS version has no family.
+        /// </summary>
+        internal string BIOSFamily { get; private set; }
+
+        /// <summary>
+        /// The OS version as the reference files name it: "10.0", or "11.0" for Windows 11.
+        /// </summary>
+        internal string OSVersionName
+        {
+            get { return OSVersionMajorMinor(); }
+        }
+
+        /// <summary>
         /// The Windows 10 release, e.g. "1909", or "2009" for every release from 20H2 on.
         /// </summary>
         public string ReleaseId { get; private set; }
@@ -214,6 +234,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 key.ReleaseId = Value(system, "ReleaseId");
                 key.DisplayVersion = Value(system, "DisplayVersion");
                 key.OSBranch = Value(system, "OSBranch");
+                key.SetBIOSFamily(string.IsNullOrEmpty(Value(system, "BiosVersion2")) ? Value(system, "BiosVersion") : Value(system, "BiosVersion2"));
                 if (string.IsNullOrEmpty(key.OSBranch))
                 {
                     key.OSBranch = OSWindows.BranchFromDescription(key.OSDescription);
@@ -226,6 +247,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 }
             }
 
+            if (workFlow == WorkFlowType.AnalyzeImage)
+            {
+                AnalysisTarget = key;
+            }
             Logger.Default?.Verbose($"TRKey ({workFlow}): {key}");
         }
 
@@ -324,6 +349,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             }
             OSArchitecture = beforeBits.Substring(start);
             OSArchitectureProcessor = beforeBits.Substring(0, start).Trim();
+        }
+
+        private void SetBIOSFamily(string biosVersion)
+        {
+            string[] words = biosVersion.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            BIOSFamily = words.Length >= 2 && words[1].StartsWith("Ver", StringComparison.OrdinalIgnoreCase) ? words[0] : string.Empty;
         }
 
         private static string Value(XmlNode node, string name)
