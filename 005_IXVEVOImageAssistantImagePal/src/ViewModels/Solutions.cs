@@ -1,7 +1,7 @@
-using IXVEVO.ImageAssistant.Helper;
 using IXVEVO.ImageAssistant.ImagePal.Common;
 using static IXVEVO.ImageAssistant.ImagePal.Common.KnowledgeBase;
 using IXVEVO.ImageAssistant.ImagePal.Models;
+using IXVEVO.Manageability.Data.Models.SpInfoModels;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,3 @@
-using IXVEVO.ImageAssistant.ImagePal.Common.Xml;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -82,14 +82,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             List<AdvisoryData> rowsToMerge = new List<AdvisoryData>();
             // When merging, the existing rows are copied out before the table is rebuilt with
             // them. Otherwise the table starts empty.
-            if (MergeDT)
+            if (MergeDT && DT != null)
             {
                 GetDataFromCurrentDT(rowsToMerge);
             }
-            else
-            {
-                DT = CreateResultsTable();
-            }
+            DT = CreateResultsTable();
 
             if (xmlReferenceCDS is not null)
             {

@@ -47,6 +47,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
         private readonly ITRService _TRSrv;
 
+        protected TRBase() : this(null)
+        {
+        }
+
         protected TRBase(ITRService trService)
         {
             _TRSrv = trService;
@@ -218,7 +222,15 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             CompareResult.AddDataColumns(table);
             if (expectValueColumn)
             {
-                Recommendation.AddDataColumns(table);
+                // The columns Recommendation.AddDataColumns makes, named by its constants: the
+                // view model class itself (with its WPF members) is not loaded by a comparison.
+                table.Columns.AddRange(new[]
+                {
+                    new DataColumn(Recommendation.COL_RECOMMENDATION, typeof(int)),
+                    new DataColumn(Recommendation.COL_RECOMMENDATION_COMMENTS, typeof(string)),
+                    new DataColumn(Recommendation.COL_RECOMMENDATION_TOOLTIP, typeof(string)),
+                    new DataColumn(Recommendation.COL_RECOMMENDATION_LINK, typeof(string))
+                });
             }
             if (expectCompareResultColumn)
             {

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using IXVEVO.ImageAssistant.ImagePal.ViewModels;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 {

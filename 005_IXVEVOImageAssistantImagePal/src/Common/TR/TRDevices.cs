@@ -1,12 +1,8 @@
 using IXVEVO.Common;
-using IXVEVO.Common.Collections;
-using IXVEVO.HPTools.Common.DevCatalog;
-using IXVEVO.HPTools.Sp.Dictionary;
 using IXVEVO.ImageAssistant.ImagePal.Interfaces;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
-using IXVEVO.ImageAssistant.ImagePal.Workflow;
 using IXVEVO.Manageability.Data.ComplexDataClasses;
 using System;
 using System.IO;

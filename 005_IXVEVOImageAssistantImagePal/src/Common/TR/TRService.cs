@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.IO;
-using IXVEVO.ImageAssistant.ImagePal.Eula;
 using IXVEVO.ImageAssistant.ImagePal.Interfaces;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
