@@ -6,6 +6,7 @@ using Xunit;
 
 namespace IXVEVO.Tests.ImagePal
 {
+    [Collection("ImagePal settings")]
     public class TRKeyTests
     {
         internal static StreamReader Xml(string xml)

@@ -9,6 +9,7 @@ using IXVEVO.ImageAssistant.ImagePal.Resources;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
 using IXVEVO.ImageAssistant.ImagePal.Views;
 using IXVEVO.Manageability.Core.DriverPack;
+using DPB = IXVEVO.Manageability.Core.DriverPack;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Common
 {
@@ -101,10 +102,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 }
             }
 
-            new DriverPackReadmeTxt(Path.Combine(packFolder, Constants.ReadMeFileName), Logger.Default).WriteFile(_driverPackName, _targetOs, _outputFolder, packFolder, Results, failedCopies);
-            new DriverPackContentCsv(Path.Combine(packFolder, Constants.ContentCsvFileName), Logger.Default).WriteFile(_driverPackName, _targetOs, _outputFolder, packFolder, Results);
-            new DriverPackManifestXml(Path.Combine(packFolder, Constants.ManifestFileName), Logger.Default).WriteFile(_driverPackName, Results);
-            File.WriteAllText(Path.Combine(packFolder, Constants.ManifestSchemaFileName), Constants.ManifestXsd);
+            new DriverPackReadmeTxt(Path.Combine(packFolder, DPB.Constants.ReadMeFileName), Logger.Default).WriteFile(_driverPackName, _targetOs, _outputFolder, packFolder, Results, failedCopies);
+            new DriverPackContentCsv(Path.Combine(packFolder, DPB.Constants.ContentCsvFileName), Logger.Default).WriteFile(_driverPackName, _targetOs, _outputFolder, packFolder, Results);
+            new DriverPackManifestXml(Path.Combine(packFolder, DPB.Constants.ManifestFileName), Logger.Default).WriteFile(_driverPackName, Results);
+            File.WriteAllText(Path.Combine(packFolder, DPB.Constants.ManifestSchemaFileName), DPB.Constants.ManifestXsd);
 
             ArchivePath = packFolder + ".zip";
             File.Delete(ArchivePath);
@@ -122,7 +123,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             {
                 return null;
             }
-            string cvaPath = Path.ChangeExtension(sol.DownloadedPath, Constants.CvaExtension);
+            string cvaPath = Path.ChangeExtension(sol.DownloadedPath, DPB.Constants.CvaExtension);
             string extractedCva = string.IsNullOrEmpty(sol.UnpackFolderPath) ? null : Path.Combine(sol.UnpackFolderPath, Path.GetFileName(cvaPath));
             if (!File.Exists(cvaPath) && extractedCva != null && File.Exists(extractedCva))
             {

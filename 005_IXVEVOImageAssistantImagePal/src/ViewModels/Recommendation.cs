@@ -474,7 +474,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             }
             SolutionVisibility = Visibility.Visible;
             SolutionText = sol.Info.Id.Trim();
-            if (sol.Type == Solution.SolutionType.SoftPaq || sol.Type == Solution.SolutionType.MSKB) {
+            if (sol.Type == Solution.SolutionType.Softpaq || sol.Type == Solution.SolutionType.MSKB) {
                 // SoftPaq and MSKB ids are lower-cased; other types keep their case.
                 // SoftpaqIdAsInt relies on the lower-case "sp" prefix.
                 SolutionText = SolutionText.ToLower();
