@@ -13,14 +13,17 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
     /// </summary>
     public partial class Softpaq
     {
+        /// <summary>
+        /// The values are those of the same exit codes (ExitCodeType), which /VerifySoftpaq ends with.
+        /// </summary>
         public enum IntegrityResults
         {
             NoError = 0,
-            NotFound,
-            AuthenticodeFailed,
-            InvalidCompany,
-            CertificateChainFailed,
-            ExceptionOccurred,
+            NotFound = 1,
+            ExceptionOccurred = 2,
+            InvalidCompany = 3,
+            AuthenticodeFailed = 4,
+            CertificateChainFailed = 5,
         }
 
         public enum AccessType

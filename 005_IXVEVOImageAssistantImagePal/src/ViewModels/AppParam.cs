@@ -100,7 +100,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			// Extract any Proxy arguments so that we can pass them around if needed
 			string[] proxyParameters = args
 				.Select(arg => new { arg, CleanedArg = CleanArg(arg) })
-				.Where(a => a.arg.StartsWith("/Proxy", StringComparison.CurrentCultureIgnoreCase))
+				.Where(a => a.CleanedArg.StartsWith("/Proxy", StringComparison.CurrentCultureIgnoreCase))
 				.Select(a => a.arg)
 				.ToArray();
 			_proxyParameters = proxyParameters;

@@ -634,9 +634,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             }
 
             OnPropertyChanged("EditableMyProductsList");
-            // The name raised here differs from the SupportedProductList property, so bindings to
-            // that property are not refreshed by this notification.
-            OnPropertyChanged("SupportedProductsList");
+            OnPropertyChanged("SupportedProductList");
             // Sent even when the loop failed, so listeners always refresh after a sync.
             Messenger.Send(new UserSavedProductListChangedMessage("UserSavedProductListHasChanged"));
         }

@@ -505,7 +505,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 SolutionSoftpaq resultSol = new SolutionSoftpaq(Solution.SolutionType.Softpaq, null, null, null) { Info = solutionInfo };
                 // When only auto-installable packages are requested, packages that are not SSM
                 // compliant are dropped.
-                if (!AppParam.InstallTypes.Contains(AppParam.InstallType.AutoInstallable) || resultSol.IsSSMCompliant)
+                if (!(AppParam.InstallTypes?.Contains(AppParam.InstallType.AutoInstallable) ?? false) || resultSol.IsSSMCompliant)
                 {
                     result.Add(resultSol);
                 }

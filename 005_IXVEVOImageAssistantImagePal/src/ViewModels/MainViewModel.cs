@@ -1372,7 +1372,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
                         Environment.ExitCode = isActionableToOutput ? (int)ExitCodeType.WithSelectedRecommendations : (int)ExitCodeType.WithRecommendations;
                     }
-                    else if (AppParam.Action != Solutions.JobOperation.GetOnly || Settings.Default.Action != AppParam.STR_ACTION_AUTOREPORT)
+                    else if (AppParam.Action != Solutions.JobOperation.None || Settings.Default.Action != AppParam.STR_ACTION_AUTOREPORT)
                     {
                         var rptFileName = CfgSettings.Default.ReportFilename(CurrentWorkFlow);
                         // Save the files for recommendation
@@ -1469,7 +1469,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     if (AppParam.Uwp.HasValue)
                         Locator.WfDownloadSoftpaqsViewModel.CheckUwp(AppParam.Uwp.Value);
 
-                    if (AppParam.Action == Solutions.JobOperation.GetOnly)
+                    if (AppParam.Action == Solutions.JobOperation.None)
                         SaveRecommendationsHtml(reportFolder, CurrentWorkFlow.DefaultReportName());
                     else
                     {
