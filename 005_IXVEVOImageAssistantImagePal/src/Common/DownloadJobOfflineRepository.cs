@@ -74,7 +74,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             }
 
             string name = uri.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
-            if (File.Exists(name))
+            if (Path.IsPathRooted(name) && File.Exists(name))
             {
                 return name;
             }
