@@ -188,6 +188,7 @@ namespace IXVEVO.ImageAssistant.ImagePal
                     }
                     var exitCode = ExitCodeType.AuthenticodeFailed;
                     Current.Shutdown((int)exitCode);
+                    return;
                 }
             }
 
@@ -256,9 +257,8 @@ namespace IXVEVO.ImageAssistant.ImagePal
 
             // Verify
             var exitCode2 = appParameter.VerifyParameters();
-            // OnExit replaces the code passed to Shutdown with Environment.ExitCode. The value set
-            // here is therefore what the process reports, unless Environment.ExitCode is changed
-            // later.
+            // A run that ends without an exit code of its own (Shutdown() with none) reports this
+            // one; see OnExit.
             Environment.ExitCode = (int)exitCode2;
 
             if (exitCode2 == ExitCodeType.NoError)
@@ -313,6 +313,7 @@ namespace IXVEVO.ImageAssistant.ImagePal
                 Logger.Default.WriteLine(status);
                 WmiProviderHelper.WriteBeforeExit(false);
                 Current.Shutdown((int)exitCode2);
+                return;
             }
             else if (exitCode2 == ExitCodeType.ReferenceFileViaCommandLineInvalidPath)
             {
@@ -321,6 +322,7 @@ namespace IXVEVO.ImageAssistant.ImagePal
                 Logger.Default.WriteLine(status);
                 WmiProviderHelper.WriteBeforeExit(false);
                 Current.Shutdown((int)exitCode2);
+                return;
             }
             else
             {
@@ -332,6 +334,7 @@ namespace IXVEVO.ImageAssistant.ImagePal
                 Logger.Default.WriteLine(status);
                 WmiProviderHelper.WriteBeforeExit(false);
                 Current.Shutdown((int)exitCode3);
+                return;
             }
 
             MainWindow = new Views.MainWindow();
@@ -351,14 +354,14 @@ namespace IXVEVO.ImageAssistant.ImagePal
 
             Logger.Default.Verbose("OnExit", false);
 
-            Logger.Default.WriteLine("Exiting with exit code: {0}", Environment.ExitCode);
-            // Keeps the process exit code in line with Environment.ExitCode, whatever code was
-            // passed to Shutdown.
-            if (e.ApplicationExitCode != Environment.ExitCode)
+            // A code passed to Shutdown stands; a Shutdown without one reports Environment.ExitCode,
+            // which the jobs set before they end the run.
+            if (e.ApplicationExitCode == 0 && e.ApplicationExitCode != Environment.ExitCode)
             {
                 Logger.Default.Verbose($"Change ApplicationExitCode from {e.ApplicationExitCode} to {Environment.ExitCode}", false);
                 e.ApplicationExitCode = Environment.ExitCode;
             }
+            Logger.Default.WriteLine("Exiting with exit code: {0}", e.ApplicationExitCode);
 
             base.OnExit(e);
         }

@@ -100,8 +100,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			// Extract any Proxy arguments so that we can pass them around if needed
 			string[] proxyParameters = args
 				.Select(arg => new { arg, CleanedArg = CleanArg(arg) })
-				.Where(a => a.arg.StartsWith("/Proxy", StringComparison.CurrentCultureIgnoreCase))
-				.Select(a => a.arg)
+				.Where(a => a.CleanedArg.StartsWith("/Proxy", StringComparison.CurrentCultureIgnoreCase))
+				.Select(a => a.CleanedArg)
 				.ToArray();
 			_proxyParameters = proxyParameters;
 
@@ -156,14 +156,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 				Settings.Default.ProxyDomain = string.Empty;
 				// A domain is kept only when user, password and domain are all present. Otherwise
 				// the domain argument is dropped, and user/password are then re-checked as a pair.
-				args = args.Where(q => !q.StartsWith(PROXY_DOMAIN_ARG, StringComparison.CurrentCultureIgnoreCase)).ToArray();
+				args = args.Where(q => !CleanArg(q).StartsWith(PROXY_DOMAIN_ARG, StringComparison.CurrentCultureIgnoreCase)).ToArray();
 
 				if (!CheckParameterDependencies(PROXY_USER_ARG, PROXY_PASSWORD_ARG))
 				{
 					// If missing a required proxy arg, clear out the proxyuser & password args so they don't get used when constructing an IWR proxy cred
 					Settings.Default.ProxyUser = string.Empty;
 					Settings.Default.ProxyPassword = string.Empty;
-					args = args.Where(q => !q.StartsWith(PROXY_USER_ARG, StringComparison.CurrentCultureIgnoreCase) && !q.StartsWith(PROXY_PASSWORD_ARG, StringComparison.CurrentCultureIgnoreCase)).ToArray();
+					args = args.Where(q => !CleanArg(q).StartsWith(PROXY_USER_ARG, StringComparison.CurrentCultureIgnoreCase) && !CleanArg(q).StartsWith(PROXY_PASSWORD_ARG, StringComparison.CurrentCultureIgnoreCase)).ToArray();
 				}
 			}
 			return args;
@@ -176,7 +176,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 		private bool CheckParameterDependencies(params string[] parameters)
 		{
 			// With an empty parameter list this returns false. Each parameter is matched by prefix
-			// against the raw, uncleaned proxy arguments. The whole call is true only if every
+			// against the proxy arguments (without their quotes). The whole call is true only if every
 			// prefix is found.
 			bool isMatch = false;
 
