@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IXVEVO.Libraries.Ini;
+using IXVEVO.Common.Utilities;
 
 namespace DriverPackBuilder
 {

@@ -225,6 +225,10 @@ namespace DriverPackBuilder
             // events come back on the UI thread that started them and drive the End*InBackground
             // methods.
             m_dpb = new DpbClass(m_Log);
+            // The form's own worker fields name m_dpb's workers, so their IsBusy checks see the jobs.
+            backgroundWorker_Analyze = m_dpb.backgroundWorker_Analyze;
+            backgroundWorker_Build = m_dpb.backgroundWorker_Build;
+            backgroundWorker_Compress = m_dpb.backgroundWorker_Compress;
 
             m_dpb.backgroundWorker_Analyze.WorkerReportsProgress = true;
             m_dpb.backgroundWorker_Analyze.WorkerSupportsCancellation = true;
@@ -1211,7 +1215,7 @@ namespace DriverPackBuilder
 			{
 				if (backgroundWorker_Compress.IsBusy)
 				{
-					m_dpb.BuildCancel = true;
+					m_dpb.CompressCancel = true;
 				}
 			}
 			catch (Exception ex)
@@ -1311,7 +1315,7 @@ namespace DriverPackBuilder
                 {
                     MessageError(string.Format("Driver Pack Build encountered this error: [{0:s}]", strErrorMessage));
                 }
-                else if (m_dpb.BuildCancel)
+                else if (m_dpb.AnalyzeCancel)
                 {
                     MessageWarning("Driver Pack Build cancelled by user");
                 }
@@ -1362,10 +1366,9 @@ namespace DriverPackBuilder
 				}
 
 				StartTimer(true);
-				// Level1 and Level2 come from the lvl1path and lvl2path fields that PerformAnalyze
-				// sets, not from the Setup text boxes.
-				m_dpb.Level1 = lvl1path;
-				m_dpb.Level2 = lvl2path;
+				// Level1 and Level2 come from the Setup text boxes.
+				m_dpb.Level1 = textBox_Level1.Text.Trim();
+				m_dpb.Level2 = textBox_Level2.Text.Trim();
             
 				// The extension list is pushed to m_dpb before the worker starts, so the build
 				// uses the current list box contents.
@@ -1395,6 +1398,13 @@ namespace DriverPackBuilder
 
 			try
 			{
+				button_BuildCancel.Visible = false;
+				button_ReAnalyze.Visible = true;
+				button_Build.Visible = true;
+				EnableMenu(true);
+				UpdateStatus("", ProgressBarStyle.Blocks);
+				tabPage_Build_EnableFields(true);
+
                 if (string.IsNullOrEmpty(strErrorMessage))
                 {
                     try
@@ -1406,6 +1416,7 @@ namespace DriverPackBuilder
                     {
                         string s = ex.Message;
                     }
+                    listView_Summary_Fill();
                     m_dpb.LogBuildSummary();
                     m_dpb.GenerateReadMeFile();
                     m_dpb.GenerateCommaSeparatedValuesFile();
@@ -1461,6 +1472,7 @@ namespace DriverPackBuilder
 				button_Rebuild.Visible = false;
 				button_Compress.Visible = false;
 				button_CompressCancel.Visible = true;
+				m_dpb.CompressCancel = false;
 				EnableMenu(false);
 				UpdateStatus("Compressing driver pack directory...", ProgressBarStyle.Blocks);
 
@@ -2662,6 +2674,7 @@ namespace DriverPackBuilder
 											}
 											sw.Flush();
 											sw.Close();
+											sw = null;
 											Process.Start(strDPBFilename);
 										}
 										catch (Exception ex)
@@ -3173,6 +3186,7 @@ namespace DriverPackBuilder
 
 				sw.Flush();
 				sw.Close();
+				sw = null;
 				Process.Start(strCommaSeparatedListFilename);
 			}
 			catch (Exception ex)
@@ -3201,7 +3215,7 @@ namespace DriverPackBuilder
 
 					df.Name = textBox_Name.Text.Trim();
 					df.Author = textBox_Author.Text.Trim();
-					switch (comboBox_OS.SelectedIndex)
+					switch (comboBox_OS.SelectedIndex - 1)
 					{
 						case 0: df.OsBitness = "w732"; break;
 						case 1: df.OsBitness = "w764"; break;
