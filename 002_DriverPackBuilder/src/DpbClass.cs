@@ -186,10 +186,15 @@ namespace IXVEVO.Libraries.DriverPackBuilder
 
 			try
 			{
-				// A rebuild starts from an empty pack, so packages no longer chosen leave nothing behind.
-				if (Directory.Exists(Level2))
+				// A rebuild leaves nothing of the packages no longer chosen: the folder of each
+				// analyzed package is removed first (only those, as Level2 can be typed in).
+				foreach (BuildRecord br in ListCandidateSoftPaqs.Concat(ListRejectedSoftPaqs))
 				{
-					Directory.Delete(Level2, true);
+					string strOld = Path.Combine(Level2, br.SoftPaqID);
+					if (br.SoftPaqID.Length > 0 && Directory.Exists(strOld))
+					{
+						Directory.Delete(strOld, true);
+					}
 				}
 				Directory.CreateDirectory(Level2);
 
