@@ -1,6 +1,6 @@
 using IXVEVO.ImageAssistant.ImagePal;
 using IXVEVO.ImageAssistant.ImagePal.Common;
-using IXVEVO.ImageAssistant.ImagePal.Common.KnowledgeBase;
+using static IXVEVO.ImageAssistant.ImagePal.Common.KnowledgeBase;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
@@ -458,6 +458,19 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// Takes the IsApplicable conditions of this solution's UpdateInfo (found by its Id) from
+        /// the configuration's XML.
+        /// </summary>
+        public void SetSolutionIsApplicable(XmlDocument xml)
+        {
+            XmlNode node = xml.SelectSingleNode($"//{Solution.COL_UPDATEINFO}[{UpdateInfoFields.COL_UPDATEINFO_ID}='{this.Info.Id}']/{Solution.COL_ISAPPLICABLE}");
+            if (node != null)
+            {
+                this.Info.IsApplicable = InfoBase.DeserializeNode<ConditionItems>(node);
+            }
         }
 
         public void SetContents(DataRow row, StreamReader xml)
