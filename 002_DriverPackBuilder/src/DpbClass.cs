@@ -482,7 +482,7 @@ namespace IXVEVO.Libraries.DriverPackBuilder
 
 		/// <summary>
 		/// Extensions are matched ignoring case; '?' and '*' are wildcards, so "??_" takes
-		/// compressed files such as "inf_"... "sy_".
+		/// compressed files such as "in_" and "sy_".
 		/// </summary>
 		private bool IsExtensionIncluded(string strFile)
 		{
