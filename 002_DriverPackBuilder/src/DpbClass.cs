@@ -496,19 +496,19 @@ namespace IXVEVO.Libraries.DriverPackBuilder
 
 		/// <summary>
 		/// 003's writers read AnalyzeResult, whose Analyze() asks for the SoftPaq exe beside the
-		/// CVA and refuses the generic OS codes. Its Cva, IsSoftPaq, InfPaths and
-		/// StatusDescription have private setters and no other way in, so the build's own result
-		/// is set through them.
+		/// CVA and refuses the generic OS codes, so the build hands it its own result.
 		/// </summary>
 		private AnalyzeResult NewAnalyzeResult(string strCvaFilename, string[] arrayInfPaths, string strFailure)
 		{
-			AnalyzeResult ar = new AnalyzeResult(strCvaFilename, OsCode);
 			CvaEntity cva = CvaParser.Parse(File.ReadAllLines(strCvaFilename));
-			ar.Status = arrayInfPaths.Length > 0 ? AnalyzeStatus.Ok : AnalyzeStatus.InvalidInfPathSectionError;
-			typeof(AnalyzeResult).GetProperty("Cva").SetValue(ar, cva);
-			typeof(AnalyzeResult).GetProperty("IsSoftPaq").SetValue(ar, !string.IsNullOrEmpty(cva.Softpaq?.SoftpaqNumber));
-			typeof(AnalyzeResult).GetProperty("InfPaths").SetValue(ar, arrayInfPaths);
-			typeof(AnalyzeResult).GetProperty("StatusDescription").SetValue(ar, arrayInfPaths.Length > 0 ? "Ok" : strFailure);
+			AnalyzeResult ar = new AnalyzeResult(strCvaFilename, OsCode)
+			{
+				Status = arrayInfPaths.Length > 0 ? AnalyzeStatus.Ok : AnalyzeStatus.InvalidInfPathSectionError,
+				Cva = cva,
+				IsSoftPaq = !string.IsNullOrEmpty(cva.Softpaq?.SoftpaqNumber),
+				InfPaths = arrayInfPaths,
+				StatusDescription = arrayInfPaths.Length > 0 ? "Ok" : strFailure
+			};
 			return ar;
 		}
 	}

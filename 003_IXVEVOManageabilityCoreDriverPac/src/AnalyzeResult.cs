@@ -37,7 +37,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
         /// <summary>
         /// Gets the inf paths that belong the SoftPaq
         /// </summary>
-        public string[] InfPaths { get; private set; }
+        public string[] InfPaths { get; set; }
 
         /// <summary>
         /// Gets or sets the analysis status
@@ -47,17 +47,17 @@ namespace IXVEVO.Manageability.Core.DriverPack
         /// <summary>
         /// Gets the status description
         /// </summary>
-        public string StatusDescription { get; private set; }
+        public string StatusDescription { get; set; }
 
         /// <summary>
         /// Gets a flag to specify if current CVA belongs to a SoftPaq
         /// </summary>
-        public bool IsSoftPaq { get; private set; }
+        public bool IsSoftPaq { get; set; }
 
         /// <summary>
         /// Gets the CVA file entity
         /// </summary>
-        public CvaEntity Cva { get; private set; }
+        public CvaEntity Cva { get; set; }
 
         protected ILogger Logger = NullLogger.Instance;
 
