@@ -257,8 +257,8 @@ namespace IXVEVO.ImageAssistant.ImagePal
 
             // Verify
             var exitCode2 = appParameter.VerifyParameters();
-            // OnExit replaces the code passed to Shutdown with Environment.ExitCode when that is
-            // not 0, so a failed verification reports its own code.
+            // A run that ends without an exit code of its own (Shutdown() with none) reports this
+            // one; see OnExit.
             Environment.ExitCode = (int)exitCode2;
 
             if (exitCode2 == ExitCodeType.NoError)
@@ -354,14 +354,14 @@ namespace IXVEVO.ImageAssistant.ImagePal
 
             Logger.Default.Verbose("OnExit", false);
 
-            Logger.Default.WriteLine("Exiting with exit code: {0}", Environment.ExitCode);
-            // Keeps the process exit code in line with Environment.ExitCode when a step set one;
-            // otherwise the code passed to Shutdown stands.
-            if (Environment.ExitCode != 0 && e.ApplicationExitCode != Environment.ExitCode)
+            // A code passed to Shutdown stands; a Shutdown without one reports Environment.ExitCode,
+            // which the jobs set before they end the run.
+            if (e.ApplicationExitCode == 0 && e.ApplicationExitCode != Environment.ExitCode)
             {
                 Logger.Default.Verbose($"Change ApplicationExitCode from {e.ApplicationExitCode} to {Environment.ExitCode}", false);
                 e.ApplicationExitCode = Environment.ExitCode;
             }
+            Logger.Default.WriteLine("Exiting with exit code: {0}", e.ApplicationExitCode);
 
             base.OnExit(e);
         }
