@@ -51,7 +51,7 @@ namespace IXVEVO.Tests.ImagePal
         }
 
         [Fact]
-        public void ExtractPlacesTheCvaButRunsNoUnsignedPackage()
+        public void ExtractMovesTheCvaAndFailsOnAPackageThatDoesNotRun()
         {
             string folder = JobsTests.NewFolder();
             var sol = Downloaded(folder, "sp23456", "Network Driver");

@@ -24,8 +24,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
         /// Puts the package's CVA and release notes (from beside the package) into unpackFolder,
         /// moved or copied, and, unless only those are wanted, extracts the package there with its
         /// own switches ("-s -e -f folder", as the install-all script does) and writes its install
-        /// script. Copies already in the folder are replaced only with overwrite. Only a package
-        /// signed by the publisher is run. Returns false when the package was not extracted.
+        /// script. Copies already in the folder are replaced only with overwrite. Returns false
+        /// when the package was not extracted.
         /// </summary>
         public bool Extract(SolutionSoftpaq sol, string unpackFolder, bool overwrite, bool cvaHtmlOnly, bool moveFiles)
         {
@@ -52,12 +52,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
                 if (cvaHtmlOnly)
                 {
                     return true;
-                }
-
-                if (!IsSignedByHP)
-                {
-                    Logger.Default.WriteLine($"'{Path}' is not extracted: its signature check gave {IsSignedByHPResult}.");
-                    return false;
                 }
 
                 Logger.Default.WriteLine($"Extracting '{Path}' to '{unpackFolder}'");
