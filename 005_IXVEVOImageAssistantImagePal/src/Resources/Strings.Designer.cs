@@ -583,6 +583,15 @@ namespace IXVEVO.ImageAssistant.ImagePal.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The target and reference configurations cannot be compared: the {0} of the target is {1}, of the reference {2}..
+        /// </summary>
+        internal static string ERR_CANNOT_COMPARE_FMT {
+            get {
+                return ResourceManager.GetString("ERR_CANNOT_COMPARE_FMT", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The configuration is not valid: {0}.
         /// </summary>
         internal static string ERR_CONFIG_MESSAGE {

@@ -1,6 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using IXVEVO.ImageAssistant.ImagePal.Common;
-using IXVEVO.ImageAssistant.ImagePal.Common.UI.UserControls;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using System;
 using System.Collections.Generic;

@@ -559,7 +559,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 report.AddCaptureInfo(analyzeVM.TargetText, analyzeVM.GetReferenceText());
 
                 var summaryViewModel = ViewModelLocator.Locator.SummaryAnalyzeImage;
-                report.AddCaptureInfo(analyzeVM.TargetText, analyzeVM.GetReferenceText());
                 if (CurrentWorkFlow.WorkFlow == WorkFlowType.AnalyzeImage && CurrentWorkFlow.AnalysisCompleted)
                 {
                     // don't include overall if WF is not analyzeImage or if current work the overall calc was based on has changed...
@@ -1179,6 +1178,18 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
         public void OnLoaded(EventArgs e)
         {
+        }
+
+        /// <summary>
+        /// The main window closed: the check for updates stops.
+        /// </summary>
+        public void OnClosed(EventArgs e)
+        {
+            CheckForUpdatesTimer?.Stop();
+            CheckForUpdatesTimer = null;
+            AppUpdatesInfo?.Dispose();
+            AppUpdatesInfo = null;
+            Logger.Default.WriteLine("Main window closed");
         }
 
         #region Analyze Logic

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using IXVEVO.ImageAssistant.ImagePal.Common;
 using static IXVEVO.ImageAssistant.ImagePal.Common.KnowledgeBase;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
-using IXVEVO.ImageAssistant.ImagePal.Manager;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 

@@ -9,18 +9,12 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Threading;
-using IXVEVO.ImageAssistant.ImagePal.Common.ServiceInterface;
-using IXVEVO.ImageAssistant.ImagePal.Common.ServiceProxy;
-using IXVEVO.ImageAssistant.ImagePal.Helpers;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
 using IXVEVO.ImageAssistant.ImagePal.Views;
-using IXVEVO.Common.UI.Wpf;
-using IXVEVO.ImageAssistant.ImagePal.CommonUI;
 using IXVEVO.ImageAssistant.ImagePal.Common;
-using IXVEVO.ImageAssistant.ImagePal.CommonUI.Service.PanelService;
 using System.Collections.Concurrent;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -120,9 +114,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
             if ((recommendation != null) && (recommendation.DataContext != null))
             {
-                // Throws if the DataContext has no "CompareResultType" column or holds DBNull
-                // there.
-                CompareResultType compareResultType = (CompareResultType)recommendation.DataContext["CompareResultType"];
+                // The item's icon, which SetInfo sets from its recommendation, decides; an item
+                // the knowledge base ignores is not shown.
+                CompareResultType compareResultType = recommendation.IsIgnoreFromKB ? CompareResultType.None : recommendation.ImageId;
 
                 switch (compareResultType)
                 {
@@ -193,8 +187,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                             if (solution != null)
                             {
                                 bool setRequired = BiosCredentialPolicyHelper.ShouldRequireBiosCredentials(
-                                    biosUpdateCredentialPolicy: InfoSecurity.BiosUpdateCredentialPolicy,
-                                    isBIOSSetupPasswordSet: InfoSecurity.IsBIOSSetupPasswordSet
+                                    policy: InfoSecurity.BiosUpdateCredentialPolicy,
+                                    isBiosSetupPasswordSet: InfoSecurity.IsBIOSSetupPasswordSet
                                 );
                                 if (setRequired)
                                 {

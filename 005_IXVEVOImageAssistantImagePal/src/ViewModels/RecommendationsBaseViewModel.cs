@@ -18,7 +18,6 @@ using IXVEVO.ImageAssistant.ImagePal.Reports;
 using IXVEVO.ImageAssistant.ImagePal.Controls;
 using IXVEVO.ImageAssistant.ImagePal.Interfaces;
 using IXVEVO.ImageAssistant.ImagePal.Resources;
-using IXVEVO.ImageAssistant.ImagePal.Events;
 using Solutions = IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
 using TR = IXVEVO.ImageAssistant.ImagePal.Common.TR;
 

@@ -16,6 +16,7 @@ using IXVEVO.ImageAssistant.ImagePal.Views;
 using System.Diagnostics;
 using IXVEVO.ImageAssistant.ImagePal.Controls;
 using IXVEVO.ImageAssistant.ImagePal.Interfaces;
+using IXVEVO.ImageAssistant.ImagePal.Models;
 using TR = IXVEVO.ImageAssistant.ImagePal.Common.TR;
 
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
@@ -25,7 +26,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
         public RecommendationsDownloadSoftpaqsViewModel(IDownloadSolutionService downloadSolutionService) : base(downloadSolutionService)
         {
-            Recommendations = new RecommendationsSoftpaqs(isSDM: true);
+            Recommendations = new RecommendationsSoftpaqs(true);
             SolutionHtmlReportType = typeof(SolutionsHTMLReportDownloadSoftpaqs);
             Messenger.Register<DownloadSoftPaqsClearComponentMultiSelectMessage>(
                 this,
@@ -581,7 +582,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                                 Solutions.JobOperation.DownloadOnly,
                                 ref successfullyDownloaded,
                                 ref failedToDownload,
-                                downloadOnly: true,
+                                cvaHtmlOnly: true,
                                 null, true);
                     }
                 }

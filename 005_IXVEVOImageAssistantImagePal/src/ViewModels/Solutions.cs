@@ -224,7 +224,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 		/// <summary>
 		/// Current items are searched first, so a current match wins over a superseded one.
 		/// </summary>
-		public static SolutionSoftpaq FindSoftpaq(SoftpaqInfo softpaq, bool includeSuperseded = false)
+		public static SolutionSoftpaq FindSoftpaq(KBSoftpaq softpaq, bool includeSuperseded = false)
 		{
 			foreach (SolutionSoftpaq sol in Items)
 			{

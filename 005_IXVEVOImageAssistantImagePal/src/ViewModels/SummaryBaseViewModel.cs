@@ -1,6 +1,5 @@
 using IXVEVO.ImageAssistant.ImagePal.Common;
 using IXVEVO.ImageAssistant.ImagePal.Interfaces;
-using IXVEVO.ImageAssistant.ImagePal.Common.Helpers;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
 
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
