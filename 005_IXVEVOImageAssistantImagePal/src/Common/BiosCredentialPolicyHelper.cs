@@ -69,7 +69,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             Logger.Default.Verbose($"GetBiosUpdateCredentialPolicy (WMI)");
             try
             {
-                var scope = new ManagementScope(@"\\.\root\hp\InstrumentedBIOS");
+                var scope = new ManagementScope(@"\\.\root\IXVEVO\InstrumentedBIOS");
                 var query = new ObjectQuery("SELECT * FROM HP_BIOSEnumeration");
                 var searcher = new ManagementObjectSearcher(scope, query);
 
