@@ -143,7 +143,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 foreach (XmlElement setting in section.SelectNodes("setting"))
                 {
                     var property = Settings.Default.Properties[setting.GetAttribute("name")];
-                    if (property == null || IsReadOnly(property))
+                    if (property == null || IsReadOnly(property) || IsRunOnly(property))
                         continue;
                     var value = setting.SelectSingleNode("value")?.InnerText ?? string.Empty;
                     Settings.Default[property.Name] = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value);
@@ -183,7 +183,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             section.RemoveAll();
             foreach (SettingsProperty property in Settings.Default.Properties.Cast<SettingsProperty>().OrderBy(p => p.Name))
             {
-                if (IsReadOnly(property))
+                if (IsReadOnly(property) || IsRunOnly(property))
                     continue;
                 var value = TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(Settings.Default[property.Name]);
                 AppendSetting(doc, section, property.Name, value);
@@ -235,6 +235,15 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         private static bool IsReadOnly(SettingsProperty property)
         {
             return property.Attributes[typeof(UserScopedSettingAttribute)] == null;
+        }
+
+        /// <summary>
+        /// The signature settings are set by the start itself (HPSign on, /SkipPublisherCheck), never
+        /// by a configuration file.
+        /// </summary>
+        private static bool IsRunOnly(SettingsProperty property)
+        {
+            return property.Name == nameof(Settings.HPSign) || property.Name == nameof(Settings.SkipPublisherCheck);
         }
 
         private static SettingsProperty[] MissingSettings(XmlNode section)

@@ -98,7 +98,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         public void WriteAsXml(string path)
         {
             var json = Report();
-            var root = new XElement("HPIA", json.Properties().Where(p => p.Name != "SoftPaqs").Select(p => new XElement(p.Name, p.Value.ToString())),
+            var root = new XElement("ImagePal", json.Properties().Where(p => p.Name != "SoftPaqs").Select(p => new XElement(p.Name, p.Value.ToString())),
                 new XElement("SoftPaqs", _softpaqs.Values.Select(sp => new XElement("SoftPaq", sp.Properties().Select(p => new XElement(p.Name, p.Value.ToString()))))));
             new XDocument(new XDeclaration("1.0", "utf-8", null), root).Save(path);
         }

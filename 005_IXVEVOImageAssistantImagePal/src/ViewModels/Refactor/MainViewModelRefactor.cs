@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading;
 using CommunityToolkit.Mvvm.Messaging;
 using IXVEVO.ImageAssistant.ImagePal.Common;
+using IXVEVO.ImageAssistant.ImagePal.Common.Miscellaneous;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
