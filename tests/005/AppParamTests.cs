@@ -107,6 +107,19 @@ namespace IXVEVO.Tests.ImagePal
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:Analyze", "/Action:UpdateCVA"));
         }
 
+        /// <summary>
+        /// An offline repository with the four folders VerifyParameters asks for.
+        /// </summary>
+        private static string CompleteRepository(string repo)
+        {
+            foreach (var relative in new[] { Settings.Default.OfflineReferenceRelativePath, Settings.Default.OfflinePlatformListRelativePath,
+                                              Settings.Default.OfflineCDSRelativePath, Settings.Default.OfflineKBRelativePath })
+            {
+                Directory.CreateDirectory(Path.Combine(repo, relative));
+            }
+            return repo;
+        }
+
         [Fact]
         public void ForceNeedsACompleteOfflineRepository()
         {
@@ -114,19 +127,36 @@ namespace IXVEVO.Tests.ImagePal
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Force", "/Silent"));
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Force", "/OfflineMode:" + repo));
 
-            foreach (var relative in new[] { Settings.Default.OfflineReferenceRelativePath, Settings.Default.OfflinePlatformListRelativePath,
-                                              Settings.Default.OfflineCDSRelativePath, Settings.Default.OfflineKBRelativePath })
-            {
-                Directory.CreateDirectory(Path.Combine(repo, relative));
-            }
+            CompleteRepository(repo);
             // The repository now passes; the next rule refuses /Force on another computer's capture.
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Force", "/OfflineMode:" + repo, "/TargetFile:target.xml"));
+        }
+
+        [Fact]
+        public void OfflineRepositoryServesOnlyAnalyzeOrForceAndIsNotCleanedUp()
+        {
+            var repo = CompleteRepository(NewFolder());
+            Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:DownloadSoftpaqs", "/OfflineMode:" + repo));
+            Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:Analyze", "/Action:List", "/Category:All", "/Selection:All",
+                                                                "/Silent", "/AutoCleanup", "/OfflineMode:" + repo));
+        }
+
+        [Fact]
+        public void DownloadSoftpaqsActionsAndSoftpaqListAreChecked()
+        {
+            Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:DownloadSoftpaqs", "/Action:Install"));
+            // A CVA download names its SoftPaqs in a /SPList file, and that file must exist.
+            Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:DownloadSoftpaqs", "/Action:DownloadCVA"));
+            Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:Analyze", "/SPList:" + Path.Combine(NewFolder(), "splist.txt")));
         }
 
         [Fact]
         public void BiosPasswordSourcesExcludeEachOther()
         {
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/BIOSPwdData:c2VjcmV0", "/BIOSPwdFile:pwd.bin"));
+            Assert.Equal(ExitCodeType.InvalidParameters, Start("/BIOSPwdData:c2VjcmV0", "/BIOSPwdEnv:PATH"));
+            // An environment variable that is not set gives no password.
+            Assert.Equal(ExitCodeType.InvalidParameters, Start("/BIOSPwdEnv:IMAGEPAL_UNSET_" + Guid.NewGuid().ToString("N")));
         }
 
         [Fact]

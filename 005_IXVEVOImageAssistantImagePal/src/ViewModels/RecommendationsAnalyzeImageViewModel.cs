@@ -32,6 +32,21 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// </summary>
         public Dictionary<int, AnalyzeImageSoftpaqViewDictionaryEntry> RecommendationComponentDictionary { get; } = new Dictionary<int, AnalyzeImageSoftpaqViewDictionaryEntry>();
 
+        /// <summary>
+        /// The choices of the tab's component list: those of the command line's /Selection.
+        /// </summary>
+        public IEnumerable<Controls.ComboBoxMultiSelectControl.Item> SelectComponentItems { get; } = new[]
+        {
+            new Controls.ComboBoxMultiSelectControl.Item { Text = Strings.SELECT_COMPONENTS_ALL, IsExclusive = true },
+            new Controls.ComboBoxMultiSelectControl.Item { Text = Strings.SELECT_COMPONENTS_NONE, IsExclusive = true },
+            Controls.ComboBoxMultiSelectControl.Separator,
+            new Controls.ComboBoxMultiSelectControl.Item { Text = Strings.CRITICAL },
+            new Controls.ComboBoxMultiSelectControl.Item { Text = Strings.RECOMMENDED },
+            new Controls.ComboBoxMultiSelectControl.Item { Text = Strings.RELEASE_TYPE_ROUTINE },
+            Controls.ComboBoxMultiSelectControl.Separator,
+            new Controls.ComboBoxMultiSelectControl.Item { Text = Strings.SELECT_COMPONENTS_UNATTENDED },
+        };
+
         public override void SaveResults(ResultsHTML s)
         {
             if (string.IsNullOrEmpty(Recommendations.ResultsInHtml))

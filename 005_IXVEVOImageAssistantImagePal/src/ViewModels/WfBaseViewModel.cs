@@ -81,8 +81,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
         protected WfBaseViewModel()
 		{
-			// CanExecute reads CanAnalyze, but setting CanAnalyze raises no CanExecuteChanged
-			// here, so the button state refreshes only when the command is re-queried.
+			// CanExecute reads CanAnalyze; setting CanAnalyze raises CanExecuteChanged.
 			AnalyzeCommand = new RelayCommand(OnAnalyze, () => CanAnalyze);
             TargetConfigurationChangedCommand = new RelayCommand(OnTargetConfigurationChanged);
             TargetConfigurationLostFocusCommand = new RelayCommand(OnTargetConfigurationLostFocus);
@@ -197,7 +196,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
         public static readonly object AnalyzeToken = new object();
 
-        public bool CanAnalyze { get => _canAnalyze; set => SetProperty(ref _canAnalyze, value); }
+        public bool CanAnalyze { get => _canAnalyze; set { SetProperty(ref _canAnalyze, value); ((RelayCommand)AnalyzeCommand).NotifyCanExecuteChanged(); } }
         public bool IsAnalysisCompleted { get => _isAnalysisCompleted; set => SetProperty(ref _isAnalysisCompleted, value); }
 
         public string TargetText

@@ -38,7 +38,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         {
             UserSavedProductList = new ProductInfoCollection();
             RadioButtonUpdateFilterCommand = new RelayCommand<string>(OnUpdateFilter);
-            EditMyProductsListCommand = new RelayCommand(() => Messenger.Send(new DownloadSoftPaqsEditMyProductsListButtonPressedMessage("EditMyProductsList")));
+            EditMyProductsListCommand = new RelayCommand(() => Messenger.Send(new DownloadSoftPaqsEditMyProductsListButtonPressedMessage(Constants.EditMyProductsListButtonPressed)));
             UpdatesView = CollectionViewSource.GetDefaultView(_updatesList);
             Messenger.Register<UserSavedProductListChangedMessage>(this, (r, m) => LoadUserSavedProductList());
         }

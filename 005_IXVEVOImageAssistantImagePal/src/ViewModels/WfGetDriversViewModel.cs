@@ -11,10 +11,11 @@ using IXVEVO.ImageAssistant.ImagePal.Models;
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 {
     /// <summary>
-    /// The Create Driver Pack panel: the product and operating system a driver pack is made for,
-    /// the drivers of its reference the user selects, and what the driver pack build needs.
+    /// The Create Driver Pack panel: the product and operating system a driver pack is made for
+    /// (chosen from the supported product list, filtered by OS and search words), the drivers of
+    /// its reference the user selects, and what the driver pack build needs.
     /// </summary>
-    public class WfGetDriversViewModel : WfBaseViewModel
+    public class WfGetDriversViewModel : ProductListSearchViewModel
     {
         private ProductInfo _selectedProduct;
         private OSInfo _selectedOS;
@@ -105,8 +106,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// </summary>
         public Exception DriverPackBuildException { get; set; }
 
-        public void Initialize()
+        public new void Initialize()
         {
+            base.Initialize();
             SelectedOSIndex = -1;
             RecommendationsList = new List<ExtendedRecommendations>();
         }

@@ -173,9 +173,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     reader = BiosSettingsViewModel.BiosSettings;
                     break;
             }
+            // The tab's grid shows its DataContext (ItemsSource="{Binding}"): the results table's view.
             if (tab.FindName("dataGrid") is DataGrid grid)
             {
-                grid.ItemsSource = reader?.DT?.DefaultView;
+                grid.DataContext = reader?.DT?.DefaultView;
             }
             if (tab.FindName("gridFilter") is FrameworkElement filterPanel)
             {

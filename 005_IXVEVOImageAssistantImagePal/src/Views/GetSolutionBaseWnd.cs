@@ -1,4 +1,5 @@
 using System.Windows;
+using IXVEVO.ImageAssistant.ImagePal.Properties;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Views
@@ -10,5 +11,18 @@ namespace IXVEVO.ImageAssistant.ImagePal.Views
     public class GetSolutionBaseWnd : Window
     {
         protected ViewModelLocator Locator => ViewModelLocator.Locator;
+
+        public GetSolutionBaseWnd()
+        {
+            // Nobody answers the dialog of a silent run: once shown it confirms the choices its
+            // view model holds (those of the command line) and closes.
+            Loaded += (s, e) =>
+            {
+                if (Settings.Default.Silent && DataContext is GetSolutionBaseViewModel viewModel)
+                {
+                    viewModel.OkCommand.Execute(this);
+                }
+            };
+        }
     }
 }

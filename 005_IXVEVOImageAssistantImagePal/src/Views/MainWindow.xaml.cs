@@ -50,6 +50,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Views
             Locator.MainViewModel.MainWindow = this;
             InitializeComponent();
 
+            // The saved results of the two list screens hold the rows of the grids they show.
+            Locator.RecommendationsDownloadSoftpaqs.DgUpdateAllSoftpaqs = dgUpdateAllSoftpaqs;
+            Locator.RecommendationsGetDrivers.DgUpdateAllSoftpaqs = GetDriversRecommendations.dataGrid;
+
             // initialize menu key gestures
             SaveMyImageAndGoldenImage.InputGestures.Add(new KeyGesture(Key.S, ModifierKeys.Control | ModifierKeys.Shift));
 
