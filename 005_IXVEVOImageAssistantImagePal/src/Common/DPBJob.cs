@@ -44,14 +44,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         public List<AnalyzeResult> Results { get; } = new List<AnalyzeResult>();
 
         /// <summary>
-        /// The code of an operating system in the CVA's INF folder lists: W11_ and the release for
-        /// Windows 11, WT64_ (WT32_) and the release for Windows 10, e.g. "W11_23H2".
+        /// The code of an operating system in the CVA's INF folder lists, e.g. "W11_23H2".
         /// </summary>
         public static string TargetOsCode(OSInfo os)
         {
-            string release = string.IsNullOrEmpty(os.DisplayVersion) ? os.ReleaseID : os.DisplayVersion;
-            string code = PlatformList.OsWin11.IsWindows11(os.OsBuildId) ? "W11" : (os.OSArchitecture ?? string.Empty).Contains("32") ? "WT32" : "WT64";
-            return string.IsNullOrEmpty(release) ? code : $"{code}_{release.ToUpperInvariant()}";
+            return DetailFileInformationAnalyzer.BuildTargetOSTag(os.DisplayVersion, os.ReleaseID, os.OsBuildId, os.OSArchitecture);
         }
 
         /// <summary>

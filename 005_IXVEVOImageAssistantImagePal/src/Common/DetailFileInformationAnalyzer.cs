@@ -24,8 +24,17 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         /// </summary>
         public static string BuildTargetOSTag(TRKey key)
         {
-            string release = string.IsNullOrEmpty(key.DisplayVersion) ? key.ReleaseId : key.DisplayVersion;
-            string os = PlatformList.OsWin11.IsWindows11(key.OSBuildId) ? "W11" : (key.OSArchitecture ?? string.Empty).Contains("32") ? "WT32" : "WT64";
+            return BuildTargetOSTag(key.DisplayVersion, key.ReleaseId, key.OSBuildId, key.OSArchitecture);
+        }
+
+        /// <summary>
+        /// The tag of an operating system given by its release (display version, else release ID),
+        /// build and architecture; the CVA's INF folder lists name the driver pack's OS by it too.
+        /// </summary>
+        public static string BuildTargetOSTag(string displayVersion, string releaseId, string buildId, string architecture)
+        {
+            string release = string.IsNullOrEmpty(displayVersion) ? releaseId : displayVersion;
+            string os = PlatformList.OsWin11.IsWindows11(buildId) ? "W11" : (architecture ?? string.Empty).Contains("32") ? "WT32" : "WT64";
             return string.IsNullOrEmpty(release) ? os : $"{os}_{release.ToUpperInvariant()}";
         }
 

@@ -39,8 +39,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 return BRANCH_EMBEDDED;
             }
 
-            if (description.IndexOf("LTSC", StringComparison.OrdinalIgnoreCase) >= 0 ||
-                description.IndexOf("LTSB", StringComparison.OrdinalIgnoreCase) >= 0)
+            if (Utilities.IsLongTermSupportBranch(description))
             {
                 return BRANCH_LTSC;
             }

@@ -72,7 +72,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         public TRSoftwareInstalled InfoInstalledSoftware { get; private set; }
         public TRFirmware InfoFirmware { get; private set; }
         public TRQFEs InfoInstalledQFEs { get; private set; }
-        public TRBIOSSettings InfoBIOSSettings { get; private set; }
         public TRDevices InfoDevices { get; private set; }
 
         /// <summary>
@@ -93,7 +92,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
         /// <summary>
         /// Makes the recommendations of an analysis from the readers' results and returns the view
-        /// of the items to show.
+        /// of the items to show. The BIOS settings give no recommendation.
         /// </summary>
         public ICollectionView SetInfo(TRSystemInfo systemInfo, TRSecurityCenter securityCenter, TRSoftwareInstalled softwareInstalled, TRFirmware firmware,
                                        TRQFEs qfes, TRBIOSSettings biosSettings, TRDevices devices)
@@ -103,7 +102,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             InfoInstalledSoftware = softwareInstalled;
             InfoFirmware = firmware;
             InfoInstalledQFEs = qfes;
-            InfoBIOSSettings = biosSettings;
             InfoDevices = devices;
             _solutionsTable = null;
 

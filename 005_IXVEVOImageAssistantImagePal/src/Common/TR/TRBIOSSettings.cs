@@ -80,21 +80,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         public static DataView GetDataView(DataSet ds, out AdditionalColumns additionalColumns, string sort)
         {
             additionalColumns = new AdditionalColumns();
-            if (ds == null || !ds.Tables.Contains(TABLE_BIOS_SETTING))
-            {
-                return null;
-            }
-
-            DataTable table = ds.Tables[TABLE_BIOS_SETTING];
-            foreach (string column in new[] { COL_NAME, COL_VALUE, COL_PATH })
-            {
-                if (!table.Columns.Contains(column))
-                {
-                    table.Columns.Add(column, typeof(string));
-                }
-            }
-            additionalColumns.HasClass = table.Columns.Contains(COL_CLASS);
-            return new DataView(table, string.Empty, sort, DataViewRowState.CurrentRows);
+            DataView dv = GetDataView(ds, TABLE_BIOS_SETTING, sort, COL_NAME, COL_VALUE, COL_PATH);
+            additionalColumns.HasClass = dv != null && dv.Table.Columns.Contains(COL_CLASS);
+            return dv;
         }
 
         /// <summary>
@@ -140,25 +128,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         public override bool Compare(StreamReader xmlTarget, StreamReader xmlReference, out string error, out bool errorInTarget, object param = null, CompareCallbacks callbacks = null)
         {
             Logger.Default.WriteLine("Analyzing BIOS settings");
-            error = string.Empty;
-            errorInTarget = true;
-
-            DataSet dsTarget;
-            DataSet dsBase;
-            try
+            if (!LoadConfigs(xmlTarget, xmlReference, out DataSet[] dsTarget, out DataSet[] dsBase, out error, out errorInTarget, XPATH))
             {
-                dsTarget = XmlHelper.LoadConfig(xmlTarget, XPATH);
-                errorInTarget = false;
-                dsBase = XmlHelper.LoadConfig(xmlReference, XPATH);
-            }
-            catch (Exception ex)
-            {
-                error = ex.Message;
                 return false;
             }
 
-            DataView dvTarget = GetDataView(dsTarget, out _, DEFAULT_DATA_SORT);
-            DataView dvBase = GetDataView(dsBase, out _, DEFAULT_DATA_SORT);
+            DataView dvTarget = GetDataView(dsTarget[0], out _, DEFAULT_DATA_SORT);
+            DataView dvBase = GetDataView(dsBase[0], out _, DEFAULT_DATA_SORT);
             NotifyGetDataView(callbacks, dvTarget, dvBase);
 
             if (DT == null || !MergeDT)
@@ -266,9 +242,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         {
             var summary = new SummaryDisplay
             {
-                MismatchedCount = Count(CompareResultType.BothDiff),
-                AddedCount = Count(CompareResultType.OnlyInTarget),
-                MissingCount = Count(CompareResultType.OnlyInBase)
+                MismatchedCount = Rows(CompareResultType.BothDiff).Length,
+                AddedCount = Rows(CompareResultType.OnlyInTarget).Length,
+                MissingCount = Rows(CompareResultType.OnlyInBase).Length
             };
             summary.MismatchedColor = summary.MismatchedCount > 0 ? FairStatusColor : OkColor;
             summary.MissingColor = summary.MissingCount > 0 ? FairStatusColor : OkColor;
@@ -278,11 +254,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             ResultsHtml.AppendFormat(ReportHTML.PROPERTY_ROW_FMT, Strings.ADDED, ReportHTML.ItemColor(OkColor), summary.AddedCount);
             ResultsHtml.AppendFormat(ReportHTML.PROPERTY_ROW_FMT, Strings.MISSING, ReportHTML.ItemColor(summary.MissingColor), summary.MissingCount);
             return summary;
-        }
-
-        private int Count(CompareResultType result)
-        {
-            return DT == null ? 0 : DT.Select($"{CompareResultTypeKey} = {(int)result}").Length;
         }
     }
 }

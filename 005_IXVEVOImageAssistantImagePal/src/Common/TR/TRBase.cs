@@ -263,6 +263,78 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         }
 
         /// <summary>
+        /// Reads the sections at xPaths of the target and then of the reference (one DataSet per
+        /// path); on failure gives the error and whether it was the target's.
+        /// </summary>
+        protected static bool LoadConfigs(StreamReader xmlTarget, StreamReader xmlReference, out DataSet[] dsTarget, out DataSet[] dsBase, out string error, out bool errorInTarget, params string[] xPaths)
+        {
+            error = string.Empty;
+            errorInTarget = true;
+            dsTarget = dsBase = null;
+            try
+            {
+                dsTarget = xPaths.Select(xPath => XmlHelper.LoadConfig(xmlTarget, xPath)).ToArray();
+                errorInTarget = false;
+                dsBase = xPaths.Select(xPath => XmlHelper.LoadConfig(xmlReference, xPath)).ToArray();
+            }
+            catch (Exception ex)
+            {
+                error = ex.Message;
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A sorted view of a table read into a DataSet, with each of the columns (as text) the
+        /// file does not hold, or null when there is no such table.
+        /// </summary>
+        protected static DataView GetDataView(DataSet ds, string tableName, string sort, params string[] columns)
+        {
+            if (ds == null || !ds.Tables.Contains(tableName))
+            {
+                return null;
+            }
+
+            DataTable table = ds.Tables[tableName];
+            foreach (string column in columns)
+            {
+                if (!table.Columns.Contains(column))
+                {
+                    table.Columns.Add(column, typeof(string));
+                }
+            }
+            return new DataView(table, string.Empty, sort, DataViewRowState.CurrentRows);
+        }
+
+        /// <summary>
+        /// Compares the target's version of a row's item with the reference's: an older one is out
+        /// of date and its update is recommended (critical or not); else both are the same or differ.
+        /// </summary>
+        protected void CompareVersions(DataRow row, string versionTarget, string versionBase, bool critical)
+        {
+            int cmp = TRSrv.CompareVersion(versionTarget, versionBase, false);
+            if (cmp < 0)
+            {
+                row.RecommendationOutOfDate(critical);
+                row[CompareResultTypeKey] = (int)CompareResultType.OutOfDate;
+                OverallResult = OverallResult.Update(critical);
+            }
+            else
+            {
+                row[CompareResultTypeKey] = (int)(cmp == 0 ? CompareResultType.BothSame : CompareResultType.BothDiff);
+            }
+        }
+
+        /// <summary>
+        /// The rows of the last comparison with the compare result.
+        /// </summary>
+        protected DataRow[] Rows(CompareResultType result)
+        {
+            return DT?.Select($"{CompareResultTypeKey} = {(int)result}") ?? new DataRow[0];
+        }
+
+        /// <summary>
         /// Makes a row that only looks out of date (e.g. its reference is the inbox driver) show
         /// the target's version on both sides, so it is no recommendation.
         /// </summary>

@@ -23,6 +23,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
         private const string XPATH = "/ImagePal/Firmware";
         private const string TABLE_FIRMWARE = "Firmware";
+        private const string DEFAULT_DATA_SORT = "Type ASC, ModelId ASC, DeviceId ASC";
 
         public const string COL_NAME = "Name";
         public const string COL_TYPE = "Type";
@@ -51,25 +52,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         public override bool Compare(StreamReader xmlTarget, StreamReader xmlReference, out string error, out bool errorInTarget, object param = null, CompareCallbacks callbacks = null)
         {
             Logger.Default.WriteLine("Analyzing Firmware information");
-            error = string.Empty;
-            errorInTarget = true;
-
-            DataSet dsTarget;
-            DataSet dsBase;
-            try
+            if (!LoadConfigs(xmlTarget, xmlReference, out DataSet[] dsTarget, out DataSet[] dsBase, out error, out errorInTarget, XPATH))
             {
-                dsTarget = XmlHelper.LoadConfig(xmlTarget, XPATH);
-                errorInTarget = false;
-                dsBase = XmlHelper.LoadConfig(xmlReference, XPATH);
-            }
-            catch (Exception ex)
-            {
-                error = ex.Message;
                 return false;
             }
 
-            DataView dvTarget = GetDataView(dsTarget);
-            DataView dvBase = GetDataView(dsBase);
+            DataView dvTarget = GetDataView(dsTarget[0], TABLE_FIRMWARE, DEFAULT_DATA_SORT, COL_TYPE, COL_MODEL_ID, COL_DEVICE_ID, COL_VERSION);
+            DataView dvBase = GetDataView(dsBase[0], TABLE_FIRMWARE, DEFAULT_DATA_SORT, COL_TYPE, COL_MODEL_ID, COL_DEVICE_ID, COL_VERSION);
             NotifyGetDataView(callbacks, dvTarget, dvBase);
 
             if (DT == null || !MergeDT)
@@ -98,24 +87,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             }
 
             return true;
-        }
-
-        private static DataView GetDataView(DataSet ds)
-        {
-            if (ds == null || !ds.Tables.Contains(TABLE_FIRMWARE))
-            {
-                return null;
-            }
-
-            DataTable table = ds.Tables[TABLE_FIRMWARE];
-            foreach (string column in new[] { COL_TYPE, COL_MODEL_ID, COL_DEVICE_ID, COL_VERSION })
-            {
-                if (!table.Columns.Contains(column))
-                {
-                    table.Columns.Add(column, typeof(string));
-                }
-            }
-            return new DataView(table, string.Empty, "Type ASC, ModelId ASC, DeviceId ASC", DataViewRowState.CurrentRows);
         }
 
         /// <summary>
@@ -170,18 +141,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             else
             {
                 Solutions.SetSolutions(row, reference, out bool critical);
-                int cmp = TRSrv.CompareVersion(versionTarget, versionBase, false);
-                if (cmp < 0)
-                {
-                    row[CompareResultTypeKey] = (int)CompareResultType.OutOfDate;
-                    row[Recommendation.COL_RECOMMENDATION] = (int)(critical ? RecommendationType.UpdateCritical : RecommendationType.UpdateRecommended);
-                    row[Recommendation.COL_RECOMMENDATION_COMMENTS] = critical ? Strings.HP_UPDATE_CRITICAL : Strings.HP_UPDATE_RECOMMENDED;
-                    OverallResult = OverallResult.Update(critical);
-                }
-                else
-                {
-                    row[CompareResultTypeKey] = (int)(cmp == 0 ? CompareResultType.BothSame : CompareResultType.BothDiff);
-                }
+                CompareVersions(row, versionTarget, versionBase, critical);
             }
             DT.Rows.Add(row);
         }
@@ -214,7 +174,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         public SummaryDisplay GetSummary(IWorkflowCtrl workFlow)
         {
             bool fromHP = TRSrv.ReferenceGeneralInfo?.FromHP ?? false;
-            var outOfDate = DT?.Select($"{CompareResultTypeKey} = {(int)CompareResultType.OutOfDate}") ?? new DataRow[0];
+            var outOfDate = Rows(CompareResultType.OutOfDate);
             var critical = outOfDate.Where(r => (int)r[Recommendation.COL_RECOMMENDATION] == (int)RecommendationType.UpdateCritical).ToArray();
 
             int recommendations = GetCount(outOfDate, workFlow, Parameter.OutOfDateFirmware, fromHP);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Management;
 using System.Xml;
+using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
 
 namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
@@ -20,11 +21,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         private const string ARCHITECTURE_BITS = "-bit";
 
         private const string FILENAME_CDS_SUFFIX = "_cds";
-
-        /// <summary>
-        /// Builds from this one on are Windows 11, which the reference files name "11.0".
-        /// </summary>
-        private const int WIN11_FIRST_BUILD = 22000;
 
         #endregion
 
@@ -318,7 +314,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             {
                 return OSVersion;
             }
-            if (parts[0] == "10" && int.TryParse(OSBuildId, out int build) && build >= WIN11_FIRST_BUILD)
+            if (parts[0] == "10" && PlatformList.OsWin11.IsWindows11(OSBuildId))
             {
                 return "11.0";
             }

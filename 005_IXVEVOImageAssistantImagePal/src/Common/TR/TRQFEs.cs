@@ -21,6 +21,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
         private const string XPATH = "/ImagePal/SystemInfo/QFEs";
         private const string TABLE_QFE = "QFE";
+        private const string DEFAULT_DATA_SORT = "ID ASC";
         private const string KB_ARTICLE_URL_FMT = "https://support.microsoft.com/help/{0}";
 
         public const string COL_ID = "ID";
@@ -45,22 +46,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         public override bool Compare(StreamReader xmlTarget, StreamReader xmlReference, out string error, out bool errorInTarget, object param = null, CompareCallbacks callbacks = null)
         {
             Logger.Default.WriteLine("Analyzing installed updates (QFEs)");
-            error = string.Empty;
-            errorInTarget = true;
-
-            DataView dvTarget;
-            DataView dvBase;
-            try
+            if (!LoadConfigs(xmlTarget, xmlReference, out DataSet[] dsTarget, out DataSet[] dsBase, out error, out errorInTarget, XPATH))
             {
-                dvTarget = GetDataView(XmlHelper.LoadConfig(xmlTarget, XPATH));
-                errorInTarget = false;
-                dvBase = GetDataView(XmlHelper.LoadConfig(xmlReference, XPATH));
-            }
-            catch (Exception ex)
-            {
-                error = ex.Message;
                 return false;
             }
+            DataView dvTarget = GetDataView(dsTarget[0], TABLE_QFE, DEFAULT_DATA_SORT, COL_ID, COL_DESCRIPTION, COL_FIX_COMMENTS, COL_INSTALL_DATE);
+            DataView dvBase = GetDataView(dsBase[0], TABLE_QFE, DEFAULT_DATA_SORT, COL_ID, COL_DESCRIPTION, COL_FIX_COMMENTS, COL_INSTALL_DATE);
             NotifyGetDataView(callbacks, dvTarget, dvBase);
 
             if (DT == null || !MergeDT)
@@ -91,24 +82,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             return true;
         }
 
-        private static DataView GetDataView(DataSet ds)
-        {
-            if (ds == null || !ds.Tables.Contains(TABLE_QFE))
-            {
-                return null;
-            }
-
-            DataTable table = ds.Tables[TABLE_QFE];
-            foreach (string column in new[] { COL_ID, COL_DESCRIPTION, COL_FIX_COMMENTS, COL_INSTALL_DATE })
-            {
-                if (!table.Columns.Contains(column))
-                {
-                    table.Columns.Add(column, typeof(string));
-                }
-            }
-            return new DataView(table, string.Empty, "ID ASC", DataViewRowState.CurrentRows);
-        }
-
         private void AddRow(DataRowView qfe, CompareResultType result)
         {
             DataRow row = NewRow(DT);
@@ -122,8 +95,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             {
                 // The article of "KB5034441" is number 5034441.
                 string article = id.StartsWith("KB", StringComparison.OrdinalIgnoreCase) ? id.Substring(2) : id;
-                row[Recommendation.COL_RECOMMENDATION] = (int)RecommendationType.AddRecommended;
-                row[Recommendation.COL_RECOMMENDATION_COMMENTS] = Strings.MICROSOFT_UPDATE_RECOMMENDED;
+                row.RecommedationAdd(false, Strings.MICROSOFT_UPDATE_RECOMMENDED);
                 row[Recommendation.COL_RECOMMENDATION_LINK] = string.Format(KB_ARTICLE_URL_FMT, article);
                 OverallResult = OverallResult.Warning();
             }
@@ -153,7 +125,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         /// </summary>
         public SummaryDisplay GetSummary(WorkFlowType workFlow)
         {
-            int missing = DT?.Select($"{CompareResultTypeKey} = {(int)CompareResultType.Missing}").Length ?? 0;
+            int missing = Rows(CompareResultType.Missing).Length;
             var summary = new SummaryDisplay
             {
                 MissingLabel = Strings.MISSING,

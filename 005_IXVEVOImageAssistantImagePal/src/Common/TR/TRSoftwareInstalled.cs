@@ -27,6 +27,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         private const string TABLE_SOFTWARE = "Software";
         private const string TABLE_UWP = "UWPApp";
         private const string COL_UWP_VENDOR = "PublisherDisplayName";
+        private const string DEFAULT_DATA_SORT = "Name ASC";
 
         public const string COL_NAME = "Name";
         public const string COL_VERSION = "Version";
@@ -62,23 +63,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         public override bool Compare(StreamReader xmlTarget, StreamReader xmlReference, out string error, out bool errorInTarget, object param = null, CompareCallbacks callbacks = null)
         {
             Logger.Default.WriteLine("Analyzing installed software");
-            error = string.Empty;
-            errorInTarget = true;
-
-            DataView dvTarget, dvTargetUwp, dvBase, dvBaseUwp;
-            try
+            if (!LoadConfigs(xmlTarget, xmlReference, out DataSet[] dsTarget, out DataSet[] dsBase, out error, out errorInTarget, XPATH_SOFTWARE, XPATH_UWP))
             {
-                dvTarget = GetDataView(XmlHelper.LoadConfig(xmlTarget, XPATH_SOFTWARE), TABLE_SOFTWARE, COL_VENDOR);
-                dvTargetUwp = GetDataView(XmlHelper.LoadConfig(xmlTarget, XPATH_UWP), TABLE_UWP, COL_UWP_VENDOR);
-                errorInTarget = false;
-                dvBase = GetDataView(XmlHelper.LoadConfig(xmlReference, XPATH_SOFTWARE), TABLE_SOFTWARE, COL_VENDOR);
-                dvBaseUwp = GetDataView(XmlHelper.LoadConfig(xmlReference, XPATH_UWP), TABLE_UWP, COL_UWP_VENDOR);
-            }
-            catch (Exception ex)
-            {
-                error = ex.Message;
                 return false;
             }
+            DataView dvTarget = GetDataView(dsTarget[0], TABLE_SOFTWARE, DEFAULT_DATA_SORT, COL_NAME, COL_VERSION, COL_VENDOR);
+            DataView dvTargetUwp = GetDataView(dsTarget[1], TABLE_UWP, DEFAULT_DATA_SORT, COL_NAME, COL_VERSION, COL_UWP_VENDOR);
+            DataView dvBase = GetDataView(dsBase[0], TABLE_SOFTWARE, DEFAULT_DATA_SORT, COL_NAME, COL_VERSION, COL_VENDOR);
+            DataView dvBaseUwp = GetDataView(dsBase[1], TABLE_UWP, DEFAULT_DATA_SORT, COL_NAME, COL_VERSION, COL_UWP_VENDOR);
             NotifyGetDataView(callbacks, dvTarget, dvBase);
 
             if (DT == null || !MergeDT)
@@ -90,24 +82,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             CompareSection(dvTarget, dvBase, COL_VENDOR, false);
             CompareSection(dvTargetUwp, dvBaseUwp, COL_UWP_VENDOR, true);
             return true;
-        }
-
-        private static DataView GetDataView(DataSet ds, string tableName, string vendorColumn)
-        {
-            if (ds == null || !ds.Tables.Contains(tableName))
-            {
-                return null;
-            }
-
-            DataTable table = ds.Tables[tableName];
-            foreach (string column in new[] { COL_NAME, COL_VERSION, vendorColumn })
-            {
-                if (!table.Columns.Contains(column))
-                {
-                    table.Columns.Add(column, typeof(string));
-                }
-            }
-            return new DataView(table, string.Empty, "Name ASC", DataViewRowState.CurrentRows);
         }
 
         private void CompareSection(DataView dvTarget, DataView dvBase, string vendorColumn, bool isUwp)
@@ -168,8 +142,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (Solutions.GetSolution(row) != null)
                 {
                     row[CompareResultTypeKey] = (int)CompareResultType.Missing;
-                    row[Recommendation.COL_RECOMMENDATION] = (int)(critical ? RecommendationType.AddCritical : RecommendationType.AddRecommended);
-                    row[Recommendation.COL_RECOMMENDATION_COMMENTS] = critical ? Strings.HP_INSTALL_CRITICAL : Strings.HP_INSTALL_RECOMMENDED;
+                    row.RecommedationAdd(critical);
                     OverallResult = OverallResult.Update(critical);
                 }
                 else
@@ -179,18 +152,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             }
             else
             {
-                int cmp = TRSrv.CompareVersion(versionTarget, versionBase, false);
-                if (cmp < 0)
-                {
-                    row[CompareResultTypeKey] = (int)CompareResultType.OutOfDate;
-                    row[Recommendation.COL_RECOMMENDATION] = (int)(critical ? RecommendationType.UpdateCritical : RecommendationType.UpdateRecommended);
-                    row[Recommendation.COL_RECOMMENDATION_COMMENTS] = critical ? Strings.HP_UPDATE_CRITICAL : Strings.HP_UPDATE_RECOMMENDED;
-                    OverallResult = OverallResult.Update(critical);
-                }
-                else
-                {
-                    row[CompareResultTypeKey] = (int)(cmp == 0 ? CompareResultType.BothSame : CompareResultType.BothDiff);
-                }
+                CompareVersions(row, versionTarget, versionBase, critical);
             }
             DT.Rows.Add(row);
         }
@@ -250,11 +212,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             ResultsHtml.AppendFormat(ReportHTML.PROPERTY_ROW_FMT, summary.MissingLabel, ReportHTML.ItemColor(summary.MissingFontColor), summary.MissingRecommendationsCount);
             ResultsHtml.AppendFormat(ReportHTML.PROPERTY_ROW_FMT, summary.OutOfDateLabel, ReportHTML.ItemColor(summary.OutOfDateFontColor), summary.OutOfDateRecommendationsCount);
             return summary;
-        }
-
-        private DataRow[] Rows(CompareResultType result)
-        {
-            return DT?.Select($"{CompareResultTypeKey} = {(int)result}") ?? new DataRow[0];
         }
     }
 }
