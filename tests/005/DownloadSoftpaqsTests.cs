@@ -21,26 +21,10 @@ namespace IXVEVO.Tests.ImagePal
     [Collection("ImagePal settings")]
     public class DownloadSoftpaqsTests
     {
-        /// <summary>
-        /// The comparison helpers of the program without the capture of this computer (WPF).
-        /// </summary>
-        private class ReferenceService : TRService
-        {
-            public ReferenceService()
-            {
-                Default = this;
-            }
-
-            public override StreamReader GetThisComputerConfig()
-            {
-                return null;
-            }
-        }
-
         public DownloadSoftpaqsTests()
         {
             Logger.InitializeDefault(string.Empty, out _);
-            new ReferenceService();
+            new TRReaderTests.ComparisonService();
         }
 
         private static string Update(string id, string category, string releaseType, string ssm = "false")

@@ -20,7 +20,7 @@ namespace IXVEVO.Tests.ImagePal
         /// <summary>
         /// The comparison helpers of the program without the capture of this computer (WPF).
         /// </summary>
-        private class ComparisonService : TRService
+        internal class ComparisonService : TRService
         {
             public ComparisonService()
             {
