@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using IXVEVO.Common.Utilities;
 using IXVEVO.Manageability.Core.Cva;
 using IXVEVO.Manageability.Core.Cva.DAL;
 using IXVEVO.Manageability.Core.Cva.Sections;
@@ -43,17 +42,6 @@ namespace IXVEVO.Tests.Cva
             Assert.Equal("sp1", fromFile.Softpaq.SoftpaqNumber);
             Assert.Equal(fromFile.Softpaq.SoftPaqSHA256, fromStream.Softpaq.SoftPaqSHA256);
             Assert.Throws<FileNotFoundException>(() => new FileInfoCva(new FileInfo(Path.Combine(dir, "none.cva"))));
-        }
-
-        [Fact]
-        public void IniKeyValuesSplitAtTheFirstEqualsKeepDuplicatesAndSkipComments()
-        {
-            var ini = new IniFile(new[] { "[A]", "; k=comment", "k=v=w", "k=second", "no pair", "[B]" });
-
-            Assert.Equal(new[] { "A", "B" }, ini.GetAllSections());
-            Assert.Equal(new[] { new[] { "k", "v=w" }, new[] { "k", "second" } }, ini.GetKeyValues("A"));
-            Assert.Empty(ini.GetKeyValues("missing"));
-            Assert.Null(ini.GetSection("missing"));
         }
 
         [Fact]

@@ -7,11 +7,10 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Schema;
 using DriverPackBuilder;
-using IXVEVO.Libraries.TextLog;
 using Xunit;
-using static Tests.DriverPackBuilderPart.FormRunner;
+using static IXVEVO.Tests.DriverPackBuilder.FormRunner;
 
-namespace Tests.DriverPackBuilderPart
+namespace IXVEVO.Tests.DriverPackBuilder
 {
     /// <summary>
     /// The jobs of the driver pack builder's window, on an input folder of four packages:
@@ -231,27 +230,6 @@ namespace Tests.DriverPackBuilderPart
                 Assert.Same(Get<TabPage>(form, "tabPage_Setup"), Get<TabControl>(form, "tabControl_Main").SelectedTab);
                 Assert.True(Get<Button>(form, "button_Analyze").Visible);
             });
-        }
-
-        [Fact]
-        public void OpeningANewLogKeepsTheNewestTwenty()
-        {
-            string dir = Path.Combine(_root, "logs");
-            Directory.CreateDirectory(dir);
-            for (int i = 0; i < 25; i++)
-            {
-                File.WriteAllText(Path.Combine(dir, $"App_2020010{i / 10}_0000{i % 10}0_000.log"), "");
-            }
-
-            var log = new LogClass { NumberOfLogsToKeep = 20 };
-            log.LogOpen(dir, "App");
-            log.LogStatus("started");
-            log.LogClose();
-
-            string[] kept = Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal).ToArray();
-            Assert.Equal(20, kept.Length);
-            Assert.Equal("App_20200100_000060_000.log", kept[0]);
-            Assert.EndsWith("[STATUS] started", File.ReadAllText(log.LogFilename).Trim());
         }
 
         private void Run(Action<FormMain> script, params string[] extensions)

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using DriverPackBuilder;
 using Xunit;
 
-namespace Tests.DriverPackBuilderPart
+namespace IXVEVO.Tests.DriverPackBuilder
 {
     /// <summary>
     /// Starts the program through its own Program.Main (needs a display: Xvfb), runs a script on

@@ -34,7 +34,7 @@ namespace IXVEVO.Tests.Data
         [InlineData(".cab")]
         public void PlatformListReadsXmlZipAndCab(string kind)
         {
-            var platformList = new PlatformListDal(new FileInfo(WritePlatformList(DataSamples.NewFolder(), kind)));
+            var platformList = new PlatformListDal(new FileInfo(WritePlatformList(CvaSamples.NewFolder(), kind)));
 
             Assert.Equal("8A78", platformList.GetPlatform(2001).SystemId);
             Assert.Equal("Windows 11", platformList.GetPlatformOses(1234).Single().OsDescription);
@@ -48,7 +48,7 @@ namespace IXVEVO.Tests.Data
         [InlineData(".cab")]
         public void PlatformListSavesInTheFormItWasReadFrom(string kind)
         {
-            string path = WritePlatformList(DataSamples.NewFolder(), kind);
+            string path = WritePlatformList(CvaSamples.NewFolder(), kind);
             var platformList = new PlatformListDal(new FileInfo(path));
             platformList.GetPlatform(1234).SystemFamily = "Saved";
 
@@ -63,7 +63,7 @@ namespace IXVEVO.Tests.Data
         public void PlatformListStreamLoadsAndSavesAsTheFileDoes(string kind)
         {
             var stream = new MemoryStream();
-            byte[] content = File.ReadAllBytes(WritePlatformList(DataSamples.NewFolder(), kind, "platformList"));
+            byte[] content = File.ReadAllBytes(WritePlatformList(CvaSamples.NewFolder(), kind, "platformList"));
             stream.Write(content, 0, content.Length);
             stream.Position = 0;
             var platformList = new PlatformListDal(stream);
@@ -80,7 +80,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void ModelCatalogSelectsModelsSoftpaqsAndHardware()
         {
-            var catalog = new ModelCatalogDal(new FileInfo(DataSamples.Write(DataSamples.NewFolder(), "catalog.xml", DataSamples.ModelCatalog)));
+            var catalog = new ModelCatalogDal(new FileInfo(DataSamples.Write(CvaSamples.NewFolder(), "catalog.xml", DataSamples.ModelCatalog)));
 
             Assert.Equal(new[] { "1234" }, catalog.GetProductModels("100").Select(m => m.Id));
             Assert.Equal(new[] { "1235" }, catalog.GetProductModels("100", false).Select(m => m.Id));
@@ -95,7 +95,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void ModelCatalogSaveKeepsTheInlineSchemaAndTheEdits()
         {
-            string path = DataSamples.Write(DataSamples.NewFolder(), "catalog.xml", DataSamples.ModelCatalog);
+            string path = DataSamples.Write(CvaSamples.NewFolder(), "catalog.xml", DataSamples.ModelCatalog);
             var catalog = new ModelCatalogDal(new FileInfo(path));
             catalog.GetSoftPaq("sp140000").SupportedOS = "90,100";
 
@@ -108,7 +108,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void ProductCatalogUpdateListsAndFiltersDeletedSoftpaqs()
         {
-            var update = new ProductCatalogUpdateDal(new FileInfo(DataSamples.Write(DataSamples.NewFolder(), "update.xml", DataSamples.CatalogUpdate)));
+            var update = new ProductCatalogUpdateDal(new FileInfo(DataSamples.Write(CvaSamples.NewFolder(), "update.xml", DataSamples.CatalogUpdate)));
 
             Assert.Equal(2, update.GetProductCatalogUpdates().Count());
             Assert.Equal("sp150000", update.GetProductCatalogUpdates("SP100000").Single().Supersede);
@@ -118,7 +118,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void ProductModelReadsTheEntryNamedByTheIdAndSavesIt()
         {
-            string path = DataSamples.WriteZip(DataSamples.NewFolder(), "models.zip",
+            string path = DataSamples.WriteZip(CvaSamples.NewFolder(), "models.zip",
                 ("123.xml", DataSamples.ProductModel(123, "Workstation")), ("12.xml", DataSamples.ProductModel(12, "Laptop")));
             var models = new ProductModelDal(new FileInfo(path));
 
@@ -137,7 +137,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void ReferenceCdsFindsTheSystemFileBelowTheFolder()
         {
-            string dir = DataSamples.NewFolder();
+            string dir = CvaSamples.NewFolder();
             DataSamples.Write(dir, Path.Combine("2024", "8B4F_cds.xml"), DataSamples.Advisories);
             var cds = new ReferenceCdsDal(new DirectoryInfo(dir), "*.xml");
 
@@ -149,7 +149,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void ReferenceImagesAreReadFromAFolderAndSavedBackWithTheirDatesAndBiosData()
         {
-            string dir = DataSamples.NewFolder();
+            string dir = CvaSamples.NewFolder();
             DataSamples.Write(dir, "a.xml", DataSamples.ReferenceImage("8B4F"));
             DataSamples.Write(dir, Path.Combine("sub", "b.xml"), DataSamples.ReferenceImage("8A78"));
             using (var images = new ReferenceImageDal(new DirectoryInfo(dir)))
@@ -172,7 +172,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void ReferenceImagesAreReadFromAnArchiveStreamOrARawXmlStream()
         {
-            string dir = DataSamples.NewFolder();
+            string dir = CvaSamples.NewFolder();
             string zip = DataSamples.WriteZip(dir, "images.zip", ("a.xml", DataSamples.ReferenceImage("8B4F")), ("b.xml", DataSamples.ReferenceImage("8A78")));
             string raw = DataSamples.Write(dir, "raw.xml", DataSamples.ReferenceImage("8B4F", "Grüße + C++"));
 
@@ -190,7 +190,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void AReferenceImageStreamThatIsNeitherArchiveNorXmlIsRejected()
         {
-            string path = DataSamples.Write(DataSamples.NewFolder(), "bad.xml", "not xml");
+            string path = DataSamples.Write(CvaSamples.NewFolder(), "bad.xml", "not xml");
 
             Assert.Throws<ReferenceImageFormatException>(() => new ReferenceImageDal(File.OpenRead(path)));
         }
@@ -198,7 +198,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void SoftpaqInfoFindsIdsInTheirBlockFileAndSavesNewOnes()
         {
-            string dir = DataSamples.NewFolder();
+            string dir = CvaSamples.NewFolder();
             DataSamples.Write(dir, "Spinfo-60500-60999.xml", DataSamples.SoftpaqInfos(60723, 60911));
             var softpaqInfo = new SoftpaqInfoDal(new DirectoryInfo(dir));
 
@@ -213,7 +213,7 @@ namespace IXVEVO.Tests.Data
         [Fact]
         public void SoftpaqInfoSearchYieldsACachedRecordOnce()
         {
-            string dir = DataSamples.NewFolder();
+            string dir = CvaSamples.NewFolder();
             DataSamples.Write(dir, "Spinfo-70500-70999.xml", DataSamples.SoftpaqInfos(70501, 70502));
             var softpaqInfo = new SoftpaqInfoDal(new DirectoryInfo(dir));
             softpaqInfo.GetSoftpaqInfo(70501);

@@ -64,13 +64,6 @@ namespace IXVEVO.Tests.Data
             return xml + "</ImagePal>";
         }
 
-        public static string NewFolder()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "ixvevo-data-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         public static string Write(string dir, string name, string content)
         {
             string path = Path.Combine(dir, name);
@@ -98,7 +91,7 @@ namespace IXVEVO.Tests.Data
 
         public static string WriteCab(string dir, string name, string entry, string content)
         {
-            string source = NewFolder();
+            string source = CvaSamples.NewFolder();
             Write(source, entry, content);
             string path = Path.Combine(dir, name);
             new CabInfo(path).Pack(source, false, CompressionLevel.Normal, null);

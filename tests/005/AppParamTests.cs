@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -32,11 +30,7 @@ namespace IXVEVO.Tests.ImagePal
         /// </summary>
         private static AppParam New(params string[] args)
         {
-            foreach (SettingsProperty property in Settings.Default.Properties)
-            {
-                if (property.Attributes[typeof(UserScopedSettingAttribute)] != null)
-                    Settings.Default[property.Name] = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString((string)property.DefaultValue);
-            }
+            DefaultSettings.Restore();
             foreach (var property in typeof(AppParam).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.CanWrite || p.SetMethod != null))
             {
                 property.SetValue(null, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null);
@@ -55,13 +49,6 @@ namespace IXVEVO.Tests.ImagePal
         /// What App.OnStartup does with the arguments before it opens a window or ends the run.
         /// </summary>
         private static ExitCodeType Start(params string[] args) => Parse(args).VerifyParameters();
-
-        private static string NewFolder()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "imagepal-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
 
         [Fact]
         public void SilentAnalyzeRunCarriesWhatItNames()
@@ -93,7 +80,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void MissingReferenceFileHasItsOwnCodeOnlyForAnalyze()
         {
-            var missing = Path.Combine(NewFolder(), "ref.xml");
+            var missing = Path.Combine(CvaSamples.NewFolder(), "ref.xml");
 
             Assert.Equal(ExitCodeType.ReferenceFileViaCommandLineInvalidPath, Start("/Operation:Analyze", "/ReferenceFile:" + missing));
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:DownloadSoftpaqs", "/ReferenceFile:" + missing));
@@ -123,7 +110,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void ForceNeedsACompleteOfflineRepository()
         {
-            var repo = NewFolder();
+            var repo = CvaSamples.NewFolder();
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Force", "/Silent"));
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Force", "/OfflineMode:" + repo));
 
@@ -135,7 +122,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void OfflineRepositoryServesOnlyAnalyzeOrForceAndIsNotCleanedUp()
         {
-            var repo = CompleteRepository(NewFolder());
+            var repo = CompleteRepository(CvaSamples.NewFolder());
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:DownloadSoftpaqs", "/OfflineMode:" + repo));
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:Analyze", "/Action:List", "/Category:All", "/Selection:All",
                                                                 "/Silent", "/AutoCleanup", "/OfflineMode:" + repo));
@@ -147,7 +134,7 @@ namespace IXVEVO.Tests.ImagePal
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:DownloadSoftpaqs", "/Action:Install"));
             // A CVA download names its SoftPaqs in a /SPList file, and that file must exist.
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:DownloadSoftpaqs", "/Action:DownloadCVA"));
-            Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:Analyze", "/SPList:" + Path.Combine(NewFolder(), "splist.txt")));
+            Assert.Equal(ExitCodeType.InvalidParameters, Start("/Operation:Analyze", "/SPList:" + Path.Combine(CvaSamples.NewFolder(), "splist.txt")));
         }
 
         [Fact]

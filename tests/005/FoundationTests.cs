@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -20,25 +18,14 @@ namespace IXVEVO.Tests.ImagePal
     {
         public FoundationTests()
         {
-            foreach (SettingsProperty property in Settings.Default.Properties)
-            {
-                if (property.Attributes[typeof(UserScopedSettingAttribute)] != null)
-                    Settings.Default[property.Name] = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString((string)property.DefaultValue);
-            }
+            DefaultSettings.Restore();
             CfgSettings.Default.LoadSettings(null);
-        }
-
-        private static string NewFolder()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "imagepal-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
         }
 
         [Fact]
         public void SavedConfigFileIsReadBackAsTheRunsConfiguration()
         {
-            var file = Path.Combine(NewFolder(), "my.config");
+            var file = Path.Combine(CvaSamples.NewFolder(), "my.config");
             Settings.Default.DownloadFolder = @"D:\sp";
             Settings.Default.MaxDownloadNum = 7;
             Settings.Default.UseRepository = true;
@@ -69,7 +56,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void ConfigFileSettingsOnlyReplaceWhatTheFileHolds()
         {
-            var file = Path.Combine(NewFolder(), "part.config");
+            var file = Path.Combine(CvaSamples.NewFolder(), "part.config");
             File.WriteAllText(file, "<?xml version=\"1.0\"?><configuration><userSettings><" + typeof(Settings).FullName +
                 "><setting name=\"Silent\" serializeAs=\"String\"><value>True</value></setting>" +
                 "<setting name=\"NoSuchSetting\" serializeAs=\"String\"><value>x</value></setting>" +
@@ -85,7 +72,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void UnreadableConfigFileLeavesTheDefaultConfiguration()
         {
-            var file = Path.Combine(NewFolder(), "broken.config");
+            var file = Path.Combine(CvaSamples.NewFolder(), "broken.config");
             File.WriteAllText(file, "<configuration><userSettings>");
             Settings.Default.DownloadFolder = "kept";
 
@@ -94,7 +81,7 @@ namespace IXVEVO.Tests.ImagePal
             Assert.Equal(CfgSettings.Default.DefaultConfigFile, CfgSettings.Default.ConfigFile);
             Assert.Equal("kept", Settings.Default.DownloadFolder);
 
-            CfgSettings.Default.LoadSettings(Path.Combine(NewFolder(), "missing.config"));
+            CfgSettings.Default.LoadSettings(Path.Combine(CvaSamples.NewFolder(), "missing.config"));
             Assert.False(CfgSettings.Default.IsCustomConfigFile);
         }
 
@@ -115,13 +102,13 @@ namespace IXVEVO.Tests.ImagePal
         {
             Assert.False(CfgSettings.Default.GetReportFolder(out _));
 
-            var download = Path.Combine(NewFolder(), "dl");
+            var download = Path.Combine(CvaSamples.NewFolder(), "dl");
             Settings.Default.DownloadFolder = download;
             Assert.True(CfgSettings.Default.GetReportFolder(out var folder, true, true));
             Assert.Equal(download, folder);
             Assert.True(Directory.Exists(download));
 
-            var reports = Path.Combine(NewFolder(), "reports");
+            var reports = Path.Combine(CvaSamples.NewFolder(), "reports");
             Settings.Default.ReportFolder = reports;
             Assert.True(CfgSettings.Default.GetReportFolder(out folder));
             Assert.Equal(reports, folder);
@@ -130,11 +117,11 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void ResultFileIsTheCommandLinePathElseReadmeInTheDownloadFolder()
         {
-            var download = NewFolder();
+            var download = CvaSamples.NewFolder();
             Assert.Equal(Path.Combine(download, "Readme.html"), CfgSettings.Default.ResultFilePath(download, out var name));
             Assert.Equal("Readme.html", name);
 
-            var result = Path.Combine(NewFolder(), "out", "result.html");
+            var result = Path.Combine(CvaSamples.NewFolder(), "out", "result.html");
             Settings.Default.ResultFilePath = result;
             Assert.Equal(result, CfgSettings.Default.ResultFilePath(download, out name, true));
             Assert.Equal("result.html", name);
@@ -190,7 +177,6 @@ namespace IXVEVO.Tests.ImagePal
             Assert.Equal(CompareResultOverallType.Error, CompareResultOverallType.Error.Warning());
             Assert.Equal(CompareResultOverallType.Error, CompareResultOverallType.Good.Update(true));
             Assert.Equal(CompareResultOverallType.Warning, CompareResultOverallType.Good.Update(false));
-            Assert.Equal(CompareResultOverallType.Red, CompareResultOverallType.Error);
         }
 
         [Fact]

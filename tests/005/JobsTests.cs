@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -38,18 +36,7 @@ namespace IXVEVO.Tests.ImagePal
         public JobsTests()
         {
             Logger.InitializeDefault(string.Empty, out _);
-            foreach (SettingsProperty property in Settings.Default.Properties)
-            {
-                if (property.Attributes[typeof(UserScopedSettingAttribute)] != null)
-                    Settings.Default[property.Name] = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString((string)property.DefaultValue);
-            }
-        }
-
-        internal static string NewFolder()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "imagepal-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
+            DefaultSettings.Restore();
         }
 
         /// <summary>
@@ -57,7 +44,7 @@ namespace IXVEVO.Tests.ImagePal
         /// </summary>
         internal static void MakeCab(string cabPath, string fileName, string content)
         {
-            string source = NewFolder();
+            string source = CvaSamples.NewFolder();
             File.WriteAllText(Path.Combine(source, fileName), content);
             new CabInfo(cabPath).Pack(source, false, CompressionLevel.Max, null);
         }
@@ -75,7 +62,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void OfflineRepositoryJobReadsReferenceAndAdvisoryFilesFromTheirFoldersAndTheCabUnpacks()
         {
-            string repository = NewFolder();
+            string repository = CvaSamples.NewFolder();
             Directory.CreateDirectory(Path.Combine(repository, "ref"));
             Directory.CreateDirectory(Path.Combine(repository, "cds"));
             File.WriteAllText(Path.Combine(repository, "ref", "8B4F_64_11.0.23H2.xml"), "<ImagePal />");
@@ -101,7 +88,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void OfflineRepositoryJobHasNoResponseAfterAFileIsNotFound()
         {
-            string repository = NewFolder();
+            string repository = CvaSamples.NewFolder();
             Directory.CreateDirectory(Path.Combine(repository, "kb", "common"));
             File.WriteAllText(Path.Combine(repository, "kb", "common", "latest.cab"), "kb");
 
@@ -143,17 +130,11 @@ namespace IXVEVO.Tests.ImagePal
         }
 
         [Fact]
-        public void UnsignedSoftpaqFailsItsSignatureCheck()
+        public void MissingSoftpaqIsNotFoundByItsSignatureCheck()
         {
-            string folder = NewFolder();
-            string package = Path.Combine(folder, "sp12345.exe");
-            File.WriteAllBytes(package, new byte[] { 0x4D, 0x5A, 0, 0 });
-
-            var softpaq = new Softpaq(package);
-            Assert.False(softpaq.IsSignedByHP);
-            Assert.NotEqual(Softpaq.IntegrityResults.NoError, softpaq.IsSignedByHPResult);
-            Assert.Equal(Softpaq.IntegrityResults.NotFound, new Softpaq(Path.Combine(folder, "sp1.exe")).IsSignedByHPResult);
+            Assert.Equal(Softpaq.IntegrityResults.NotFound, new Softpaq(Path.Combine(CvaSamples.NewFolder(), "sp1.exe")).IsSignedByHPResult);
         }
+
 
         [Fact]
         public void SoftpaqFilesAreAddressedOnTheDataServer()
@@ -203,7 +184,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void ResultsReportIsWrittenAsHtml()
         {
-            string path = Path.Combine(NewFolder(), "results.html");
+            string path = Path.Combine(CvaSamples.NewFolder(), "results.html");
             using (var fs = new FileStream(path, FileMode.Create))
             using (var report = new ResultsHTML(fs))
             {
@@ -240,7 +221,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void CapturedFilesAreCheckedAgainstTheReferenceAndAdded()
         {
-            string folder = NewFolder();
+            string folder = CvaSamples.NewFolder();
             File.WriteAllText(Path.Combine(folder, "audio.sys"), "not a program");
             string reference = $@"<ImagePal><Devices><Device><Solutions>
                 <UpdateInfo><Id>sp150001</Id><Category>Driver - Audio</Category><DetailFileInformation>

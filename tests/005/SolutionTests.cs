@@ -27,7 +27,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void InstallScriptRunsTheSilentInstallCommandAndIsRewrittenWhenChanged()
         {
-            string folder = JobsTests.NewFolder();
+            string folder = CvaSamples.NewFolder();
             var sol = Downloaded(folder, "sp12345", "Audio Driver");
             sol.UnpackFolderPath = Path.Combine(folder, "sp12345");
             Directory.CreateDirectory(sol.UnpackFolderPath);
@@ -53,7 +53,7 @@ namespace IXVEVO.Tests.ImagePal
         [Fact]
         public void ExtractMovesTheCvaAndFailsOnAPackageThatDoesNotRun()
         {
-            string folder = JobsTests.NewFolder();
+            string folder = CvaSamples.NewFolder();
             var sol = Downloaded(folder, "sp23456", "Network Driver");
             File.WriteAllText(Path.Combine(folder, "sp23456.cva"), "[Softpaq]\r\nSoftpaqNumber=sp23456\r\n");
             string unpack = Path.Combine(folder, "unpack", "sp23456");

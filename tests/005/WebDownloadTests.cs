@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -22,17 +20,13 @@ namespace IXVEVO.Tests.ImagePal
     public class WebDownloadTests : IDisposable
     {
         private readonly HttpListener _server = new HttpListener();
-        private readonly string _root = JobsTests.NewFolder();
+        private readonly string _root = CvaSamples.NewFolder();
         private readonly Thread _serving;
 
         public WebDownloadTests()
         {
             Logger.InitializeDefault(string.Empty, out _);
-            foreach (SettingsProperty property in Settings.Default.Properties)
-            {
-                if (property.Attributes[typeof(UserScopedSettingAttribute)] != null)
-                    Settings.Default[property.Name] = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString((string)property.DefaultValue);
-            }
+            DefaultSettings.Restore();
 
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
