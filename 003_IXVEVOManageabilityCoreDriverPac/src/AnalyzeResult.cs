@@ -92,10 +92,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
 
             if (IsSoftPaq)
             {
-                // Every ".cva" in the path is replaced, not just the extension, so a folder name
-                // that contains ".cva" changes too. The match is case-sensitive, so a file named
-                // "X.CVA" keeps its name and is then looked up as the exe.
-                ExePath = CvaPath.Replace(".cva", ".exe");
+                ExePath = Path.ChangeExtension(CvaPath, ".exe");
                 if (!File.Exists(ExePath))
                 {
                     Status = AnalyzeStatus.SoftPaqExePathNotExist;
@@ -130,9 +127,8 @@ namespace IXVEVO.Manageability.Core.DriverPack
 
         public bool VerifyInfPaths()
         {
-            // If Cva or DevicesInfPath is null, this check is skipped and the next line
-            // dereferences DevicesInfPath directly.
-            if (Cva?.DevicesInfPath?.IsEmpty == true)
+            // A missing section fails as an empty one does.
+            if (Cva?.DevicesInfPath?.IsEmpty ?? true)
             {
                 Status = AnalyzeStatus.InvalidInfPathSectionError;
                 StatusDescription = $"Empty DEVICES_INFPATH section for {Cva?.Softpaq?.SoftpaqNumber}!";

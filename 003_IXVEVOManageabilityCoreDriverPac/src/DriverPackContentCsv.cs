@@ -162,9 +162,8 @@ namespace IXVEVO.Manageability.Core.DriverPack
             // Unlike the other header fields, the OS code sits in the label cell in brackets, not
             // in a second column.
             writer.WriteLine($"{Constants.OsBitnessLabel}: [" + targetOsCode + "]");
-            // Paths are written unescaped; a comma in a path splits it across columns.
-            writer.WriteLine($"{Constants.InputDirLabel}:," + softPaqExtractedPath);
-            writer.WriteLine($"{Constants.OutputDirLabel}:," + dataFilePath);
+            writer.WriteLine($"{Constants.InputDirLabel}:," + EscapeForCsv(softPaqExtractedPath));
+            writer.WriteLine($"{Constants.OutputDirLabel}:," + EscapeForCsv(dataFilePath));
             writer.WriteLine("");
         }
 

@@ -8,7 +8,6 @@ namespace Microsoft.Deployment.Compression
     public enum CompressionLevel
     {
         None,
-        Min,
         Normal,
         Max
     }
@@ -28,7 +27,6 @@ namespace Microsoft.Deployment.Compression
         public ArchiveProgressType ProgressType { get; internal set; }
         public string CurrentFileName { get; internal set; }
         public int CurrentFileNumber { get; internal set; }
-        public int TotalFiles { get; internal set; }
         public long CurrentFileBytesProcessed { get; internal set; }
         public long CurrentFileTotalBytes { get; internal set; }
         public long CurrentArchiveBytesProcessed { get; internal set; }

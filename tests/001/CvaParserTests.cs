@@ -68,13 +68,13 @@ namespace IXVEVO.Tests.Cva
         }
 
         [Fact]
-        public void DetailFileInformationSplitsBiosAndFileEntries()
+        public void DetailFileInformationSplitsBiosAndFileEntriesAndExpandsAFolderTokenInAnyCase()
         {
             CvaEntity cva = CvaParser.Parse(new[]
             {
                 "[DetailFileInformation]",
                 "Q70_011200.bin=ROM,Q70,01,02,20,24",
-                "drv.sys=<WINSYSDIR>\\drivers,0x0001,0x0002,0x0003,0x0004,WT64",
+                "drv.sys=<winsysdir>\\drivers,0x0001,0x0002,0x0003,0x0004,WT64",
                 "broken=ROM,Q70",
             });
 
@@ -83,6 +83,7 @@ namespace IXVEVO.Tests.Cva
             RelativePathInformation file = cva.DetailFileInformation.File.Single();
             Assert.Equal("1.2.3.4", file.FileVersion);
             Assert.Equal("drv.sys", file.FileName);
+            Assert.Equal(System.Environment.GetFolderPath(System.Environment.SpecialFolder.System) + "\\drivers", file.ExpandedPath);
         }
     }
 }

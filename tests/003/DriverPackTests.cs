@@ -11,10 +11,12 @@ namespace IXVEVO.Tests.DriverPack
     public class DriverPackTests
     {
         [Fact]
-        public void AnalyzeAcceptsACompliantSoftPaqWithAMatchingHash()
+        public void AnalyzeAcceptsACompliantSoftPaqWithAMatchingHashAndAnUpperCaseExtension()
         {
             string dir = CvaSamples.NewFolder();
-            var result = new AnalyzeResult(CvaSamples.WriteSoftPaq(dir, "sp100"), "WT64_1809");
+            string cva = CvaSamples.WriteSoftPaq(dir, "sp100");
+            File.Move(cva, Path.ChangeExtension(cva, ".CVA"));
+            var result = new AnalyzeResult(Path.ChangeExtension(cva, ".CVA"), "WT64_1809");
 
             result.Analyze();
 
@@ -24,7 +26,7 @@ namespace IXVEVO.Tests.DriverPack
         }
 
         [Fact]
-        public void AnalyzeRejectsAWrongHashAMissingExeANonCompliantPackageAndAnOsWithoutPaths()
+        public void AnalyzeRejectsAWrongHashAMissingExeANonCompliantPackageAnOsWithoutPathsAndNoPathSection()
         {
             string dir = CvaSamples.NewFolder();
             var wrongHash = new AnalyzeResult(CvaSamples.WriteSoftPaq(dir, "sp1", sha256: "00"), "WT64_1809");
@@ -33,8 +35,11 @@ namespace IXVEVO.Tests.DriverPack
             string noExePath = CvaSamples.WriteSoftPaq(dir, "sp4");
             File.Delete(Path.ChangeExtension(noExePath, ".exe"));
             var noExe = new AnalyzeResult(noExePath, "WT64_1809");
+            string noSectionPath = Path.Combine(dir, "driver.cva");
+            File.WriteAllLines(noSectionPath, new[] { "[Private]", "DPB_Compliant=1" });
+            var noSection = new AnalyzeResult(noSectionPath, "WT64_1809");
 
-            foreach (var result in new[] { wrongHash, notCompliant, noPaths, noExe })
+            foreach (var result in new[] { wrongHash, notCompliant, noPaths, noExe, noSection })
             {
                 result.Analyze();
             }
@@ -43,6 +48,7 @@ namespace IXVEVO.Tests.DriverPack
             Assert.Equal(AnalyzeStatus.NotApplicable, notCompliant.Status);
             Assert.Equal(AnalyzeStatus.InvalidInfPathSectionError, noPaths.Status);
             Assert.Equal(AnalyzeStatus.SoftPaqExePathNotExist, noExe.Status);
+            Assert.Equal(AnalyzeStatus.InvalidInfPathSectionError, noSection.Status);
         }
 
         [Fact]
@@ -62,7 +68,7 @@ namespace IXVEVO.Tests.DriverPack
         [Fact]
         public void WritersListTheCandidatesAndTheManifestMatchesItsSchema()
         {
-            string dir = CvaSamples.NewFolder();
+            string dir = Directory.CreateDirectory(Path.Combine(CvaSamples.NewFolder(), "Packs, 2024")).FullName;
             var ok = new AnalyzeResult(CvaSamples.WriteSoftPaq(dir, "sp10"), "WT64_1809");
             var rejected = new AnalyzeResult(CvaSamples.WriteSoftPaq(dir, "sp11", dpbCompliant: false), "WT64_1809");
             ok.Analyze();
@@ -81,6 +87,7 @@ namespace IXVEVO.Tests.DriverPack
             Assert.Contains(Constants.ReadmeFailToCopyPathLabel + ":2", readmeText);
             Assert.Contains("[Success] - [sp10] - [Network Driver  Wired]", readmeText);
             Assert.Contains(",,Selected,10,Network Driver  Wired,31.0.101.4502 A,Driver - Network", File.ReadAllLines(csv));
+            Assert.Contains($"{Constants.InputDirLabel}:,\"{dir}\"", File.ReadAllLines(csv));
 
             var settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
             settings.Schemas.Add(null, XmlReader.Create(new StringReader(Constants.ManifestXsd.Trim())));

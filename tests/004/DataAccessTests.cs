@@ -196,7 +196,7 @@ namespace IXVEVO.Tests.Data
         }
 
         [Fact]
-        public void SoftpaqInfoFindsIdsInTheirBlockFileAndSavesNewOnes()
+        public void SoftpaqInfoFindsIdsInTheirBlockFileAndSavesNewAndChangedOnes()
         {
             string dir = CvaSamples.NewFolder();
             DataSamples.Write(dir, "Spinfo-60500-60999.xml", DataSamples.SoftpaqInfos(60723, 60911));
@@ -205,8 +205,10 @@ namespace IXVEVO.Tests.Data
             Assert.Equal("Driver 60723", softpaqInfo.GetSoftpaqInfo("sp60723").Name);
             Assert.Equal(new[] { 60911 }, softpaqInfo.GetSoftpaqInfos(new[] { 60911 }).Select(s => s.SoftpaqId));
             softpaqInfo.Save(new SoftpaqInfo { SoftpaqId = 61002, Name = "Saved" });
+            softpaqInfo.Save(new SoftpaqInfo { SoftpaqId = 60723, Name = "Renamed" });
 
             Assert.Equal("Saved", new SoftpaqInfoDal(new DirectoryInfo(dir)).GetSoftpaqInfo(61002).Name);
+            Assert.Equal("Renamed", new SoftpaqInfoDal(new DirectoryInfo(dir)).GetSoftpaqInfo(60723).Name);
             Assert.Throws<ArgumentOutOfRangeException>(() => softpaqInfo.GetSoftpaqInfo(39999));
         }
 
@@ -221,6 +223,17 @@ namespace IXVEVO.Tests.Data
             var found = softpaqInfo.GetSoftpaqInfos(s => s.SoftpaqId > 70500 && s.SoftpaqId < 70600).Select(s => s.SoftpaqId);
 
             Assert.Equal(new[] { 70501, 70502 }, found.OrderBy(id => id));
+        }
+
+        [Fact]
+        public void AFileDetailKeepsItsVersionToItselfAndABiosDetailTakesTheGivenOne()
+        {
+            var details = new DetailFileInformation();
+
+            details.AddDetailFileInformation(new[] { "drv.sys=<WINSYSDIR>,0x2,0x0,0x5,0x1,WT64", "Q70_010203.bin=ROM,Q70,01,02,20,24" }, "01.02.03");
+
+            Assert.Equal("2.0.5.1", details.FileDetails.Single().Version);
+            Assert.Equal("01.02.03", details.BiosDetails.Single().BiosVersion);
         }
 
         [Fact]

@@ -79,7 +79,7 @@ public class DetailFileInformation
         // Looks only at the first "<...>" token and matches it after ToUpper; a path with an
         // unknown token, or with no token, stays as it is.
         string token = (path.GetBefore(">") + ">").ToUpper();
-        return !CvaFolderDefinitions.ContainsKey(token) ? path : path.Replace(token, CvaFolderDefinitions[token]);
+        return !CvaFolderDefinitions.ContainsKey(token) ? path : path.Replace(path.GetBefore(">") + ">", CvaFolderDefinitions[token]);
     }
 
     public string[] GetBiosFamilies()

@@ -56,10 +56,9 @@ public static class DetailFileInformationExtensions
         string[] fileDirectory = data[1].Split(",");
         // The OS is the first field starting with "W" in any case, or null when no field does.
         string os = fileDirectory.Find(q => q.StartsWith("W", StringComparison.OrdinalIgnoreCase));
-        // Hex fields become decimal parts joined by dots, e.g. "0x0A,0x02" gives "10.2". This also
-        // overwrites the version parameter for every later detail in the loop.
-        version = fileDirectory.Where(info => info.StartsWith("0x", StringComparison.OrdinalIgnoreCase)).Select(info => Convert.ToInt32(info, 16)).StringJoin(".");
-        FileDetail fileDetail = new() { FileName = data[0], Directory = fileDirectory[0], Os = os, Version = version };
+        // Hex fields become decimal parts joined by dots, e.g. "0x0A,0x02" gives "10.2".
+        string fileVersion = fileDirectory.Where(info => info.StartsWith("0x", StringComparison.OrdinalIgnoreCase)).Select(info => Convert.ToInt32(info, 16)).StringJoin(".");
+        FileDetail fileDetail = new() { FileName = data[0], Directory = fileDirectory[0], Os = os, Version = fileVersion };
         detailFileInformation.FileDetails ??= new List<FileDetail>();
         detailFileInformation.FileDetails.Add(fileDetail);
       }

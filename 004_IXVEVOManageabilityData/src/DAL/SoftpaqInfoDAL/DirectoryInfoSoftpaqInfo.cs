@@ -154,8 +154,7 @@ internal sealed class DirectoryInfoSoftpaqInfo : ISoftpaqInfoApi
         // it does not yet exist.
         string spInfoFilenName = GetSpInfoFileName(softpaqInfo!.SoftpaqId);
         FileInfo spInfoFile = _directory.PathCombineFile(spInfoFilenName);
-        // Saving does not update or evict the memory cache, so a cached copy can stay stale until
-        // it expires.
+        MemoryCache.Default.Remove(GetCacheKey(softpaqInfo.SoftpaqId));
         if (spInfoFile.Exists)
         {
             SoftpaqInfoRoot? spInfoRoot = spInfoFile.ReadAllText(Encoding.UTF8).DeserializeXml<SoftpaqInfoRoot>();
