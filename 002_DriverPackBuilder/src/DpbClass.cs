@@ -278,7 +278,10 @@ namespace IXVEVO.Libraries.DriverPackBuilder
 					{
 						string strEntry = arrayFiles[i].Substring(strSourceDir.Length + 1).Replace(Path.DirectorySeparatorChar, '/');
 						zip.CreateEntryFromFile(arrayFiles[i], strEntry, CompressionLevel.Optimal);
-						backgroundWorker_Compress.ReportProgress((i + 1) * 100 / arrayFiles.Length, new object[] { i + 1, arrayFiles.Length });
+						if ((i + 1) * 100 / arrayFiles.Length != i * 100 / arrayFiles.Length)
+						{
+							backgroundWorker_Compress.ReportProgress((i + 1) * 100 / arrayFiles.Length, new object[] { i + 1, arrayFiles.Length });
+						}
 					}
 				}
 				if (CompressCancel)

@@ -1251,11 +1251,7 @@ namespace DriverPackBuilder
 
                 // The Setup values are handed to m_dpb before the worker starts, because
                 // RunWorkerAsync is called without an argument.
-                m_dpb.Name = textBox_Name.Text.Trim();
-                m_dpb.Author = textBox_Author.Text.Trim();
-                m_dpb.OsBitness = GetOsBitness();
-				m_dpb.InputDirectory = textBox_InputDirectory.Text.Trim();
-				m_dpb.BuildDirectory = textBox_BaseBuildDirectory.Text.Trim();
+                SaveSetup();
 
 				m_dpb.backgroundWorker_Analyze.RunWorkerAsync();
 				// This blocks until the analyze worker finishes while DoEvents keeps the form
@@ -1366,7 +1362,8 @@ namespace DriverPackBuilder
 				}
 
 				StartTimer(true);
-				// Level1 and Level2 come from the Setup text boxes.
+				// The Setup values, Level1 and Level2 included, are handed over as they are now.
+				SaveSetup();
 				m_dpb.Level1 = textBox_Level1.Text.Trim();
 				m_dpb.Level2 = textBox_Level2.Text.Trim();
             
@@ -3102,6 +3099,15 @@ namespace DriverPackBuilder
 			Console.WriteLine("Exception: " + strMessage);
 		}
 
+		private void SaveSetup()
+		{
+			m_dpb.Name = textBox_Name.Text.Trim();
+			m_dpb.Author = textBox_Author.Text.Trim();
+			m_dpb.OsBitness = GetOsBitness();
+			m_dpb.InputDirectory = textBox_InputDirectory.Text.Trim();
+			m_dpb.BuildDirectory = textBox_BaseBuildDirectory.Text.Trim();
+		}
+
 		/// <summary>
 		/// Copies the list box into m_dpb.Extensions. An empty list box yields an empty array, and
 		/// exceptions are swallowed without logging.
@@ -3130,7 +3136,7 @@ namespace DriverPackBuilder
 		/// <summary>
 		/// Writes the list to Dpb_&lt;stage&gt;.csv in the temp folder, replacing any earlier
 		/// export, and opens it with the associated program. Values are not quoted, so commas
-		/// inside cells become spaces, and blank cells are left out of the row.
+		/// inside cells become spaces.
 		/// </summary>
 		private void ExportListView(ListView lv, string strStage)
 		{
@@ -3173,10 +3179,7 @@ namespace DriverPackBuilder
 						Application.DoEvents();
 						Update();
 						string str = lvsi.Text.Trim().Replace(chComma, chSpace);
-						if (!string.IsNullOrEmpty(str))
-						{
-							strLine += str + chComma;
-						}
+						strLine += str + chComma;
 					}
 					// Drops the trailing comma from data rows. The header line keeps its trailing
 					// comma.
@@ -3687,6 +3690,10 @@ namespace DriverPackBuilder
             // toolStrip_Build
             // 
             this.tableLayoutPanel_Build.SetColumnSpan(this.toolStrip_Build, 2);
+            this.toolStrip_Build.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.toolStripLabel_Build,
+            this.toolStripSeparator1,
+            this.toolStripSplitButton_SelectSoftPaqs});
             this.toolStrip_Build.Location = new System.Drawing.Point(0, 0);
             this.toolStrip_Build.Name = "toolStrip_Build";
             this.toolStrip_Build.Size = new System.Drawing.Size(338, 25);
@@ -3868,6 +3875,11 @@ namespace DriverPackBuilder
             // 
             // toolStripSplitButton_SelectSoftPaqs
             // 
+            this.toolStripSplitButton_SelectSoftPaqs.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.toolStripMenuItem_SelectDpbCompliant,
+            this.toolStripMenuItem_SelectAll,
+            this.toolStripMenuItem_SelectNone,
+            this.toolStripMenuItem_Invert});
             this.toolStripSplitButton_SelectSoftPaqs.Image = ((System.Drawing.Image)(resources.GetObject("toolStripSplitButton_SelectSoftPaqs.Image")));
             this.toolStripSplitButton_SelectSoftPaqs.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.toolStripSplitButton_SelectSoftPaqs.Name = "toolStripSplitButton_SelectSoftPaqs";

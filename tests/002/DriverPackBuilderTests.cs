@@ -113,6 +113,24 @@ namespace IXVEVO.Tests.DriverPackBuilder
         }
 
         [Fact]
+        public void BuildTakesTheSetupAsItIsWhenBuildIsPressed()
+        {
+            Run(form =>
+            {
+                Analyze(form);
+                Get<ToolStripButton>(form, "toolStripButton_Back").PerformClick();
+                Get<TextBox>(form, "textBox_Name").Text = "New Name";
+                Get<ComboBox>(form, "comboBox_OS").SelectedIndex = 2;
+                Get<ToolStripButton>(form, "toolStripButton_Next").PerformClick();
+                Get<Button>(form, "button_Build").PerformClick();
+
+                Assert.Equal(new[] { "Failed SP100", "Failed SP101", "Failed SP103" },
+                    Rows(form, "listView_Summary").Select(r => r.Text + " " + r.SubItems[5].Text));
+                Assert.Contains("Driver Pack Name: New Name", File.ReadAllText(Path.Combine(Get<TextBox>(form, "textBox_Level2").Text, "readme.txt")));
+            });
+        }
+
+        [Fact]
         public void ASecondBuildFromTheBuildTabLeavesOnlyTheCheckedPackages()
         {
             Run(form =>
@@ -217,6 +235,36 @@ namespace IXVEVO.Tests.DriverPackBuilder
             string[] lines = File.ReadAllLines(csv);
             Assert.Equal("Name,Version,Category,Type,DPB Compliant,SoftPaq ID,CVA File,", lines[0]);
             Assert.Equal("Utility,1.0 A 1,Driver-Audio,Driver,No,SP102," + In("SP102/SP102.cva"), lines[4]);
+        }
+
+        [Fact]
+        public void CtrlShiftXExportsTheSummaryWithItsBlankCells()
+        {
+            string csv = Path.Combine(Path.GetTempPath(), "Dpb_Summary.csv");
+            File.Delete(csv);
+            Run(form =>
+            {
+                Analyze(form);
+                Get<Button>(form, "button_Build").PerformClick();
+                PressKeys(form, Keys.X | Keys.Shift | Keys.Control);
+            });
+
+            Assert.Equal("Failed,Chipset Driver,1.0 A 1,Driver-Audio,Driver,SP103," + In("SP103/SP103.cva") + ",,No INF path for [WT64]", File.ReadAllLines(csv)[4]);
+        }
+
+        [Fact]
+        public void TheBuildStripSelectsNoneTheDpbCompliantInvertedAndAll()
+        {
+            Run(form =>
+            {
+                Analyze(form);
+                var select = Get<ToolStrip>(form, "toolStrip_Build").Items.OfType<ToolStripSplitButton>().Single();
+                Assert.Equal(new[] { "----", "xxx-", "---x", "xxxx" }, new[] { "Select None", "Select DPB-Compliant", "Invert", "Select All" }.Select(action =>
+                {
+                    select.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == action).PerformClick();
+                    return string.Concat(Rows(form, "listView_Build").Select(r => r.Checked ? "x" : "-"));
+                }));
+            });
         }
 
         [Fact]
