@@ -42,6 +42,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Controls
             vm.UpdateSelectedComponentsFunc = () => SelectComponentsSelectionChanged(cbSelectComponents, null);
             vm.SelectRecommendationFunc = SelectRecommendation;
             vm.SelectRecommendationIndexFunc = index => dataGrid.SelectedIndex = index;
+            vm.ExportToCSVMethod = () => new DataGridReport().ExportToCsv(dataGrid, vm.GetType().Name.Replace("ViewModel", string.Empty) + ".csv");
             vm.SelectFirstItemInCategoryFunc = (category, alternateList) =>
                 SelectRecommendation(Shown().FirstOrDefault(r => r.CategoryInt == category)
                                      ?? Shown().FirstOrDefault(r => alternateList != null && alternateList.Contains(r.CategoryInt)));
@@ -111,7 +112,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Controls
             int selected = shown.Count(r => r.IsSelected);
             vm.SelectAllState = selected == 0 ? false : selected == shown.Count ? true : (bool?)null;
             vm.CanGetSolutions = selected > 0;
-            dataGrid.Items.Refresh();
         }
 
         /// <summary>

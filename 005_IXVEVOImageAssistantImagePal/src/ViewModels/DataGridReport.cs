@@ -72,12 +72,51 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         }
 
         /// <summary>
+        /// Saves the rows the grid shows, with its shown columns, to a CSV file the user names
+        /// (File > Export to CSV of a list of recommendations or SoftPaqs).
+        /// </summary>
+        public void ExportToCsv(DataGrid grid, string fileName)
+        {
+            string path = FileDialog.GetSaveFilename(TRResultsViewModel.CSV_FILTER, null, fileName);
+            if (string.IsNullOrEmpty(path))
+            {
+                return;
+            }
+
+            try
+            {
+                string[] headers = GetReportHeadersArray(grid, out List<DataGridColumn> columns, out _, false, true);
+                using (var csv = new ReportCSV(path))
+                {
+                    csv.WriteLine(string.Join(",", headers.Select(ReportCSV.Sanitize)));
+                    foreach (object item in (IEnumerable)grid.Items)
+                    {
+                        csv.WriteLine(string.Join(",", columns.Select(c => ReportCSV.Sanitize(Value(item, c)))));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Default.HandledException(ex);
+            }
+        }
+
+        /// <summary>
         /// The text of the item's property the column shows (its binding's, else its sort
-        /// member's).
+        /// member's); a column of several bindings shows their texts one after the other.
         /// </summary>
         private static string Value(object item, DataGridColumn column)
         {
-            string path = ((column as DataGridBoundColumn)?.Binding as Binding)?.Path?.Path ?? column.SortMemberPath;
+            BindingBase binding = (column as DataGridBoundColumn)?.Binding;
+            if (binding is MultiBinding multi)
+            {
+                return string.Concat(multi.Bindings.OfType<Binding>().Select(b => Value(item, b.Path.Path)));
+            }
+            return Value(item, (binding as Binding)?.Path?.Path ?? column.SortMemberPath);
+        }
+
+        private static string Value(object item, string path)
+        {
             if (item == null || string.IsNullOrEmpty(path))
             {
                 return string.Empty;

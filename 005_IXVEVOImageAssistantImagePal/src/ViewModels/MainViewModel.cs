@@ -319,11 +319,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
             AppVersion = Assembly.GetExecutingAssembly().GetName().Version;
             WebRequestParam.SetAppVersion(AppVersion);
+            // Registered first: with NoVersionCheck, CheckForUpdates sends the platform list
+            // message synchronously.
+            Locator.EditMyProductsViewModel.RegisterMessages();
             Logger.Default.Verbose($"Calling CheckForUpdates from InitializationFromMainWindowCodeBehind Thread={Thread.CurrentThread.ManagedThreadId}");
             CheckForUpdates($"{AppVersion.Major}.{AppVersion.Minor}.{AppVersion.Build}");
             Logger.Default.Verbose($"After Call for CheckForUpdates from InitializationFromMainWindowCodeBehind Thread={Thread.CurrentThread.ManagedThreadId}");
-
-            Locator.EditMyProductsViewModel.RegisterMessages();
 
             WrkFlowAnalyzeImage = new WorkFlowCtrlAnalyzeImage(MainWindow);
             WrkFlowAnalyzeImage.SetCompareFilterDataContext();
@@ -1065,15 +1066,15 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     // extension saves nothing.
                     if (Path.GetExtension(reportFolder) == ".html")
                     {
-                        ViewModelLocator.Locator.MainViewModel.SaveRecommendationsHtml(fileDetail.Directory.FullName, fileDetail.Name);
+                        ViewModelLocator.Locator.MainViewModel.SaveRecommendationsHtml(fileDetail.Directory.FullName, Path.GetFileNameWithoutExtension(fileDetail.Name));
                     }
                     else if (Path.GetExtension(reportFolder) == ".xml")
                     {
-                        ViewModelLocator.Locator.MainViewModel.SaveRecommendationsXML(fileDetail.Directory.FullName, fileDetail.Name);
+                        ViewModelLocator.Locator.MainViewModel.SaveRecommendationsXML(fileDetail.Directory.FullName, Path.GetFileNameWithoutExtension(fileDetail.Name));
                     }
                     else if (Path.GetExtension(reportFolder) == ".json")
                     {
-                        ViewModelLocator.Locator.MainViewModel.SaveRecommendationsJSON(fileDetail.Directory.FullName, fileDetail.Name);
+                        ViewModelLocator.Locator.MainViewModel.SaveRecommendationsJSON(fileDetail.Directory.FullName, Path.GetFileNameWithoutExtension(fileDetail.Name));
                     }
                 }
             });

@@ -17,6 +17,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         public TRSecurityCenter SecurityCenter { get; }
 
         protected override TRBase Reader => SecurityCenter;
+
+        /// <summary>
+        /// The security table holds no compare results (no CompareResultType column), so the
+        /// workflow's compare filter does not apply to it.
+        /// </summary>
+        public override void SetDisplayData(string filters)
+        {
+        }
     }
 
     public class SecurityAnalyzeImageViewModel : SecurityViewModel

@@ -14,7 +14,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
     /// </summary>
     public abstract class TRResultsViewModel : TRBaseViewModel
     {
-        private const string CSV_FILTER = "CSV (*.csv)|*.csv";
+        internal const string CSV_FILTER = "CSV (*.csv)|*.csv";
 
         protected TRResultsViewModel() : base(false)
         {

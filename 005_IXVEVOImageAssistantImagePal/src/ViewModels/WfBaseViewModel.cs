@@ -119,7 +119,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             if (TargetSelectedIndex >= 0)
             {
                 var info = TargetSources[TargetSelectedIndex];
-                if (info.Id == TRConfiguration.Source.FilePath)
+                if (info.Id == TRConfiguration.Source.Folder)
                 {
                     var filePath = FileDialog.GetConfigurationFile(null);
                     

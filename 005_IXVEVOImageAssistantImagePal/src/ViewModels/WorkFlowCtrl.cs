@@ -172,6 +172,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 case TabBIOSSettings _:
                     reader = BiosSettingsViewModel.BiosSettings;
                     break;
+                case TabSecurity _:
+                    reader = SecurityViewModel.SecurityCenter;
+                    break;
+                case TabAdvisories _:
+                    reader = AdvisoriesBaseViewModel.Advisories;
+                    break;
             }
             // The tab's grid shows its DataContext (ItemsSource="{Binding}"): the results table's view.
             if (tab.FindName("dataGrid") is DataGrid grid)
@@ -220,10 +226,22 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         #endregion
 
         /// <summary>
-        /// The target configuration's choice changed: its results no longer belong to it.
+        /// The target configuration's choice changed: its results no longer belong to it, so
+        /// they are cleared as a new analysis clears them, and their tabs hidden.
         /// </summary>
         public virtual void OnTargetConfigurationChanged()
         {
+            if (!AnalysisCompleted)
+            {
+                return;
+            }
+            StartAnalysis();
+            SetDisplayData(false);
+            if (ExpanderCtrl != null)
+            {
+                ExpanderCtrl.Visibility = Visibility.Collapsed;
+            }
+            Locator.MainViewModel.IsExportToCsvEnabled = false;
         }
 
         #region Analysis helpers
@@ -453,7 +471,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// </summary>
         private IEnumerable<UserControl> ResultTabControls()
         {
-            var viewModels = new HashSet<object>(ResultTabs());
+            var viewModels = new HashSet<object>(ResultTabs()) { AdvisoriesBaseViewModel };
             var found = new List<UserControl>();
             var pending = new Stack<object>();
             if (MainWindow != null)

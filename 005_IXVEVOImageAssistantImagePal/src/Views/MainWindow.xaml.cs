@@ -53,6 +53,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Views
             // The saved results of the two list screens hold the rows of the grids they show.
             Locator.RecommendationsDownloadSoftpaqs.DgUpdateAllSoftpaqs = dgUpdateAllSoftpaqs;
             Locator.RecommendationsGetDrivers.DgUpdateAllSoftpaqs = GetDriversRecommendations.dataGrid;
+            // File > Export to CSV writes the Download SoftPaqs list's rows (TabRecommendation sets its own).
+            Locator.RecommendationsDownloadSoftpaqs.ExportToCSVMethod = () => new DataGridReport().ExportToCsv(dgUpdateAllSoftpaqs, "RecommendationsDownloadSoftpaqs.csv");
 
             // initialize menu key gestures
             SaveMyImageAndGoldenImage.InputGestures.Add(new KeyGesture(Key.S, ModifierKeys.Control | ModifierKeys.Shift));
