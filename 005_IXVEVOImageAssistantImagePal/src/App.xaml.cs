@@ -246,6 +246,9 @@ namespace IXVEVO.ImageAssistant.ImagePal
                 }
             }
 
+            // The registry policy fills the settings the parameters are parsed from
+            HpiaConfigProvider.GetFinalConfig();
+
             // Parse after setting culture so that if there is a parsing error it will be in the selected culture
             appParameter.ParseParameters();
 

@@ -138,6 +138,22 @@ namespace IXVEVO.Tests.ImagePal
         }
 
         [Fact]
+        public void SoftpaqListRunKeepsTheFoldersOfItsConfigurationFile()
+        {
+            string folder = CvaSamples.NewFolder(), config = Path.Combine(folder, "my.config");
+            DefaultSettings.Restore();
+            Settings.Default.DownloadFolder = Path.Combine(folder, "sp");
+            Settings.Default.UnpackFolder = Path.Combine(folder, "unpacked");
+            CfgSettings.Default.SaveToUserNamedFile(config);
+
+            Parse("/File:" + config, "/Operation:DownloadSoftpaqs", "/Action:Download", "/SPList:" + Path.Combine(folder, "splist.txt"), "/Silent");
+            CfgSettings.Default.SPListFolders(out string downloadFolder, out string unpackFolder);
+
+            Assert.Equal(Path.Combine(folder, "sp"), downloadFolder);
+            Assert.Equal(Path.Combine(folder, "unpacked"), unpackFolder);
+        }
+
+        [Fact]
         public void BiosPasswordSourcesExcludeEachOther()
         {
             Assert.Equal(ExitCodeType.InvalidParameters, Start("/BIOSPwdData:c2VjcmV0", "/BIOSPwdFile:pwd.bin"));

@@ -804,11 +804,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             {
                 Properties.Settings.Default.ProxyUser = config.ProxyUser;
             }
-            // Proxy credentials are copied into Settings as plain strings, exactly as read from
-            // the registry.
+            // The proxy password is stored only in encrypted form, as /ProxyPassword stores it.
             if (!string.IsNullOrEmpty(config.ProxyPassword))
             {
-                Properties.Settings.Default.ProxyPassword = config.ProxyPassword;
+                Properties.Settings.Default.ProxyPassword = ProtectedString.Encrypt(config.ProxyPassword);
             }
             if (!string.IsNullOrEmpty(config.ProxyPACFileURL))
             {

@@ -87,11 +87,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         }
 
         /// <summary>
-        /// The values of each recommendation reported.
+        /// The values of each recommendation reported: the items the list shows.
         /// </summary>
         internal static IEnumerable<KeyValuePair<string, object>[]> RecommendationValues(Recommendations recommendations)
         {
-            foreach (var r in recommendations?.Items ?? Enumerable.Empty<Recommendation>())
+            foreach (var r in recommendations?.Items.Where(i => recommendations.IncludeInRecommendations(i)) ?? Enumerable.Empty<Recommendation>())
             {
                 yield return new[]
                 {

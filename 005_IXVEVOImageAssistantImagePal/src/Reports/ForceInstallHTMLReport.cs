@@ -122,10 +122,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Reports
             // items should arrive grouped by category. Otherwise the same caption appears more
             // than once.
             string category = string.Empty;
-            string softpaqLinks = string.Empty;
 
             foreach (var s in solutions)
             {
+                string softpaqLinks = string.Empty;
                 if (s.Info.Category != category)
                 {
                     // write html category captions
@@ -137,8 +137,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Reports
                 if (s.Info.Url.IsNotNullOrEmpty())
                 {
                     string softpaqUrl = s.Info.Url.Contains("://") ? s.Info.Url : "https://" + s.Info.Url;
-                    // softpaqLinks is set only here and added to below; it is never cleared per
-                    // item. An item with no Url therefore starts from the previous item's links.
                     softpaqLinks = HttpUtility.HtmlEncode(s.Info.Name) + "<br>" + string.Format("<span class=\"softpaqId\"><a href=\"{0}\" Target=\"_blank\">{1}</a></span>", HttpUtility.HtmlAttributeEncode(softpaqUrl), HttpUtility.HtmlEncode(s.Info.Id));
                 }
 

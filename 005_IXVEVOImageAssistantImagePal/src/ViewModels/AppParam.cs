@@ -133,10 +133,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 				// OrigDownloadFolder is captured from Settings just before /DownloadFolder
 				// overwrites it. Restoring it here means that, with an SPList DownloadSoftpaqs
 				// run, the saved settings keep the earlier folders. The command-line value stays
-				// in DownloadFolderForSPList. If no /DownloadFolder was given, the restored value
-				// is null.
-				Settings.Default.DownloadFolder = OrigDownloadFolder;
-				Settings.Default.UnpackFolder = OrigUnpackFolder;
+				// in DownloadFolderForSPList. A folder no switch replaced is kept.
+				Settings.Default.DownloadFolder = OrigDownloadFolder ?? Settings.Default.DownloadFolder;
+				Settings.Default.UnpackFolder = OrigUnpackFolder ?? Settings.Default.UnpackFolder;
 			}
 
 			// Cleaning the Cfg Settings

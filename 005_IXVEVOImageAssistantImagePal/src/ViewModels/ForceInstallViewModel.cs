@@ -133,8 +133,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
             OperationStatusMessage.Send(SubOperationType.DownloadReferenceFile, LastOperationStatusType.Success, IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_CONFIG_INFO);
 
-            // Install starts the background job and returns at once, so the advisories and report
-            // below are built while packages are still downloading.
+            // Install runs the job to its end, so the report below holds what was installed.
             if (InstallSoftPaqsInRepoForReferenceFile())
             {
                 // Get advisories
@@ -340,9 +339,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 string folder = Settings.Default.DownloadFolder ?? "null path";
                 Logger.Default.WriteLine("ForceInstall -- error creating the download folder " + folder);
                 Logger.Default.WriteLine("Exiting with exit code: {0}", ExitCodeType.FailedToCreateDownloadFolder);
-                // Shutdown ends the application, but this method still continues to build the job
-                // afterwards.
                 PopupMsg.TheApp.Shutdown((int)ExitCodeType.FailedToCreateDownloadFolder);
+                return false;
             }
             // No password input is needed when the BIOS version is locked, Sure Admin is active,
             // or no credentials are required; otherwise a password is taken from settings.
@@ -374,8 +372,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             }
             _BGJob = new GetSolutionJob(_solutions, Settings.Default.DownloadFolder, passwordBIOSAdmin);
             _BGJob.SetConnectionInfo(Settings.Default);
-            // Start job async
-            _BGJob.Start(null, false);
+            // Run the job on this thread and wait for it
+            _BGJob.Start(null, true);
             return true;
         }
 

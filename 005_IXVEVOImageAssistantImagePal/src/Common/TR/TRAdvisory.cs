@@ -87,6 +87,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 GetDataFromCurrentDT(rowsToMerge);
             }
             DT = CreateResultsTable();
+            // The merged rows are added once, before the new ones, so the duplicate check below
+            // also covers the earlier results.
+            AddAnyRowsFromMergedDT(rowsToMerge);
 
             if (xmlReferenceCDS is not null)
             {
@@ -99,9 +102,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 }
                 catch (Exception ex)
                 {
-                    // If deserialization fails, cdsadv stays null and the add at line 128 never
-                    // runs, so the earlier rows are restored here exactly once.
-                    AddAnyRowsFromMergedDT(rowsToMerge);
                     Logger.Default.WriteLine("Exception deserializing advisories for: " + prodName);
                     Logger.Default.WriteLine("Exception " + ex.Message);
                 }
@@ -146,9 +146,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
                         List<CDSPlusDoc> productSpecificADV = new List<CDSPlusDoc>();
 
-                        // The merged rows are added before the new ones, so the duplicate check
-                        // below also covers the earlier results.
-                        AddAnyRowsFromMergedDT(rowsToMerge);
                         foreach (CDSPlusDoc doc in Docs)
                         {
                             bool bCanAddItem = true;

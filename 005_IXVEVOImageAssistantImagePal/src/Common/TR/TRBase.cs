@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Media;
+using System.Xml.Serialization;
 using IXVEVO.ImageAssistant.ImagePal.Interfaces;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
 
@@ -75,14 +76,17 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         /// <summary>
         /// The results table of the last comparison.
         /// </summary>
+        [XmlIgnore]
         public DataTable DT { get; protected set; }
 
         /// <summary>
         /// With MergeDT, a comparison adds its rows to the results of the previous one (several
         /// references against one target) instead of starting a new table.
         /// </summary>
+        [XmlIgnore]
         public bool MergeDT { get; set; }
 
+        [XmlIgnore]
         public CompareResultOverallType OverallResult { get; protected set; }
 
         /// <summary>
@@ -96,11 +100,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         /// <summary>
         /// The rows of the HTML report the last summary wrote.
         /// </summary>
+        [XmlIgnore]
         public StringBuilder ResultsHtml { get; protected set; }
 
         /// <summary>
         /// A second part of the report, for a reader whose summary has two sections.
         /// </summary>
+        [XmlIgnore]
         public StringBuilder ResultsHtml2 { get; protected set; }
 
         public string ResultsInHtml
