@@ -27,6 +27,16 @@ namespace IXVEVO.Tests.Cva
         }
 
         [Fact]
+        public void ARepeatedSystemIdKeepsItsFirstModelsAndTheRestStillLoad()
+        {
+            CvaEntity cva = CvaParser.Parse(new[] { "[System Information]", "SysId1=0x8A05", "SysName1=Model One", "SysId2=0x8A05", "SysName2=Model Two", "SysId3=0x8B10", "SysName3=Model Three" });
+
+            Assert.True(cva.SystemInformation.SupportsSystemId("8B10"));
+            Assert.True(cva.SystemInformation.SupportsModel("Model One"));
+            Assert.False(cva.SystemInformation.SupportsModel("Model Two"));
+        }
+
+        [Fact]
         public void FileAndStreamLoadTheSameCva()
         {
             string dir = CvaSamples.NewFolder();

@@ -38,9 +38,11 @@ namespace IXVEVO.Manageability.Core.Cva.Sections {
 				let modelNames = (from kv2 in kvs where kv2.Key.Equals("SysName" + a.sysIdNum, StringComparison.CurrentCultureIgnoreCase) select kv2.Value).FirstOrDefault()
 				select new SystemKeyValue {SystemId = a.kv.Value,ModelNames = modelNames?.Split(new [] {','}, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).ToArray()};
 			foreach (var n in sysKeyValues.ToArray()) {
-				// Add throws when two SysId entries carry the same id value, and a model list can
+				// A repeated SysId value keeps its first entry, and a model list can
 				// be null when no matching SysName exists.
-				_systems.Add(n.SystemId, n.ModelNames);
+				if (!_systems.ContainsKey(n.SystemId)) {
+					_systems.Add(n.SystemId, n.ModelNames);
+				}
 			}
 		}
 
