@@ -109,11 +109,11 @@ namespace IXVEVO.Manageability.Core.DriverPack
             {
                 var name = (string)result.Cva?.SoftwareTitle;
                 // Commas in the title become spaces rather than being quoted, so the title cannot
-                // add columns. A result with no Cva leaves name null here and Replace throws.
-                name = name.Replace(',', ' ');
+                // add columns. A result with no Cva leaves name, version and category empty.
+                name = name?.Replace(',', ' ');
                 // The category has commas replaced, the version is quoted only if it holds a
                 // comma.
-                writer.WriteLine($",,Selected,{result.GetId().Replace(Constants.SoftPaqPrefix, "")},{name},{EscapeForCsv(result.Cva.General.VendorVersion)},{result.Cva.General.Category.Replace(',',' ')}");
+                writer.WriteLine($",,Selected,{result.GetId().Replace(Constants.SoftPaqPrefix, "")},{name},{EscapeForCsv(result.Cva?.General.VendorVersion ?? "")},{result.Cva?.General.Category.Replace(',',' ')}");
             }
             writer.WriteLine("");
 
@@ -139,7 +139,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
                 foreach (var path in result.InfPaths)
                 {
                     var name = (string)result.Cva?.SoftwareTitle;
-                    name = name.Replace(',', ' ');
+                    name = name?.Replace(',', ' ');
                     sbPaths.AppendLine($",,Success,{result.GetId().Replace(Constants.SoftPaqPrefix, "")},{name},{EscapeForCsv(result.Cva.General.VendorVersion)},{path}");
                     countDriverPath++;
                 }
