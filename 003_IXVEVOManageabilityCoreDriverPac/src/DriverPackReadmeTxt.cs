@@ -102,8 +102,8 @@ namespace IXVEVO.Manageability.Core.DriverPack
             foreach (var result in results)
             {
                 var name = (string)result.Cva?.SoftwareTitle;
-                name = name.Replace(',', ' ');
-                writer.WriteLine($"[{result.GetId()}] [{name}] [{result.Cva.General.VendorVersion}] [{result.Cva.General.Category}]");
+                name = name?.Replace(',', ' ');
+                writer.WriteLine($"[{result.GetId()}] [{name}] [{result.Cva?.General.VendorVersion}] [{result.Cva?.General.Category}]");
                 writer.WriteLine("");
             }
             writer.WriteLine("");
@@ -117,8 +117,8 @@ namespace IXVEVO.Manageability.Core.DriverPack
             foreach (var result in results)
             {
                 var name = (string)result.Cva?.SoftwareTitle;
-                name = name.Replace(',', ' ');
-                writer.WriteLine($"[{result.GetId()}] [{name}]  [{result.Cva.General.VendorVersion}] [{result.Cva.General.Category}] [{result.StatusDescription}]");
+                name = name?.Replace(',', ' ');
+                writer.WriteLine($"[{result.GetId()}] [{name}]  [{result.Cva?.General.VendorVersion}] [{result.Cva?.General.Category}] [{result.StatusDescription}]");
                 writer.WriteLine("");
             }
             writer.WriteLine("");
@@ -141,7 +141,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
                 foreach (var path in result.InfPaths)
                 {
                     var name = (string)result.Cva?.SoftwareTitle;
-                    name = name.Replace(',', ' ');
+                    name = name?.Replace(',', ' ');
                     writer.WriteLine($"[Success] - [{result.GetId()}] - [{name}]  - [{result.Cva.General.VendorVersion}] - [{result.Cva.General.Category}] - [{result.StatusDescription}] - [{path}]");
                 }
             }

@@ -102,6 +102,27 @@ namespace IXVEVO.Tests.DriverPack
         }
 
         [Fact]
+        public void WritersListAPackageWithoutATitleAndAResultWithoutACva()
+        {
+            string dir = CvaSamples.NewFolder();
+            string cva = Path.Combine(dir, "driver.cva");
+            File.WriteAllLines(cva, new[] { "[Private]", "DPB_Compliant=1", "[General]", "Category=Driver", "VendorVersion=1.0", "[Devices_INFPath]", "W11_INFPath=src" });
+            var untitled = new AnalyzeResult(cva, "W11_22H2");
+            untitled.Analyze();
+            var unparsed = new AnalyzeResult(Path.Combine(dir, "bad.cva"), "W11_22H2") { Status = AnalyzeStatus.CvaParseError };
+            var results = new List<AnalyzeResult> { untitled, unparsed };
+            string readme = Path.Combine(dir, Constants.ReadMeFileName);
+            string csv = Path.Combine(dir, Constants.ContentCsvFileName);
+
+            new DriverPackReadmeTxt(readme).WriteFile("Pack", "W11_22H2", dir, dir, results, 0);
+            new DriverPackContentCsv(csv).WriteFile("Pack", "W11_22H2", dir, dir, results);
+
+            Assert.Contains("[Success] - [] - []  - [1.0] - [Driver] - [Ok] - [src]", File.ReadAllLines(readme));
+            Assert.Contains(",,Selected,,,,", File.ReadAllLines(csv));
+            Assert.Contains(",,Success,,,1.0,src", File.ReadAllLines(csv));
+        }
+
+        [Fact]
         public void TotalSizeCountsWholeKilobytesPerFile()
         {
             string dir = CvaSamples.NewFolder();
