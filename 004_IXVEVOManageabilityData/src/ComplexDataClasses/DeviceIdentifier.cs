@@ -232,7 +232,7 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
 
         public static bool operator ==(DeviceIdentifier deviceId1, DeviceIdentifier deviceId2)
         {
-            return deviceId1?.Equals(deviceId2) ?? false;
+            return deviceId1?.Equals(deviceId2) ?? ReferenceEquals(deviceId2, null);
         }
 
         public static implicit operator DeviceIdentifier(string driverId)
