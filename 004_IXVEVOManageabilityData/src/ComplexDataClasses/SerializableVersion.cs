@@ -384,13 +384,13 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
         }
 
         /// <summary>
-        /// A null left side always gives false, even when the right side is also null.
+        /// A null left side gives true only when the right side is also null.
         /// </summary>
         public static bool operator ==(SerializableVersion version1, SerializableVersion version2)
         {
             if ((object)version1 == null)
             {
-                return false;
+                return (object)version2 == null;
             }
             return version1.Equals(version2);
         }
@@ -413,13 +413,13 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
         }
 
         /// <summary>
-        /// A null left side also gives false here, so null is neither == nor != anything.
+        /// A null left side gives true only when the right side is not null.
         /// </summary>
         public static bool operator !=(SerializableVersion version1, SerializableVersion version2)
         {
             if ((object)version1 == null)
             {
-                return false;
+                return (object)version2 != null;
             }
             return !version1.Equals(version2);
         }
