@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace IXVEVO.Manageability.Data.Models.PlatformListModels
@@ -79,9 +80,14 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
                 && string.Equals(DateLastModified, other.DateLastModified, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(SystemId, other.SystemId, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(SystemFamily, other.SystemFamily, StringComparison.OrdinalIgnoreCase)
-                && Equals(ProductNames, other.ProductNames)
-                && Equals(Oses, other.Oses)
-                && Equals(OsInProgress, other.OsInProgress);
+                && ListsEqual(ProductNames, other.ProductNames)
+                && ListsEqual(Oses, other.Oses)
+                && ListsEqual(OsInProgress, other.OsInProgress);
+        }
+
+        private static bool ListsEqual<T>(List<T> left, List<T> right)
+        {
+            return ReferenceEquals(left, right) || (left != null && right != null && left.SequenceEqual(right));
         }
 
         public override bool Equals(object obj)
@@ -103,13 +109,13 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
         public override int GetHashCode()
         {
             var hashCode = new HashCode();
-            hashCode.Add(DateAdded);
-            hashCode.Add(DateLastModified);
-            hashCode.Add(SystemId);
-            hashCode.Add(SystemFamily);
-            hashCode.Add(ProductNames);
-            hashCode.Add(Oses);
-            hashCode.Add(OsInProgress);
+            hashCode.Add(DateAdded ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(DateLastModified ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(SystemId ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(SystemFamily ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(ProductNames?.Count);
+            hashCode.Add(Oses?.Count);
+            hashCode.Add(OsInProgress?.Count);
             return hashCode.ToHashCode();
         }
 
