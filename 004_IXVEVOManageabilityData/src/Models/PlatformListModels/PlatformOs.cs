@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 
@@ -74,7 +75,7 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
 			       && string.Equals(Id, other.Id, StringComparison.OrdinalIgnoreCase) 
 			       && string.Equals(DateAdded, other.DateAdded, StringComparison.OrdinalIgnoreCase) 
 			       && string.Equals(DateLastModifiedFromXml, other.DateLastModifiedFromXml, StringComparison.OrdinalIgnoreCase) 
-			       && Equals(SupportedProductNames, other.SupportedProductNames);
+			       && ListsEqual(SupportedProductNames, other.SupportedProductNames);
 		}
 
 		public override bool Equals(object obj)
@@ -90,17 +91,30 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
 		public override int GetHashCode()
 		{
 			var hash = new HashCode();
-			hash.Add(OsVersion);
-			hash.Add(OsArchitecture);
-			hash.Add(OsDescription);
-			hash.Add(OsFromCapture);
-			hash.Add(OsReleaseId);
-			hash.Add(OsReleaseIdDisplay);
-			hash.Add(Id);
-			hash.Add(DateAdded);
-			hash.Add(DateLastModifiedFromXml);
-			hash.Add(SupportedProductNames);
+			hash.Add(OsVersion ?? "", StringComparer.OrdinalIgnoreCase);
+			hash.Add(OsArchitecture ?? "", StringComparer.OrdinalIgnoreCase);
+			hash.Add(OsDescription ?? "", StringComparer.OrdinalIgnoreCase);
+			hash.Add(OsFromCapture ?? "", StringComparer.OrdinalIgnoreCase);
+			hash.Add(OsReleaseId ?? "", StringComparer.OrdinalIgnoreCase);
+			hash.Add(OsReleaseIdDisplay ?? "", StringComparer.OrdinalIgnoreCase);
+			hash.Add(Id ?? "", StringComparer.OrdinalIgnoreCase);
+			hash.Add(DateAdded ?? "", StringComparer.OrdinalIgnoreCase);
+			hash.Add(DateLastModifiedFromXml ?? "", StringComparer.OrdinalIgnoreCase);
+			if (SupportedProductNames != null)
+			{
+				foreach (var name in SupportedProductNames)
+				{
+					hash.Add(name, StringComparer.OrdinalIgnoreCase);
+				}
+			}
 			return hash.ToHashCode();
+		}
+
+		private static bool ListsEqual(List<string> left, List<string> right)
+		{
+			if (ReferenceEquals(left, right)) return true;
+			if (left == null || right == null) return false;
+			return left.SequenceEqual(right, StringComparer.OrdinalIgnoreCase);
 		}
 
 		public static bool operator ==(PlatformOs left, PlatformOs right)
