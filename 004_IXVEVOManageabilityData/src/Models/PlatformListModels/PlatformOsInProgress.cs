@@ -103,13 +103,13 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
             // DateLastModifiedFromXml is left out of the hash. Leaving a field out keeps entries
             // that are equal hashing equal, at the cost of more collisions.
             var hashCode = new HashCode();
-            hashCode.Add(OsVersion);
-            hashCode.Add(OsArchitecture);
-            hashCode.Add(OsDescription);
-            hashCode.Add(OsFromCapture);
-            hashCode.Add(OsReleaseId);
-            hashCode.Add(Id);
-            hashCode.Add(DateAdded);
+            hashCode.Add(OsVersion ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(OsArchitecture ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(OsDescription ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(OsFromCapture ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(OsReleaseId ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(Id ?? "", StringComparer.OrdinalIgnoreCase);
+            hashCode.Add(DateAdded ?? "", StringComparer.OrdinalIgnoreCase);
             return hashCode.ToHashCode();
         }
 
