@@ -77,7 +77,10 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
         public override int GetHashCode()
         {
             // Combines the same three members that Equals compares.
-            return HashCode.Combine(Id, DriverPackBuildCompliant, Name);
+            return HashCode.Combine(
+                Id == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Id),
+                DriverPackBuildCompliant,
+                Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Name));
         }
 
         public static bool operator ==(PlatformProductName left, PlatformProductName right)
