@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
@@ -45,9 +46,13 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
                 return true;
             }
 
-            // Both lists are compared with the static Equals, which checks null first and then
-            // calls the list's own Equals.
-            return Equals(OsRaw, other.OsRaw) && Equals(Oses, other.Oses);
+            // Both lists are compared item by item, in order, after checking for null.
+            return ListsEqual(OsRaw, other.OsRaw) && ListsEqual(Oses, other.Oses);
+        }
+
+        private static bool ListsEqual(List<string> left, List<string> right)
+        {
+            return ReferenceEquals(left, right) || (left != null && right != null && left.SequenceEqual(right));
         }
 
         public override bool Equals(object obj)
@@ -68,7 +73,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
         public override int GetHashCode()
         {
             // Uses HashCode.Combine over the same two members that Equals compares.
-            return HashCode.Combine(OsRaw, Oses);
+            return HashCode.Combine(OsRaw?.Count, Oses?.Count);
         }
 
         public static bool operator ==(OperatingSystemsReferenceCds left, OperatingSystemsReferenceCds right)
