@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
@@ -51,7 +52,22 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
 
             // Two catalogs count as equal only if they also carry the same file name, ignoring
             // case.
-            return Equals(Documents, other.Documents) && string.Equals(FileName, other.FileName, StringComparison.OrdinalIgnoreCase);
+            return DocumentsEqual(Documents, other.Documents) && string.Equals(FileName, other.FileName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static bool DocumentsEqual(List<DocReferenceCds> left, List<DocReferenceCds> right)
+        {
+            if (ReferenceEquals(left, right))
+            {
+                return true;
+            }
+
+            if (left is null || right is null)
+            {
+                return false;
+            }
+
+            return left.SequenceEqual(right);
         }
 
         public override bool Equals(object obj)
@@ -72,7 +88,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
         public override int GetHashCode()
         {
             var hashCode = new HashCode();
-            hashCode.Add(Documents);
+            hashCode.Add(Documents?.Count);
             // The same case-insensitive comparer as Equals is used, so names that differ only by
             // case hash alike.
             hashCode.Add(FileName, StringComparer.OrdinalIgnoreCase);
