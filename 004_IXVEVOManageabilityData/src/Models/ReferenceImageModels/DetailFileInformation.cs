@@ -74,10 +74,25 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         }
         
         /// <summary>
-        /// Combines list references, so lists with equal contents but separate instances usually
-        /// hash differently.
+        /// Combines the element hashes of both lists, so lists with equal contents hash alike.
         /// </summary>
-        public override int GetHashCode() => HashCode.Combine(FileDetails, BiosDetails);
+        public override int GetHashCode() => HashCode.Combine(ListHash(FileDetails), ListHash(BiosDetails));
+
+        private static int ListHash<T>(List<T>? list)
+        {
+            if (list == null)
+            {
+                return 0;
+            }
+
+            var hash = new HashCode();
+            foreach (var item in list)
+            {
+                hash.Add(item);
+            }
+
+            return hash.ToHashCode();
+        }
         
         private string DebuggerDisplay => $"DetailFileInformation - {this}";
         
