@@ -198,13 +198,13 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
                 ClassName == other.ClassName && 
                 ClassDesc == other.ClassDesc && 
                 FriendlyName == other.FriendlyName && 
-                DeviceId!.DeviceId!.Equals(other.DeviceId!.DeviceId) && 
-                HardwareId!.DeviceId!.Equals(other.HardwareId!.DeviceId) && 
+                string.Equals(DeviceId?.DeviceId, other.DeviceId?.DeviceId) && 
+                string.Equals(HardwareId?.DeviceId, other.HardwareId?.DeviceId) && 
                 Offline == other.Offline && 
                 Manufacturer == other.Manufacturer && 
                 DriverProvider == other.DriverProvider && 
                 DriverDate == other.DriverDate && 
-                DriverVersion!.Equals(other.DriverVersion) && 
+                Equals(DriverVersion, other.DriverVersion) && 
                 Flags == other.Flags && 
                 SignedFor == other.SignedFor;
         }
@@ -228,9 +228,9 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 
         public static bool operator ==(Device? left, Device? right)
         {
-            // Yields false when both sides are null, so a == null is never true; compare to null
-            // with is null instead.
-            return left.IsNotNull<Device>() && right.IsNotNull<Device>() && left!.Equals(right);
+            // Yields true when both sides are null, and false when only one side is null.
+            return (left is null && right is null) ||
+                (left.IsNotNull<Device>() && right.IsNotNull<Device>() && left!.Equals(right));
         }
 
         public static bool operator !=(Device? left, Device? right)
