@@ -68,12 +68,12 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             }
 
             // Strings compare case-insensitively, while DeviceId and DriverVersion use their own
-            // Equals; DeviceId and DriverVersion must be non-null on this instance or this throws.
+            // Equals; a null DeviceId or DriverVersion matches only a null one.
             return string.Equals(FriendlyName, other.FriendlyName, StringComparison.OrdinalIgnoreCase)
-                   && DeviceId!.Equals(other.DeviceId)
+                   && Equals(DeviceId, other.DeviceId)
                    && string.Equals(ExtensionId, other.ExtensionId, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(CatalogFile, other.CatalogFile, StringComparison.OrdinalIgnoreCase)
-                   && DriverVersion!.Equals(other.DriverVersion)
+                   && Equals(DriverVersion, other.DriverVersion)
                    && string.Equals(DriverDate, other.DriverDate, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(DriverProvider, other.DriverProvider, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(ExtensionInfo, other.ExtensionInfo, StringComparison.OrdinalIgnoreCase);
@@ -140,7 +140,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 
             // Orders only by the inner device id, so two extensions for the same device compare as
             // 0 while Equals can still return false; sorting keeps no defined order among them.
-            return string.Compare(DeviceId!.DeviceId, other.DeviceId!.DeviceId, StringComparison.OrdinalIgnoreCase);
+            return string.Compare(DeviceId?.DeviceId, other.DeviceId?.DeviceId, StringComparison.OrdinalIgnoreCase);
         }
 
         public int CompareTo(object? obj)
