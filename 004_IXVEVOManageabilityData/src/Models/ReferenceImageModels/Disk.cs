@@ -94,8 +94,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 
         /// <summary>
         /// Partitions is compared in list order, so the same partitions in a different order make
-        /// the disks unequal. A null Partitions on this side throws, and a null on the other side
-        /// only.
+        /// the disks unequal. A null Partitions equals only another null Partitions.
         /// </summary>
         public bool Equals(Disk other)
         {
@@ -108,7 +107,8 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
                 string.Equals(Trim, other.Trim, StringComparison.OrdinalIgnoreCase) &&
                 string.Equals(PartitionStyle, other.PartitionStyle, StringComparison.OrdinalIgnoreCase) &&
                 string.Equals(Size, other.Size, StringComparison.OrdinalIgnoreCase) &&
-                Partitions.SequenceEqual(other.Partitions);
+                (ReferenceEquals(Partitions, other.Partitions) ||
+                 (Partitions != null && other.Partitions != null && Partitions.SequenceEqual(other.Partitions)));
         }
 
         public override bool Equals(object obj)
@@ -119,8 +119,8 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         }
 
         /// <summary>
-        /// Partitions is added by reference, so two equal disks holding separate list instances can
-        /// hash differently. Equal disks can land in different buckets of a hash set or dictionary.
+        /// Only the partition count is added, so two equal disks holding separate list instances
+        /// hash alike. Equal disks land in the same bucket of a hash set or dictionary.
         /// </summary>
         public override int GetHashCode()
         {
@@ -131,7 +131,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             hashCode.Add(Trim, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(PartitionStyle, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(Size, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(Partitions);
+            hashCode.Add(Partitions?.Count);
             return hashCode.ToHashCode();
         }
 
