@@ -36,13 +36,19 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 
         /// <summary>
         /// Both lists are compared in order, so the same volumes listed differently make the
-        /// instances unequal. A null list on this side throws.
+        /// instances unequal. A null list equals only a null list.
         /// </summary>
         public bool Equals(EncryptedVolume other)
         {
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
-            return BitLockerDriveEncryptions.SequenceEqual(other.BitLockerDriveEncryptions) && WinMagic.SequenceEqual(other.WinMagic);
+            return ListsEqual(BitLockerDriveEncryptions, other.BitLockerDriveEncryptions) && ListsEqual(WinMagic, other.WinMagic);
+        }
+
+        private static bool ListsEqual<T>(List<T> left, List<T> right)
+        {
+            if (ReferenceEquals(left, right)) return true;
+            return left != null && right != null && left.SequenceEqual(right);
         }
 
         public override bool Equals(object obj)
@@ -53,12 +59,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         }
 
         /// <summary>
-        /// The lists are combined by reference, so equal instances with separate lists usually hash
-        /// differently.
+        /// The list counts are combined, so equal instances with separate lists hash the same.
         /// </summary>
         public override int GetHashCode()
         {
-            return HashCode.Combine(BitLockerDriveEncryptions, WinMagic);
+            return HashCode.Combine(BitLockerDriveEncryptions?.Count ?? -1, WinMagic?.Count ?? -1);
         }
 
         public static bool operator ==(EncryptedVolume left, EncryptedVolume right)
