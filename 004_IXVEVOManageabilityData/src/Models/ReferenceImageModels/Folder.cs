@@ -57,13 +57,14 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         }
 
         /// <summary>
-        /// Files is compared in list order. A null Files on this side throws.
+        /// Files is compared in list order. A null Files equals only a null Files.
         /// </summary>
         public bool Equals(Folder other)
         {
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
-            return string.Equals(Path, other.Path, StringComparison.OrdinalIgnoreCase) && Files.SequenceEqual(other.Files);
+            return string.Equals(Path, other.Path, StringComparison.OrdinalIgnoreCase)
+                && (ReferenceEquals(Files, other.Files) || (Files != null && other.Files != null && Files.SequenceEqual(other.Files)));
         }
 
         public override bool Equals(object obj)
@@ -74,14 +75,15 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         }
 
         /// <summary>
-        /// Files is hashed by reference, so equal folders with separate lists usually hash
-        /// differently.
+        /// Files is hashed by its contents in list order, matching the equality check.
         /// </summary>
         public override int GetHashCode()
         {
             var hashCode = new HashCode();
             hashCode.Add(Path, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(Files);
+            if (Files != null)
+                foreach (var file in Files)
+                    hashCode.Add(file);
             return hashCode.ToHashCode();
         }
 
