@@ -100,15 +100,32 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             // Lists are compared element by element in order. The same items in a different order
             // make two snapshots unequal. Each element is compared by its own Equals, so equality
             // depends on those types comparing by value.
-            return System.Equals(other.System)
-                   && AntiVirus.SequenceEqual(other.AntiVirus)
-                   && AntiSpyware.SequenceEqual(other.AntiSpyware)
-                   && Firewall.SequenceEqual(other.Firewall)
-                   && SecureBoot.Equals(other.SecureBoot)
-                   && SoftwareInstalled.SequenceEqual(other.SoftwareInstalled)
-                   && UwpApp.Equals(other.UwpApp)
-                   && Qfe.SequenceEqual(other.Qfe)
-                   && DotNetFramework.SequenceEqual(other.DotNetFramework);
+            return EqualityComparer<System>.Default.Equals(System, other.System)
+                   && ListEquals(AntiVirus, other.AntiVirus)
+                   && ListEquals(AntiSpyware, other.AntiSpyware)
+                   && ListEquals(Firewall, other.Firewall)
+                   && EqualityComparer<SecureBoot>.Default.Equals(SecureBoot, other.SecureBoot)
+                   && ListEquals(SoftwareInstalled, other.SoftwareInstalled)
+                   && EqualityComparer<UwpApplications>.Default.Equals(UwpApp, other.UwpApp)
+                   && ListEquals(Qfe, other.Qfe)
+                   && ListEquals(DotNetFramework, other.DotNetFramework);
+        }
+
+        private static bool ListEquals<T>(List<T> left, List<T> right)
+        {
+            if (left is null || right is null)
+                return ReferenceEquals(left, right);
+            return left.SequenceEqual(right);
+        }
+
+        private static int ListHash<T>(List<T> list)
+        {
+            if (list is null)
+                return 0;
+            var hashCode = new HashCode();
+            foreach (var item in list)
+                hashCode.Add(item);
+            return hashCode.ToHashCode();
         }
 
         public override bool Equals(object obj)
@@ -128,14 +145,14 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         {
             var hashCode = new HashCode();
             hashCode.Add(System);
-            hashCode.Add(AntiVirus);
-            hashCode.Add(AntiSpyware);
-            hashCode.Add(Firewall);
+            hashCode.Add(ListHash(AntiVirus));
+            hashCode.Add(ListHash(AntiSpyware));
+            hashCode.Add(ListHash(Firewall));
             hashCode.Add(SecureBoot);
-            hashCode.Add(SoftwareInstalled);
+            hashCode.Add(ListHash(SoftwareInstalled));
             hashCode.Add(UwpApp);
-            hashCode.Add(Qfe);
-            hashCode.Add(DotNetFramework);
+            hashCode.Add(ListHash(Qfe));
+            hashCode.Add(ListHash(DotNetFramework));
             return hashCode.ToHashCode();
         }
 
@@ -226,11 +243,11 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
                    && string.Equals(IsEnabled, other.IsEnabled, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(IsOwned, other.IsOwned, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(SpecVersion, other.SpecVersion, StringComparison.OrdinalIgnoreCase)
-                   && ManufacturerVersion.Equals(other.ManufacturerVersion)
+                   && EqualityComparer<SerializableVersion>.Default.Equals(ManufacturerVersion, other.ManufacturerVersion)
                    && string.Equals(ManufacturerVersionInfo, other.ManufacturerVersionInfo, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(ManufacturerId, other.ManufacturerId, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(PhysicalPresenceVersionInfo, other.PhysicalPresenceVersionInfo, StringComparison.OrdinalIgnoreCase)
-                   && FirmwareVersion.Equals(other.FirmwareVersion);
+                   && EqualityComparer<SerializableVersion>.Default.Equals(FirmwareVersion, other.FirmwareVersion);
         }
 
         public override bool Equals(object obj)
