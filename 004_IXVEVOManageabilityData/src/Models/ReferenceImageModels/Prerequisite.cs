@@ -55,10 +55,16 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         {
             HashCode hashAssembler = new HashCode();
 
-            // The list is hashed by reference, not by content. Two Prerequisite objects that
-            // Equals reports as equal can still hash differently when they hold separate list
+            // The list is hashed by content, entry by entry in order, so Prerequisite objects
+            // that Equals reports as equal hash the same even with separate list
             // instances.
-            hashAssembler.Add(this.Prerequisites);
+            if (this.Prerequisites != null)
+            {
+                foreach (string prerequisite in this.Prerequisites)
+                {
+                    hashAssembler.Add(prerequisite);
+                }
+            }
             hashAssembler.Add(this.Count, StringComparer.OrdinalIgnoreCase);
 
             return hashAssembler.ToHashCode();
