@@ -88,7 +88,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             }
 
             return string.Equals(Name, other.Name, StringComparison.OrdinalIgnoreCase) 
-                && Certificates.SequenceEqual(other.Certificates);
+                && (ReferenceEquals(Certificates, other.Certificates) || (Certificates != null && other.Certificates != null && Certificates.SequenceEqual(other.Certificates)));
         }
 
         public override bool Equals(object obj)
@@ -105,13 +105,13 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         }
 
         /// <summary>
-        /// Certificates is added to the hash as the list object itself, not as its items.
+        /// Certificates is added to the hash item by item, in order.
         /// </summary>
         public override int GetHashCode()
         {
             var hashTool = new HashCode();
             hashTool.Add(Name, StringComparer.OrdinalIgnoreCase);
-            hashTool.Add(Certificates);
+            foreach (var cert in Certificates ?? Enumerable.Empty<Certificate>()) hashTool.Add(cert);
             return hashTool.ToHashCode();
         }
 
