@@ -290,7 +290,9 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             hashCode.Add(SupportedOs ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(Description ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(ContentTypes ?? string.Empty, StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(Contents);
+            if (Contents != null)
+                foreach (var item in Contents)
+                    hashCode.Add(item);
             hashCode.Add(DetailFileInformation);
 
             return hashCode.ToHashCode();
