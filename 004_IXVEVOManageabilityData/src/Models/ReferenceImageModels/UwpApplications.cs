@@ -80,7 +80,9 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 			var hashCode = new HashCode();
 			hashCode.Add(OemId ?? string.Empty, StringComparer.OrdinalIgnoreCase);
 			hashCode.Add(ScmId ?? string.Empty, StringComparer.OrdinalIgnoreCase);
-			hashCode.Add(UwpApps);
+			if (UwpApps != null)
+				foreach (var app in UwpApps)
+					hashCode.Add(app);
 
 			return hashCode.ToHashCode();
 		}
