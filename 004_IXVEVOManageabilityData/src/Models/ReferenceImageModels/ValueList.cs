@@ -74,7 +74,8 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 		public override int GetHashCode()
 		{
 			var hashCode = new HashCode();
-			hashCode.Add(Values);
+			foreach (var value in Values ?? Enumerable.Empty<string>())
+				hashCode.Add(value);
 			hashCode.Add(Count ?? string.Empty, StringComparer.OrdinalIgnoreCase);
 			return hashCode.ToHashCode();
 		}
