@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace IXVEVO.Manageability.Data.Models.SdmProductModel
@@ -38,7 +39,8 @@ namespace IXVEVO.Manageability.Data.Models.SdmProductModel
                 return true;
             }
 
-            return Equals(Softpaqs, other.Softpaqs)
+            return (ReferenceEquals(Softpaqs, other.Softpaqs)
+                    || (Softpaqs != null && other.Softpaqs != null && Softpaqs.SequenceEqual(other.Softpaqs)))
                    && Id == other.Id;
         }
 
@@ -59,7 +61,7 @@ namespace IXVEVO.Manageability.Data.Models.SdmProductModel
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(Softpaqs, Id);
+            return HashCode.Combine(Id);
         }
 
         public static bool operator ==(Language left, Language right)
