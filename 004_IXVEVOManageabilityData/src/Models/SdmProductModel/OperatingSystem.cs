@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace IXVEVO.Manageability.Data.Models.SdmProductModel
@@ -41,7 +42,8 @@ namespace IXVEVO.Manageability.Data.Models.SdmProductModel
                 return true;
             }
 
-            return Languages.Equals(other.Languages)
+            return (ReferenceEquals(Languages, other.Languages)
+                    || (Languages != null && other.Languages != null && Languages.SequenceEqual(other.Languages)))
                    && Id == other.Id;
         }
 
@@ -62,7 +64,7 @@ namespace IXVEVO.Manageability.Data.Models.SdmProductModel
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(Languages, Id);
+            return HashCode.Combine(Languages?.Count, Id);
         }
 
         public static bool operator ==(OperatingSystem left, OperatingSystem right)
