@@ -89,6 +89,16 @@ namespace IXVEVO.Manageability.Data.Models.SpInfoModels
         /// </summary>
         public bool Equals(SoftpaqInfoInf other)
         {
+            if (other is null)
+            {
+                return false;
+            }
+
+            if (ReferenceEquals(this, other))
+            {
+                return true;
+            }
+
             return   string.Equals(InternalInf, other.InternalInf, StringComparison.OrdinalIgnoreCase)
                 &&   string.Equals(FilePath, other.FilePath, StringComparison.OrdinalIgnoreCase)
                 &&   string.Equals(Class, other.Class, StringComparison.OrdinalIgnoreCase)
@@ -128,7 +138,6 @@ namespace IXVEVO.Manageability.Data.Models.SpInfoModels
             hash.Add(Provider, StringComparer.OrdinalIgnoreCase);
             hash.Add(DriverDate, StringComparer.OrdinalIgnoreCase);
             hash.Add(DriverVersion, StringComparer.OrdinalIgnoreCase);
-            hash.Add(UnsupportedOses);
             return hash.ToHashCode();
         }
 
