@@ -71,7 +71,7 @@ namespace IXVEVO.Manageability.Data.Models.SpInfoModels
 
         public override int GetHashCode()
         {
-            return StringComparer.OrdinalIgnoreCase.GetHashCode(InfPath);
+            return InfPath == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(InfPath);
         }
 
         public static bool operator ==(SoftpaqInfoInfPath left, SoftpaqInfoInfPath right)
