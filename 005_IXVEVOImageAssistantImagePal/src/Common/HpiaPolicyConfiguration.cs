@@ -252,7 +252,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         {
                             try
                             {
-                                Uri u = new Uri(config.ProxyURL);
+                                Uri u = new Uri(config.ProxyURL.Contains("://") ? config.ProxyURL : "http://" + config.ProxyURL);
                                 config.ProxyDomain = u.Host;
                                 config.ProxyPort = !string.IsNullOrEmpty(explicitPort) ? explicitPort : u.Port.ToString();
                             }
@@ -736,7 +736,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             // Silent flag follows UIBehavior
             if (!string.IsNullOrEmpty(config.UIBehavior))
             {
-                Properties.Settings.Default.Silent = config.UIBehavior.Equals(UI_SILENT, StringComparison.OrdinalIgnoreCase);
+                Properties.Settings.Default.Silent = config.UIBehavior.Equals(UI_SILENT, StringComparison.OrdinalIgnoreCase) || !string.IsNullOrEmpty(config.OfflineMode);
             }
 
             // SoftPaq folders / options
