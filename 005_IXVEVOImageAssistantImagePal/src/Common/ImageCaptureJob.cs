@@ -131,6 +131,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 
                     if (pipeStreamReader != null)
                     {
+                        while (!WorkEventArgs.Cancel && (strLine = pipeStreamReader.ReadLine()) != null)
+                        {
+                            if (strLine.Length > 0)
+                            {
+                                _OutXML.AppendLine(strLine);
+                            }
+                        }
                         pipeStreamReader.Close();
                         pipeStreamReader.Dispose();
                         pipeStreamReader = null;
