@@ -126,10 +126,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 
             if (NewPwdFileName.IsNotNull())
             {
-                // A missing new password clears the file name but leaves result unchanged.
+                // A missing new password clears the file name and marks the result as failed.
                 if (!HasNewPassword)
                 {
                     NewPwdFileName = null;
+                    result = false;
                     Logger.Default.WriteLine("ERROR: New BIOS password not provided. New BIOS password file will not be created.");
                 }
                 else
