@@ -163,6 +163,20 @@ namespace IXVEVO.Tests.ImagePal
         }
 
         [Fact]
+        public void DevicesOfAReferenceWithoutADeviceTableAreInTheTargetOnly()
+        {
+            var reader = new TRDevices();
+            bool ok = reader.Compare(
+                Config("<Devices><Device><ClassGuid>{4d36e972-e325-11ce-bfc1-08002be10318}</ClassGuid><ClassName>Net</ClassName><ClassDesc>Network adapters</ClassDesc><FriendlyName>Ethernet</FriendlyName>" +
+                       "<DeviceId>PCI\\VEN_8086&amp;DEV_15F3</DeviceId><HardwareId>PCI\\VEN_8086&amp;DEV_15F3</HardwareId><Manufacturer>Intel</Manufacturer><DriverProvider>Intel</DriverProvider><DriverDate>2024-01-01</DriverDate><DriverVersion>1.0</DriverVersion></Device></Devices>"),
+                Config("<SystemInfo/>"),
+                out string error, out _);
+
+            Assert.True(ok, error);
+            Assert.Equal(CompareResultType.InTargetOnly, Result(Row(reader, TRDevices.COL_DEVICEID, "PCI\\VEN_8086&DEV_15F3")));
+        }
+
+        [Fact]
         public void BrokenReferenceIsReportedAgainstTheReference()
         {
             var reader = new TRQFEs();

@@ -185,6 +185,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             // never be stricter than the final comparison, or valid matches are lost before they
             // are checked.
             foundAt = -1;
+            if (dvSearchIn == null) return false;
             // The id is shortened with ignoreEnumerator set to true, so the LIKE pattern carries
             // no bus prefix. For example, "PCI\VEN_8086&DEV_282A" becomes the pattern
             // '%VEN_8086&DEV_282A%'. That pattern also catches base rows stored without the "PCI\"
