@@ -361,13 +361,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         var chainStatuses = certChain.ChainStatus;
                         if (chainStatuses != null)
                         {
+                            _status = chainStatuses.Any(s => s.Status == X509ChainStatusFlags.OfflineRevocation);
                             foreach (X509ChainStatus chainStatus in chainStatuses)
                             {
                                 // Only a failure caused by OfflineRevocation is forgiven; any
                                 // other chain error still returns false.
-                                if (chainStatus.Status == X509ChainStatusFlags.OfflineRevocation)
+                                if ((chainStatus.Status & ~(X509ChainStatusFlags.OfflineRevocation | X509ChainStatusFlags.RevocationStatusUnknown)) != 0)
                                 {
-                                    _status = true;
+                                    _status = false;
                                     break;
                                 }
                             }
