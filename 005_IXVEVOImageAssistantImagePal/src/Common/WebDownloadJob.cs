@@ -788,6 +788,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             }
 
             log.Verbose($"SendAnalytics {builder}");
+            var hadConnection = _hasConnection;
             int n = 0, m = 6;
             while (n < m && !CheckInternet(builder.ToString(), out ErrorEnum errorEnum, false))
             {
@@ -797,6 +798,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             if(n >= m)
             {
                 log.Verbose($"Unable to send Analytics for {builder}");
+                _hasConnection = hadConnection;
             }
         }
 
