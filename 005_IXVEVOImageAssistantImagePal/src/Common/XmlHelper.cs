@@ -205,7 +205,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 
         public static string RemoveInvalidChars(string xmlString)
         {
-            return Regex.Replace(xmlString, @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\u10000-\u10FFFF]", "");
+            return Regex.Replace(xmlString, @"[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]|[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]", "");
         }
 
         public static StringBuilder RemoveInvalidChars(StringBuilder xmlStringBuilder)
