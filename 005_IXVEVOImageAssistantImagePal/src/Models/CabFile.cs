@@ -43,6 +43,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
                 _tempDirectory ??= Path.GetTempPath().ToDirectoryInfo().PathCombineDirectory(Path.GetRandomFileName());
                 _tempDirectory.EnsureDirectoryExists();
 
+                if (CabStream.CanSeek)
+                {
+                    CabStream.Position = CabStreamOffset;
+                }
+
                 using var unpack = CompressionStream.Unpack(CabStream);
                 unpack.ExtractFiles(_tempDirectory.FullName);
 
