@@ -124,7 +124,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Reports
             int row = 0;
 
             // sort solutions by TheRecommendation.InstallSequence, descending
-            foreach (var sol in solutions.OrderByDescending(i => i.TheRecommendation.InstallSequence))
+            foreach (var sol in solutions.OrderByDescending(i => i.TheRecommendation?.InstallSequence))
             {
                 // Ids are compared upper-cased, so "sp123" and "SP123" produce a single row; a
                 // solution with an empty Id is never listed.
