@@ -588,10 +588,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
                 foreach (var product in products)
                 {
-                    // First throws if there is no product with this ProductID; the catch then logs
-                    // the error and stops the sync for the remaining products. The null check
-                    // below never fires.
-                    var spi = SupportedProductList.First(pi => pi.ProductID == product.ProductID);
+                    // A saved product with no match by ProductID in the supported list is skipped,
+                    // so the sync goes on for the remaining products.
+                    var spi = SupportedProductList.FirstOrDefault(pi => pi.ProductID == product.ProductID);
+                    if (spi is null) continue;
                     if (spi is not null)
                     {
                         product.Name = spi.Name;
