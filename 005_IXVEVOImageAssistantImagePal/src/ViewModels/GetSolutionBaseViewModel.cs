@@ -196,8 +196,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             if (IsBiosAdminCurrentPasswordNeeded || IsBiosAdminNewPasswordNeeded)
             {
                 // In silent or noninteractive mode the empty-password check is skipped entirely.
-                // The check itself only logs exit code 8201, and execution continues to build the
-                // passwords.
+                // The check logs exit code 8201 and returns before the passwords are built, so the
+                // dialog stays open.
                 if (!Properties.Settings.Default.Silent && !Properties.Settings.Default.Noninteractive)
                 {
                     // A null SecureString and a zero-length one both count as empty.
@@ -206,6 +206,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     if ((IsBiosAdminCurrentPasswordNeeded && currentPasswordEmpty) || (IsBiosAdminNewPasswordNeeded && newPasswordEmpty))
                     {
                         Logger.Default.WriteLine("Exiting with exit code: {0}", 8201);
+                        return;
                     }
                 }
             }
