@@ -715,7 +715,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// <param name="category">The category.</param>
         /// <returns><c>true</c> if the specified category is a match; otherwise, <c>false</c>.</returns>
         public bool IsCategoryMatch(RecommendationCategory category) {
-            return RecommendationCategoryMethods.CvaCategoryToRecommendationCategory(Solutions.GetSolution(this).Info.Category).Equals(category);
+            Solution sol = Solutions.GetSolution(this);
+            if (sol == null) {
+                return false;
+            }
+            return RecommendationCategoryMethods.CvaCategoryToRecommendationCategory(sol.Info.Category).Equals(category);
         }
         #endregion
 
