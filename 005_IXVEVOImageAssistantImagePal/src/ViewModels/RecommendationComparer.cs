@@ -34,20 +34,21 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// <param name="y">The second object to compare.</param>
         /// <returns>0 if x and y are equal, less than 0 if x is less than y, or greater than 0 if x is greater than y.</returns>
         public int Compare(Recommendation x, Recommendation y) {
+            // A null item or a null link text sorts first.
+            if (x?.SolutionUriText == null || y?.SolutionUriText == null) {
+                // Return less than, equal or greater than
+                return (x?.SolutionUriText == null ? 0 : 1) - (y?.SolutionUriText == null ? 0 : 1);
+            }
+
             // Items that are equal under this comparer's flags sort as equal, even if their
             // SolutionUriText differs in surrounding spaces.
             if (Equals(x, y)) {
                 return 0;
             }
 
-            // A null item or a null link text sorts first.
-            if (x?.SolutionUriText == null) {
-                // Return less than
-                return -1;
-            }
-            // Ordinal comparison of the untrimmed text, so the order is case-sensitive and does
+            // Ordinal comparison of the trimmed text, so the order is case-sensitive and does
             // not depend on culture.
-            return y == null ? 1 : string.Compare(x.SolutionUriText, y.SolutionUriText, System.StringComparison.Ordinal);
+            return string.Compare(x.SolutionUriText.Trim(), y.SolutionUriText.Trim(), System.StringComparison.Ordinal);
         }
 
         /// <summary>
