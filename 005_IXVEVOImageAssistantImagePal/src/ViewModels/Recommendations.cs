@@ -216,7 +216,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                         if (recommendationType.IsUpdate())
                         {
                             // UpdateCritical shows RedX and any other update shows YellowBang.
-                            // Only YellowBang items are reached by CheckCritical.
+                            // Only RedX items are reached by CheckCritical.
                             r.ImageId = recommendationType == RecommendationType.UpdateCritical ? CompareResultType.RedX : CompareResultType.YellowBang;
                             r.Comments = recommendationType == RecommendationType.UpdateCritical ? Strings.HP_UPDATE_CRITICAL : Strings.HP_UPDATE_RECOMMENDED;
                             OnNewRecommendation(r, recommendationType);
@@ -525,16 +525,16 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
             if (!check.HasValue)
             {
-                // Only YellowBang items are touched, so RedX (critical) items keep their own
+                // Only RedX (critical) items are touched, so other items keep their own
                 // selection state. A null categories array matches every category.
                 Items.
-                  Where(r => (IncludeInRecommendations(r) && r.ImageId == CompareResultType.YellowBang && (categories == null || categories.Contains(r.CategoryInt)))).
+                  Where(r => (IncludeInRecommendations(r) && r.ImageId == CompareResultType.RedX && (categories == null || categories.Contains(r.CategoryInt)))).
                   ToList().
                   ForEach(r => { if (r.IsSelected == true) { isChecked = true; } });
             }
 
             Items.
-                Where(r => (IncludeInRecommendations(r) && r.ImageId == CompareResultType.YellowBang && (categories == null || categories.Contains(r.CategoryInt)))).
+                Where(r => (IncludeInRecommendations(r) && r.ImageId == CompareResultType.RedX && (categories == null || categories.Contains(r.CategoryInt)))).
                 ToList().
                 ForEach(r => r.IsSelected = isChecked);
         }
