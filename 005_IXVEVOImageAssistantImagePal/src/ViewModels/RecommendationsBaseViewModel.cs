@@ -254,9 +254,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         {
             IsSelected = true;
 
-            // Items.Count is read before the null check below, so a null Items throws here rather
-            // than returning false.
-            Logger.Default.Verbose(string.Format("HandleSilentOperations Recommendations {0}", Recommendations.Items.Count));
+            // Items.Count is read before the null check below, so a null Items logs an empty count
+            // and then returns false.
+            Logger.Default.Verbose(string.Format("HandleSilentOperations Recommendations {0}", Recommendations.Items?.Count));
 
             if (Recommendations.Items == null || Recommendations.Items.Count < 1)
             {
