@@ -1,3 +1,4 @@
+using IXVEVO.Common.Utilities;
 using IXVEVO.ImageAssistant.ImagePal.Common;
 using static IXVEVO.ImageAssistant.ImagePal.Common.KnowledgeBase;
 using IXVEVO.ImageAssistant.ImagePal.Common.TR;
@@ -407,7 +408,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 				}
 			}
 
-			if (File.Exists(installCmd) && !string.IsNullOrEmpty(installCmdSha256))
+			if (File.Exists(installCmd) && !string.IsNullOrEmpty(installCmdSha256) && installCmdSha256.Equals(CryptographyHelper.GetSHA256Hash(installCmd), StringComparison.OrdinalIgnoreCase))
 			{
 				using (Process process = new Process())
 				{
@@ -606,7 +607,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 					}
 					isEndQuotation = false;
 				}
-				else if (cAstr == '"')
+				if (cAstr == '"')
 				{
 					if (!isQuoted)
 					{
