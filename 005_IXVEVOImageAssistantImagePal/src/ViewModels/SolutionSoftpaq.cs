@@ -255,9 +255,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             this.HTMLDownloaded = sol.HTMLDownloaded;
             this.CVASilentInstall = sol.CVASilentInstall;
             this.SoftpaqExtracted = sol.SoftpaqExtracted;
-            // Encoding.Default.GetBytes throws on a null string, so the source must have
-            // InstallCmdSha256 set before this call.
-            byte[] tmpBytes = Encoding.Default.GetBytes(sol.InstallCmdSha256);
+            // A null InstallCmdSha256 on the source is logged as an empty value.
+            byte[] tmpBytes = Encoding.Default.GetBytes(sol.InstallCmdSha256 ?? string.Empty);
             Logger.Default.Verbose($"CopyDownloaded setting InstallCmdSha256 to {tmpBytes.ToReadableString()}.", false);
             this.InstallCmdSha256 = sol.InstallCmdSha256;
             this.UnpackFolderPath = sol.UnpackFolderPath;
@@ -355,8 +354,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             get
             {
                 // Whitespace is stripped before comparing, so "Device - Firmware" matches
-                // "device-firmware". Regex.Replace throws if Category is null.
-                string category = System.Text.RegularExpressions.Regex.Replace(Info.Category, @"\s+", "");
+                // "device-firmware". A null Category is treated as empty.
+                string category = System.Text.RegularExpressions.Regex.Replace(Info.Category ?? string.Empty, @"\s+", "");
 
                 return string.Compare(category, "firmware", StringComparison.OrdinalIgnoreCase) == 0 ||
                        string.Compare(category, "device-firmware", StringComparison.OrdinalIgnoreCase) == 0;
@@ -367,7 +366,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         {
             get
             {
-                string category = System.Text.RegularExpressions.Regex.Replace(Info.Category, @"\s+", "");
+                string category = System.Text.RegularExpressions.Regex.Replace(Info.Category ?? string.Empty, @"\s+", "");
                 // A match needs "dock-" at the very start of the category once whitespace has been
                 // removed, for example "Dock - Firmware".
                 return category.IndexOf("dock-", StringComparison.CurrentCultureIgnoreCase) == 0;
