@@ -183,7 +183,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         public override bool SkipInternetCheck()
         {
             // When specify network path, no check needed
-            return (ReferenceText.IsNotNullOrEmpty() && TargetText.IsNotNullOrEmpty() && !ReferenceText.Contains(Strings.CONFIGURATION_SOURCE_FROM_HP));
+            string reference = GetReferenceText();
+            return (reference.IsNotNullOrEmpty() && TargetText.IsNotNullOrEmpty() && !reference.Contains(Strings.CONFIGURATION_SOURCE_FROM_HP));
         }
 
         /// <summary>
