@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 
@@ -40,11 +41,11 @@ namespace IXVEVO.Manageability.Data.Models.SdmModelCatalog
                 return true;
             }
 
-            // object.Equals on the lists compares references, not contents, so two families loaded
-            // separately are equal only if both lists are null.
+            // The lists are compared item by item, so two families loaded separately with the same
+            // models are equal.
             return
                 this.Name.Equals(other.Name, StringComparison.OrdinalIgnoreCase) &&
-                object.Equals(this.ProductModel, other.ProductModel) &&
+                (this.ProductModel == other.ProductModel || (this.ProductModel != null && other.ProductModel != null && this.ProductModel.SequenceEqual(other.ProductModel))) &&
                 this.Id.Equals(other.Id, StringComparison.OrdinalIgnoreCase);
         }
 
@@ -68,9 +69,8 @@ namespace IXVEVO.Manageability.Data.Models.SdmModelCatalog
             var hashCode = default(HashCode);
 
             hashCode.Add(this.Name, StringComparer.OrdinalIgnoreCase);
-            // Adds the list reference's hash, so the hash agrees with the reference comparison in
-            // Equals.
-            hashCode.Add(this.ProductModel);
+            // Adds the list's count, so the hash agrees with the item comparison in Equals.
+            hashCode.Add(this.ProductModel?.Count);
             hashCode.Add(this.Id, StringComparer.OrdinalIgnoreCase);
             
             return hashCode.ToHashCode();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 
@@ -39,11 +40,11 @@ namespace IXVEVO.Manageability.Data.Models.SdmModelCatalog
                 return true;
             }
 
-            // As in ProductFamily, the family list is compared by reference; two separate loads
-            // with identical content are not equal unless both lists are null.
+            // As in ProductFamily, the family list is compared item by item, so two separate loads
+            // with identical content are equal.
             return
                 this.Name.Equals(other.Name, StringComparison.OrdinalIgnoreCase) &&
-                object.Equals(this.ProductFamily, other.ProductFamily) &&
+                (this.ProductFamily == other.ProductFamily || (this.ProductFamily != null && other.ProductFamily != null && this.ProductFamily.SequenceEqual(other.ProductFamily))) &&
                 this.Id.Equals(other.Id, StringComparison.OrdinalIgnoreCase);
         }
 
@@ -67,8 +68,8 @@ namespace IXVEVO.Manageability.Data.Models.SdmModelCatalog
             var hashCode = default(HashCode);
 
             hashCode.Add(this.Name, StringComparer.OrdinalIgnoreCase);
-            // Hashes the list by reference to stay consistent with Equals.
-            hashCode.Add(this.ProductFamily);
+            // Hashes the list's count to stay consistent with Equals.
+            hashCode.Add(this.ProductFamily?.Count);
             hashCode.Add(this.Id, StringComparer.OrdinalIgnoreCase);
             
             return hashCode.ToHashCode();
