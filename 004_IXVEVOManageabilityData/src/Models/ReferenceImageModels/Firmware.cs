@@ -114,8 +114,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         }
 
         /// <summary>
-        /// Solutions is hashed by reference but is not checked in Equals. Equal firmware with
-        /// different list instances can hash differently.
+        /// Solutions is not checked in Equals, so it is left out of the hash too.
         /// </summary>
         public override int GetHashCode()
         {
@@ -126,7 +125,6 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             hashCode.Add(Subtype ?? String.Empty, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(ClassGuid ?? String.Empty, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(Version ?? (SerializableVersion)String.Empty);
-            hashCode.Add(Solutions);
             return hashCode.ToHashCode();
         }
 

@@ -237,25 +237,30 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             if (other == null) return false;
             if (ReferenceEquals(this, other)) return true;
             // Every list is compared with SequenceEqual. Element order therefore matters, and the
-            // same items in a different order make the images unequal.
+            // same items in a different order make the images unequal. A null list or section
+            // equals only a null one.
             return Version == other.Version
                    && string.Equals(ToolVersion, other.ToolVersion, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(HpReference, other.HpReference, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(FromCapture, other.FromCapture, StringComparison.OrdinalIgnoreCase)
-                   && SystemInfo.Equals(other.SystemInfo)
-                   && BiosSettings.SequenceEqual(other.BiosSettings)
-                   && IntelMe.Equals(other.IntelMe)
-                   && Disks.SequenceEqual(other.Disks)
-                   && Firmware.SequenceEqual(other.Firmware)
-                   && Tpm.Equals(other.Tpm)
-                   && EncryptedVolumes.Equals(other.EncryptedVolumes)
-                   && Files.SequenceEqual(other.Files)
-                   && Certificates.SequenceEqual(other.Certificates)
-                   && Devices.SequenceEqual(other.Devices)
-                   && Services.SequenceEqual(other.Services)
-                   && Solutions.SequenceEqual(other.Solutions)
-                   && SolutionsSuperseded.SequenceEqual(other.SolutionsSuperseded)
-                   && HpReferenceLogs.SequenceEqual(other.HpReferenceLogs);
+                   && Equals(SystemInfo, other.SystemInfo)
+                   && ListEquals(BiosSettings, other.BiosSettings)
+                   && Equals(IntelMe, other.IntelMe)
+                   && ListEquals(Disks, other.Disks)
+                   && ListEquals(Firmware, other.Firmware)
+                   && Equals(Tpm, other.Tpm)
+                   && Equals(EncryptedVolumes, other.EncryptedVolumes)
+                   && ListEquals(Files, other.Files)
+                   && ListEquals(Certificates, other.Certificates)
+                   && ListEquals(Devices, other.Devices)
+                   && ListEquals(Services, other.Services)
+                   && ListEquals(Solutions, other.Solutions)
+                   && ListEquals(SolutionsSuperseded, other.SolutionsSuperseded)
+                   && ListEquals(HpReferenceLogs, other.HpReferenceLogs);
+        }
+
+        private static bool ListEquals<T>(List<T> left, List<T> right) {
+            return ReferenceEquals(left, right) || (left != null && right != null && left.SequenceEqual(right));
         }
 
         public override bool Equals(object obj) {
@@ -282,22 +287,21 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             hashCode.Add(ToolVersion ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(HpReference ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(FromCapture ?? string.Empty, StringComparer.OrdinalIgnoreCase);
-            // Sections and lists are added by their own hash codes. For the List members this is
-            // the list's default hash, not one built from the elements.
+            // Sections are added by their own hash codes, and the List members by their counts.
             hashCode.Add(SystemInfo);
-            hashCode.Add(BiosSettings);
+            hashCode.Add(BiosSettings?.Count);
             hashCode.Add(IntelMe);
-            hashCode.Add(Disks);
-            hashCode.Add(Firmware);
+            hashCode.Add(Disks?.Count);
+            hashCode.Add(Firmware?.Count);
             hashCode.Add(Tpm);
             hashCode.Add(EncryptedVolumes);
-            hashCode.Add(Files);
-            hashCode.Add(Certificates);
-            hashCode.Add(Devices);
-            hashCode.Add(Services);
-            hashCode.Add(Solutions);
-            hashCode.Add(SolutionsSuperseded);
-            hashCode.Add(HpReferenceLogs);
+            hashCode.Add(Files?.Count);
+            hashCode.Add(Certificates?.Count);
+            hashCode.Add(Devices?.Count);
+            hashCode.Add(Services?.Count);
+            hashCode.Add(Solutions?.Count);
+            hashCode.Add(SolutionsSuperseded?.Count);
+            hashCode.Add(HpReferenceLogs?.Count);
             return hashCode.ToHashCode();
         }
 
