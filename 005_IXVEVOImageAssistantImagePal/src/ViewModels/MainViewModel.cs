@@ -1362,8 +1362,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                             return;
                         }
 
-                        Logger.Default.Verbose($"Num recommendation {recommendationsVM.Recommendations.Items.Count}");
-                        Logger.Default.Verbose($"Num selected recommendations {recommendationsVM.Recommendations.Items.Count(i => i.IsSelected)}");
+                        Logger.Default.Verbose($"Num recommendation {recommendationsVM.Recommendations.Items?.Count}");
+                        Logger.Default.Verbose($"Num selected recommendations {recommendationsVM.Recommendations.Items?.Count(i => i.IsSelected)}");
 
                         // Only Add or Update recommendations of Critical or Recommended type count
                         // as actionable. Any one of them selects the WithSelectedRecommendations
