@@ -301,7 +301,7 @@ namespace IXVEVO.ImageAssistant.ImagePal
                     if (spuBiosSecurecString != null && spuBiosSecurecString.Length > 0 && result == false)
                     {
                         Logger.Default.WriteLine("BIOS password file not created from environment variable. Proceeding without BIOS password.");
-                        Logger.Default.WriteLine("Error code : " + 8201.ToString());
+                        Logger.Default.WriteLine("Error code : " + (int)ExitCodeType.FailedToCreateBiosAdminPasswordFile);
                     }
                     else
                     {

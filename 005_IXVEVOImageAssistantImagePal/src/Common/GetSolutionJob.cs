@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using IXVEVO.ImageAssistant.ImagePal.Common.TR;
 using IXVEVO.ImageAssistant.ImagePal.Models;
 using IXVEVO.ImageAssistant.ImagePal.ViewModels;
 using static IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
@@ -362,19 +363,19 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             // SoftPaq result
             int spResult = _jobOperation != JobOperation.DownloadAndInstall ? NOT_INSTALLATION_CODE : DOWNLOAD_FAILURE_CODE;
             // SoftPaq error code
-            int errorCode = 8199;
+            int errorCode = (int)ExitCodeType.FailedToDownloadSoftpaq;
             if (!downloadFailed)
             {
                 switch (_jobOperation)
                 {
                     case JobOperation.UpdateCVA:
-                        errorCode = solution.CVADownloaded ? 0 : 8192;
+                        errorCode = solution.CVADownloaded ? 0 : (int)ExitCodeType.FailedOperation;
                         break;
                     case JobOperation.DownloadOnly:
                         errorCode = 0;
                         break;
                     case JobOperation.DownloadAndExtract:
-                        errorCode = solution.SoftpaqExtracted ? 0 : 8200;
+                        errorCode = solution.SoftpaqExtracted ? 0 : (int)ExitCodeType.FailedToExtractSoftpaq;
                         break;
                     case JobOperation.DownloadAndInstall:
                         // In install mode, an extraction failure takes priority. After that,
@@ -1157,7 +1158,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 
                             // The download failure code is stored as the exit code, so analytics
                             // report it for this package.
-                            sol.InstallExitCode = 8199;
+                            sol.InstallExitCode = (int)ExitCodeType.FailedToDownloadSoftpaq;
                         }
                     }
                 }
@@ -1384,7 +1385,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                             if (File.Exists(sourcePath))
                                 File.Delete(sourcePath);
 
-                            sol.InstallExitCode = 8199;
+                            sol.InstallExitCode = (int)ExitCodeType.FailedToDownloadSoftpaq;
                         }
                     }
                 }

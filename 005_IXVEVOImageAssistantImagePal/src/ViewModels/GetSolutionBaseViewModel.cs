@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows;
 using IXVEVO.ImageAssistant.ImagePal;
 using IXVEVO.ImageAssistant.ImagePal.Common;
+using IXVEVO.ImageAssistant.ImagePal.Common.TR;
 using IXVEVO.ImageAssistant.ImagePal.Properties;
 using static IXVEVO.ImageAssistant.ImagePal.ViewModels.Solutions;
 using IXVEVO.ImageAssistant.ImagePal.Controls;
@@ -205,7 +206,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     var newPasswordEmpty = BiosAdminNewPassword == null || BiosAdminNewPassword.Length == 0;
                     if ((IsBiosAdminCurrentPasswordNeeded && currentPasswordEmpty) || (IsBiosAdminNewPasswordNeeded && newPasswordEmpty))
                     {
-                        Logger.Default.WriteLine("Exiting with exit code: {0}", 8201);
+                        Logger.Default.WriteLine("Exiting with exit code: {0}", (int)ExitCodeType.FailedToCreateBiosAdminPasswordFile);
                         return;
                     }
                 }

@@ -347,7 +347,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			if (this.TheRecommendation != null && this.TheRecommendation.DependenciesNotMet)
 			{
 				this.InstallationStatus = InstallStatus.INSTALL_PREREQ_NOT_MET;
-				this.InstallExitCode = 3020;
+				this.InstallExitCode = (int)ExitCodeType.InstallFailed;
 				Logger.Default.WriteLine("Installation prerequisites not met. Exit code = {0}.", new object[] { this.InstallExitCode });
 				return false;
 			}
@@ -381,7 +381,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 					{
 						Logger.Default.WriteLine("BIOS is locked, cannot install.");
 						this.InstallationStatus = InstallStatus.INSTALL_SKIPPED_BIOS_LOCKED;
-						this.InstallExitCode = 3020;
+						this.InstallExitCode = (int)ExitCodeType.InstallFailed;
 						Environment.ExitCode = this.InstallExitCode;
 						string info = "Installation skipped: " + Info.Id + " - " + Info.Name + $" cannot be installed because BIOS is locked, and BIOS update is not supported for the current BIOS Update Credential Policy.";
 						Logger.Default.Error(info, true);
@@ -394,7 +394,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 					{
 						Logger.Default.WriteLine("SureAdmin is enabled, cannot install.");
 						this.InstallationStatus = InstallStatus.INSTALL_SKIPPED_BEAM_ENABLED;
-						this.InstallExitCode = 3020;
+						this.InstallExitCode = (int)ExitCodeType.InstallFailed;
 						Environment.ExitCode = this.InstallExitCode;
 						string info = "Installation skipped: " + Info.Id + " - " + Info.Name + $" cannot be installed because IXVEVO Sure Admin is enabled, and BIOS update is not supported for the current BIOS Update Credential Policy.";
 						Logger.Default.Error(info, true);
@@ -423,7 +423,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 					if (!process.HasExited)
 					{
 						this.InstallationStatus = InstallStatus.INSTALL_TIMED_OUT;
-						this.InstallExitCode = 3020;
+						this.InstallExitCode = (int)ExitCodeType.InstallFailed;
 						string info = string.Format("Installation of {0} timed out after {1} minutes.", new object[]
 						{
 							process.StartInfo.FileName,
@@ -459,7 +459,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			else
 			{
 				this.InstallationStatus = InstallStatus.INSTALL_SKIPPED_NO_INSTALL_CMD;
-				this.InstallExitCode = 3020;
+				this.InstallExitCode = (int)ExitCodeType.InstallFailed;
 				string text = string.Empty;
 				if (File.Exists(installCmd))
 				{
@@ -576,7 +576,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
 		public void SetDownloadFailed()
 		{
-			this.InstallExitCode = 8199;
+			this.InstallExitCode = (int)ExitCodeType.FailedToDownloadSoftpaq;
 			this.InstallationStatus = InstallStatus.INSTALL_SKIPPED_FAILED_TO_DOWNLOAD;
 		}
 
