@@ -367,7 +367,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			Logger.Default.Verbose("Solution Install started " + installCmd, false);
 			if (IsBIOSSoftpaq())
 			{
-				//MOd ISSUE-626 ---- "BIOS Update Credential Policy" Not Supported Device
+				// "BIOS Update Credential Policy" Not Supported Device
 				// Below value need get from
 				//  Get-WMIObject -Namespace "root\IXVEVO\InstrumentedBIOS" -Class "HP_BIOSSettingInterface"  |Invoke-WmiMethod -Name "GetBiosSetting" -ArgumentList "BIOS Update Credential Policy"
 				BiosCredentialPolicyHelper.BiosUpdateCredentialPolicy _CredentialPolicyValue;

@@ -171,7 +171,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         // before any minor adjustment.  E.g. if target deviceid has &rev and base doesn't.  Try to
         // find an exact matching target first before proceeding to minor adjustment.  Because sometimes
         // both devices from target and base have the same &rev_, but just in a different position in the
-        // sorted devices.xml.  Example issue 1-19WZ2.  Silicon repair has only the generic device id
+        // sorted devices.xml.  Silicon repair has only the generic device id
         // and had higher devcice id value than the same generic device id in base.  Since target has exact value
         // match, the generic value should not be mapped for a compare, otherwise target will have a lot of "changed"
         // due to the wrong comparison mapping.
