@@ -52,7 +52,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         /// <summary>
         /// Thread.Sleep reads this value as milliseconds, so the wait is 30000 ms, which is 30 s.
         /// </summary>
-        private const int NETWORK_RESTART_WAIT_SECONDS = 30000;
+        private const int NETWORK_RESTART_WAIT_MS = 30000;
 
         private readonly Recommendations _recommendations;
         private readonly List<SolutionSoftpaq> _solutionSoftpaqs;
@@ -397,7 +397,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             {
                 // Network driver could cause the subsequent analytics failure. Delay the analytics payload for network driver until device is reconnected.
                 // Wait for network adapter restart
-                Thread.Sleep(NETWORK_RESTART_WAIT_SECONDS);
+                Thread.Sleep(NETWORK_RESTART_WAIT_MS);
                 // This blocks the calling thread, either a download worker or the install loop,
                 // for the whole wait before sending.
                 SendAnalytics(analyticsData, false);
@@ -437,7 +437,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         /// Returns the distinct package ids still pending. Recommendations that share an id count
         /// once toward MaxDownloadNum, and non-package solutions do not count at all.
         /// </summary>
-        private string[] NumSoftpaqsDownloading(HashSet<Recommendation> pendingDownloadRecommendations)
+        private string[] DownloadingSoftpaqIds(HashSet<Recommendation> pendingDownloadRecommendations)
         {
             lock (_downloadSync)
             {
@@ -458,7 +458,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             }
         }
 
-        private string[] NumSoftpaqsDownloading(HashSet<SolutionSoftpaq> pendingDownloadSolutions)
+        private string[] DownloadingSoftpaqIds(HashSet<SolutionSoftpaq> pendingDownloadSolutions)
         {
             lock (_downloadSync)
             {
@@ -551,13 +551,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                             }
                         }
 
-                        sps = NumSoftpaqsDownloading(pendingDownloadSolutions);
+                        sps = DownloadingSoftpaqIds(pendingDownloadSolutions);
                         // Throttle: wait for a worker to finish while MaxDownloadNum distinct
                         // packages are in flight.
                         while (!CancellationPending && sps.Length >= Properties.Settings.Default.MaxDownloadNum)
                         {
                             eventDownloadCompleted.WaitOne();
-                            sps = NumSoftpaqsDownloading(pendingDownloadSolutions);
+                            sps = DownloadingSoftpaqIds(pendingDownloadSolutions);
                         }
 
                         if (!CancellationPending)
@@ -566,13 +566,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         }
                     }
 
-                    sps = NumSoftpaqsDownloading(pendingDownloadSolutions);
+                    sps = DownloadingSoftpaqIds(pendingDownloadSolutions);
                     // Drain: every download of this pass must finish before the next pass decides
                     // what still needs a retry.
                     while (!CancellationPending && sps.Length != 0)
                     {
                         eventDownloadCompleted.WaitOne();
-                        sps = NumSoftpaqsDownloading(pendingDownloadSolutions);
+                        sps = DownloadingSoftpaqIds(pendingDownloadSolutions);
                     }
                 }
 
@@ -673,13 +673,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 	                            }
                             }
 
-                            sps = NumSoftpaqsDownloading(pendingDownloadRecommendations);
+                            sps = DownloadingSoftpaqIds(pendingDownloadRecommendations);
                             // Waits while the number of distinct in-flight package ids is at
                             // MaxDownloadNum or above.
                             while (!CancellationPending && sps.Length >= Properties.Settings.Default.MaxDownloadNum)
                             {
                                 eventDownloadCompleted.WaitOne();
-                                sps = NumSoftpaqsDownloading(pendingDownloadRecommendations);
+                                sps = DownloadingSoftpaqIds(pendingDownloadRecommendations);
                             }
 
                             if (!CancellationPending)
@@ -689,11 +689,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         }
                     }
 
-                    sps = NumSoftpaqsDownloading(pendingDownloadRecommendations);
+                    sps = DownloadingSoftpaqIds(pendingDownloadRecommendations);
                     while (!CancellationPending && sps.Length != 0)
                     {
                         eventDownloadCompleted.WaitOne();
-                        sps = NumSoftpaqsDownloading(pendingDownloadRecommendations);
+                        sps = DownloadingSoftpaqIds(pendingDownloadRecommendations);
                     }
                 }
 
@@ -1097,9 +1097,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             bool downloadCVA = AppParam.Action == JobOperation.DownloadCVA;
             // The chunk is split as half, quarter, and the remainder. A chunk of 100 gives 50 for
             // the package, 25 for the CVA and 25 for the release notes.
-            int spNotesTimeSpent = totalProgressChunk / 2;
+            int softpaqProgress = totalProgressChunk / 2;
             int cvaTimeSpent = totalProgressChunk / 4;
-            int spTimeSpent = totalProgressChunk - spNotesTimeSpent - cvaTimeSpent;
+            int releaseNotesProgress = totalProgressChunk - softpaqProgress - cvaTimeSpent;
 
             try
             {
@@ -1149,7 +1149,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     // partial file, which is deleted below.
                     using (FileStream stream = new FileStream(sourcePath, FileMode.Create))
                     {
-                        status = Download(sol.FailedURI, stream, spNotesTimeSpent, r.Component);
+                        status = Download(sol.FailedURI, stream, softpaqProgress, r.Component);
                         stream.Close();
                         if (!status)
                         {
@@ -1166,7 +1166,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 {
                     // A skipped download still advances progress by its share, so the total can
                     // still reach 100%.
-                    OverallProgressSoFar += spNotesTimeSpent;
+                    OverallProgressSoFar += softpaqProgress;
                 }
                 // Metadata-only modes force the CVA and release notes to download again and skip
                 // package verification. downloadCVA also reports success even with no package
@@ -1219,7 +1219,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         sol.HPSign = false;
                         // The package's progress share is taken back, because the rejected file is
                         // deleted.
-                        OverallProgressSoFar -= spNotesTimeSpent;
+                        OverallProgressSoFar -= softpaqProgress;
 
                         try
                         {
@@ -1243,31 +1243,31 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     // the "downloaded" marker.
                     sol.DownloadedPath = sourcePath;
                     sol.FailedURI = Recommendations.AddProtocolToURI(sol.Info.CvaUrl);
-                    bool isIsoFile1 = sol.FailedURI.EndsWith(SOFTPAQ_ISO_FILEEXT, StringComparison.OrdinalIgnoreCase);
+                    bool isCvaIso = sol.FailedURI.EndsWith(SOFTPAQ_ISO_FILEEXT, StringComparison.OrdinalIgnoreCase);
                     var folder = isDownloadAndExtract ? CfgSettings.Default.UnpackFolder(sol, null, true, DownloadFolder) : CfgSettings.Default.DownloadFolder(sol, DownloadFolder, true);
                     // The CVA is always written to the download root. Its presence is checked in
                     // the unpack folder when the package is extracted during download.
-                    var sourcePath1 = Path.Combine(downloadRoot, sol.Info.Id + SOFTPAQ_CVA_FILEEXT);
-                    var destPath1 = Path.Combine(folder, sol.Info.Id + SOFTPAQ_CVA_FILEEXT);
+                    var cvaSourcePath = Path.Combine(downloadRoot, sol.Info.Id + SOFTPAQ_CVA_FILEEXT);
+                    var cvaDestPath = Path.Combine(folder, sol.Info.Id + SOFTPAQ_CVA_FILEEXT);
                     // An ISO entry gets no CVA, so the flag starts false.
-                    sol.CVADownloaded = !isIsoFile1;
+                    sol.CVADownloaded = !isCvaIso;
                     //When a local repository is used, the CVA is taken from there instead of being downloaded.
-                    if (!isIsoFile1 &&
+                    if (!isCvaIso &&
                         (forceRedownload || 
                          ForceCva ||
-                         (!isDownloadAndExtract && !File.Exists(sourcePath1)) ||
-                         (isDownloadAndExtract && !File.Exists(destPath1))) &&
+                         (!isDownloadAndExtract && !File.Exists(cvaSourcePath)) ||
+                         (isDownloadAndExtract && !File.Exists(cvaDestPath))) &&
                         !isUsingRepository)
                     {
-                        using (FileStream stream = new FileStream(sourcePath1, FileMode.Create))
+                        using (FileStream stream = new FileStream(cvaSourcePath, FileMode.Create))
                         {
                             status = Download(Recommendations.AddProtocolToURI(sol.FailedURI), stream, cvaTimeSpent);
                             stream.Close();
 
                             if (!status)
                             {
-                                if (File.Exists(sourcePath1))
-                                    File.Delete(sourcePath1);
+                                if (File.Exists(cvaSourcePath))
+                                    File.Delete(cvaSourcePath);
 
                                 // On the last pass, a missing CVA does not fail the package. It
                                 // goes on with CVADownloaded false.
@@ -1285,25 +1285,25 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     }
 
                     sol.FailedURI = Recommendations.AddProtocolToURI(sol.Info.ReleaseNotesUrl);
-                    var sourcePath2 = Path.Combine(downloadRoot, sol.Info.Id + ".html");
-                    var destPath2 = Path.Combine(folder, sol.Info.Id + ".html");
+                    var htmlSourcePath = Path.Combine(downloadRoot, sol.Info.Id + ".html");
+                    var htmlDestPath = Path.Combine(folder, sol.Info.Id + ".html");
                     // Assumed true until a failed release-notes download on the last pass clears
                     // it.
                     sol.HTMLDownloaded = true;
                     //When a local repository is used, the release notes are taken from there instead of being downloaded.
                     if ((forceRedownload ||
-                         (!isDownloadAndExtract && !File.Exists(sourcePath2)) ||
-                         (isDownloadAndExtract && !File.Exists(destPath2))) &&
+                         (!isDownloadAndExtract && !File.Exists(htmlSourcePath)) ||
+                         (isDownloadAndExtract && !File.Exists(htmlDestPath))) &&
                         !isUsingRepository && !downloadCVA)
                     {
-                        using (FileStream stream = new FileStream(sourcePath2, FileMode.Create))
+                        using (FileStream stream = new FileStream(htmlSourcePath, FileMode.Create))
                         {
-                            status = Download(Recommendations.AddProtocolToURI(sol.FailedURI), stream, spTimeSpent);
+                            status = Download(Recommendations.AddProtocolToURI(sol.FailedURI), stream, releaseNotesProgress);
                             stream.Close();
                             if (!status)
                             {
-                                if (File.Exists(sourcePath2))
-                                    File.Delete(sourcePath2);
+                                if (File.Exists(htmlSourcePath))
+                                    File.Delete(htmlSourcePath);
 
                                 if (lastRetry)
                                 {
@@ -1315,7 +1315,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     }
                     else
                     {
-                        OverallProgressSoFar += spTimeSpent;
+                        OverallProgressSoFar += releaseNotesProgress;
                     }
                 }
                 // This runs even when status is false. It reads the CVA only if the package file
@@ -1339,9 +1339,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         {
             var status = true;
             bool downloadCVA = AppParam.Action == JobOperation.DownloadCVA;
-            int spNotesTimeSpent = totalProgressChunk / 2;
+            int softpaqProgress = totalProgressChunk / 2;
             int cvaTimeSpent = totalProgressChunk / 4;
-            int spTimeSpent = totalProgressChunk - spNotesTimeSpent - cvaTimeSpent;
+            int releaseNotesProgress = totalProgressChunk - softpaqProgress - cvaTimeSpent;
 
             try
             {
@@ -1378,7 +1378,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 {
                     using (FileStream stream = new FileStream(sourcePath, FileMode.Create))
                     {
-                        status = Download(sol.FailedURI, stream, spNotesTimeSpent, sol.Info.Name);
+                        status = Download(sol.FailedURI, stream, softpaqProgress, sol.Info.Name);
                         stream.Close();
                         if (!status)
                         {
@@ -1391,7 +1391,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 }
                 else
                 {
-                    OverallProgressSoFar += spNotesTimeSpent;
+                    OverallProgressSoFar += softpaqProgress;
                 }
                 if (CvaHtmlOnly)
                 {
@@ -1436,7 +1436,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         sol.CVADownloaded = false;
                         sol.HTMLDownloaded = false;
                         sol.HPSign = false;
-                        OverallProgressSoFar -= spNotesTimeSpent;
+                        OverallProgressSoFar -= softpaqProgress;
 
                         try
                         {
@@ -1456,30 +1456,30 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 {
                     sol.DownloadedPath = sourcePath;
                     sol.FailedURI = Recommendations.AddProtocolToURI(sol.Info.CvaUrl);
-                    bool isIsoFile1 = sol.FailedURI.EndsWith(SOFTPAQ_ISO_FILEEXT, StringComparison.OrdinalIgnoreCase);
+                    bool isCvaIso = sol.FailedURI.EndsWith(SOFTPAQ_ISO_FILEEXT, StringComparison.OrdinalIgnoreCase);
                     var folder = isDownloadAndExtract
                         ? CfgSettings.Default.UnpackFolder(sol, null, true, DownloadFolder)
                         : CfgSettings.Default.DownloadFolder(sol, DownloadFolder, true);
-                    var sourcePath1 = Path.Combine(downloadRoot, sol.Info.Id + SOFTPAQ_CVA_FILEEXT);
-                    var destPath1 = Path.Combine(folder, sol.Info.Id + SOFTPAQ_CVA_FILEEXT);
-                    sol.CVADownloaded = !isIsoFile1;
+                    var cvaSourcePath = Path.Combine(downloadRoot, sol.Info.Id + SOFTPAQ_CVA_FILEEXT);
+                    var cvaDestPath = Path.Combine(folder, sol.Info.Id + SOFTPAQ_CVA_FILEEXT);
+                    sol.CVADownloaded = !isCvaIso;
                     //When a local repository is used, the CVA is taken from there instead of being downloaded.
-                    if (!isIsoFile1 &&
+                    if (!isCvaIso &&
                         (forceRedownload ||
                          ForceCva ||
-                         (!isDownloadAndExtract && !File.Exists(sourcePath1)) ||
-                         (isDownloadAndExtract && !File.Exists(destPath1))) &&
+                         (!isDownloadAndExtract && !File.Exists(cvaSourcePath)) ||
+                         (isDownloadAndExtract && !File.Exists(cvaDestPath))) &&
                         !isUsingRepository)
                     {
-                        using (FileStream stream = new FileStream(sourcePath1, FileMode.Create))
+                        using (FileStream stream = new FileStream(cvaSourcePath, FileMode.Create))
                         {
                             status = Download(Recommendations.AddProtocolToURI(sol.FailedURI), stream, cvaTimeSpent);
                             stream.Close();
 
                             if (!status)
                             {
-                                if (File.Exists(sourcePath1))
-                                    File.Delete(sourcePath1);
+                                if (File.Exists(cvaSourcePath))
+                                    File.Delete(cvaSourcePath);
 
                                 if (lastRetry)
                                 {
@@ -1495,23 +1495,23 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     }
 
                     sol.FailedURI = Recommendations.AddProtocolToURI(sol.Info.ReleaseNotesUrl);
-                    var sourcePath2 = Path.Combine(downloadRoot, sol.Info.Id + ".html");
-                    var destPath2 = Path.Combine(folder, sol.Info.Id + ".html");
+                    var htmlSourcePath = Path.Combine(downloadRoot, sol.Info.Id + ".html");
+                    var htmlDestPath = Path.Combine(folder, sol.Info.Id + ".html");
                     sol.HTMLDownloaded = true;
                     //When a local repository is used, the release notes are taken from there instead of being downloaded.
                     if ((forceRedownload ||
-                         (!isDownloadAndExtract && !File.Exists(sourcePath2)) ||
-                         (isDownloadAndExtract && !File.Exists(destPath2))) &&
+                         (!isDownloadAndExtract && !File.Exists(htmlSourcePath)) ||
+                         (isDownloadAndExtract && !File.Exists(htmlDestPath))) &&
                         !isUsingRepository && !downloadCVA)
                     {
-                        using (FileStream stream = new FileStream(sourcePath2, FileMode.Create))
+                        using (FileStream stream = new FileStream(htmlSourcePath, FileMode.Create))
                         {
-                            status = Download(Recommendations.AddProtocolToURI(sol.FailedURI), stream, spTimeSpent);
+                            status = Download(Recommendations.AddProtocolToURI(sol.FailedURI), stream, releaseNotesProgress);
                             stream.Close();
                             if (!status)
                             {
-                                if (File.Exists(sourcePath2))
-                                    File.Delete(sourcePath2);
+                                if (File.Exists(htmlSourcePath))
+                                    File.Delete(htmlSourcePath);
 
                                 if (lastRetry)
                                 {
@@ -1523,7 +1523,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     }
                     else
                     {
-                        OverallProgressSoFar += spTimeSpent;
+                        OverallProgressSoFar += releaseNotesProgress;
                     }
                 }
                 GetAdditionalSoftpaqInfoFromCva(sol, isDownloadAndExtract);
