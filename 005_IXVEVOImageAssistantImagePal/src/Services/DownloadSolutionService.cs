@@ -199,7 +199,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Services
                 return;
             }
 
-            string installAllFilePath = CfgSettings.Default.InstallAllFilePath(downloadFolder, out string Extension);
+            string installAllFilePath = CfgSettings.Default.InstallAllFilePath(downloadFolder, out string baseFolder);
             int NbScriptinInstallAllFile = 0;
 
             // The StreamWriter replaces any existing script at this path.
@@ -218,7 +218,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Services
                         string SoftPaqID = sol.Info.Id.ToLower();
                         // DownloadOnly points at the download folder, the other operations at the
                         // unpack folder, and the path is made relative for the script extension.
-                        string unpackFilePath= ReportHTML.RelativePath(Extension, ((jobOperation == JobOperation.DownloadOnly) ?
+                        string unpackFilePath= ReportHTML.RelativePath(baseFolder, ((jobOperation == JobOperation.DownloadOnly) ?
                             CfgSettings.Default.DownloadFolder(sol, downloadFolder) :
                             CfgSettings.Default.UnpackFolder(sol, null, false, downloadFolder))) ;
                         string absoluteDownloadFolder = CfgSettings.Default.DownloadFolder(sol, downloadFolder);
