@@ -232,7 +232,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                         // duplicate check, this test is skipped.
                         if (hasIfExistDeviceId && dvSearchSrc != null)
                         {
-                            // Added for PG[7059] - SCOPE_2021.11:Bluetooth Device Class shows as recommended 
+                            // Bluetooth Device Class shows as recommended 
                             // Currently the Target does not have a bluetooth adapter, therefore the bluetooth driver
                             // should NOT be recommended.
                             // ---
@@ -380,8 +380,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             // The GUID is read as a fixed 36 characters after "\res_{". For example,
             // "UEFI\RES_{357849a2-f523-4ef9-8e09-0be960c2fe68}&REV_1A" gives the GUID text and the
             // revision "1A". A GUID shorter than 36 characters throws.
-            var indexVid = deviceId.IndexOf("\\res_{", 0, StringComparison.OrdinalIgnoreCase);
-            if (indexVid > 0)
+            var indexRes = deviceId.IndexOf("\\res_{", 0, StringComparison.OrdinalIgnoreCase);
+            if (indexRes > 0)
             {
                 // The code searches for "&rev_", so an id without '&' before REV, like the sample
                 // above the method, returns false.
@@ -389,7 +389,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (indexRev > 0)
                 {
                     // guid is 36 characters long
-                    guid = deviceId.Substring(indexVid + "\\res_{".Length, 36);
+                    guid = deviceId.Substring(indexRes + "\\res_{".Length, 36);
                     // Unlike the USB parser, the revision here is everything after "&rev_", not 4
                     // characters.
                     revisionId = deviceId.Substring(indexRev + "&rev_".Length);
@@ -699,7 +699,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                         }
                         else
                         {
-                            // Refer to Jira DTD-14039   This is a workaround for the target HD Audio\Function_01&Ven_111D&Dev_AE58&SubSys_103C829E&Rev_1003 missing a driver
+                            // This is a workaround for the target HD Audio\Function_01&Ven_111D&Dev_AE58&SubSys_103C829E&Rev_1003 missing a driver
                             // and because the device is in the IgnoreExceptList in the report;  When the target bus enumerator is HDAUDIO and the base bus enumerator is INTELAUDIO
                             // the target device is considered missing
                             // The concern is whether this kind of comparison would cause issues for desktop or some other platforms. 
@@ -2068,56 +2068,56 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             ignoreExcept = false;
             foreach (KnowledgeBase.KBDriver kb in _devicesToIgnoreFromKb)
             {
-                bool kbOperator = false;
+                bool ignoreMatched = false;
                 ignoreExcept = false;
 
-                // [820-10603-01] WN10 target with MS Pluton Driver is installed will no longer 
+                // WN10 target with MS Pluton Driver is installed will no longer 
                 // show out of date security driver as critical
                 // Reference : User input turning Target PC offline fixes the Critical Pluton alert, but need some other fix for field use.
                 if (kb.Offline != offlineDevice) continue;
 
                 if ((kb.Mode == KnowledgeBase.KBDriverModes.Ignore) || (kb.Mode == KnowledgeBase.KBDriverModes.IgnoreExcept))
                 {
-                    bool bRetVal = false;
+                    bool criterionMatched = false;
                     // Within one entry, each non-empty criterion (class GUID, then device prefix,
                     // then SoftPaq) must match, or the entry is skipped. Together they act as AND.
                     if (String.IsNullOrEmpty(kb.ClassGuid) == false)
                     {
-                        bRetVal = (TRDevices.CompareClassGuid(classGuid, kb.ClassGuid) == 0);
+                        criterionMatched = (TRDevices.CompareClassGuid(classGuid, kb.ClassGuid) == 0);
                         if (kb.Mode == KnowledgeBase.KBDriverModes.Ignore)
-                            kbOperator = bRetVal;
+                            ignoreMatched = criterionMatched;
                         else if (kb.Mode == KnowledgeBase.KBDriverModes.IgnoreExcept)
-                            ignoreExcept = bRetVal;
+                            ignoreExcept = criterionMatched;
 
-                        if (kbOperator == false && ignoreExcept == false)
+                        if (ignoreMatched == false && ignoreExcept == false)
                             continue;
 
                     }
                     if (String.IsNullOrEmpty(kb.DeviceId) == false)
                     {
-                        bRetVal = deviceId.StartsWith(kb.DeviceId, StringComparison.OrdinalIgnoreCase);
+                        criterionMatched = deviceId.StartsWith(kb.DeviceId, StringComparison.OrdinalIgnoreCase);
                         if (kb.Mode == KnowledgeBase.KBDriverModes.Ignore)
-                            kbOperator = bRetVal;
+                            ignoreMatched = criterionMatched;
                         else if (kb.Mode == KnowledgeBase.KBDriverModes.IgnoreExcept)
-                            ignoreExcept = bRetVal;
+                            ignoreExcept = criterionMatched;
 
-                        if (kbOperator == false && ignoreExcept == false)
+                        if (ignoreMatched == false && ignoreExcept == false)
                             continue;
 
                     }
                     if (kb.Softpaq != null && string.IsNullOrEmpty(kb.Softpaq.Id) == false)
                     {
-                        bRetVal = (solutions?.Find(p => string.Compare(p.Info.Id, kb.Softpaq.Id, StringComparison.OrdinalIgnoreCase) == 0) != null);
+                        criterionMatched = (solutions?.Find(p => string.Compare(p.Info.Id, kb.Softpaq.Id, StringComparison.OrdinalIgnoreCase) == 0) != null);
                         if (kb.Mode == KnowledgeBase.KBDriverModes.Ignore)
-                            kbOperator = bRetVal;
+                            ignoreMatched = criterionMatched;
                         else if (kb.Mode == KnowledgeBase.KBDriverModes.IgnoreExcept)
-                            ignoreExcept = bRetVal;
+                            ignoreExcept = criterionMatched;
 
-                        if (kbOperator == false && ignoreExcept == false)
+                        if (ignoreMatched == false && ignoreExcept == false)
                             continue;
 
                     }
-                    if (kbOperator)
+                    if (ignoreMatched)
                     {
                         isFound = true;
                         Logger.Default.Verbose($"KB {kb.Mode.ToString()} device {kb.DeviceId} in Softpaq {kb.Softpaq?.Id}");
@@ -2186,11 +2186,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
                 stat.OutOfDateSoftPaq = GetCount(currentResultsFilteredDistinctRows, workFlow, Parameter.OutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP, false);
 
-                var outOfcurrentResultsCritical = DT.AsEnumerable().Where(row => row.Field<int>("Recommendation") == (int)RecommendationType.OutOfDateCriticalRecommended)
+                var criticalOutOfDateRows = DT.AsEnumerable().Where(row => row.Field<int>("Recommendation") == (int)RecommendationType.OutOfDateCriticalRecommended)
                     .Distinct(new TRDeviceRowComparer());
 
-                stat.OutOfDateCriticalRecommendation = GetCount(outOfcurrentResultsCritical, workFlow, Parameter.CriticalOutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP);
-                stat.OutOfDateCriticalSoftPaq = GetCount(outOfcurrentResultsCritical, workFlow, Parameter.CriticalOutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP, false);
+                stat.OutOfDateCriticalRecommendation = GetCount(criticalOutOfDateRows, workFlow, Parameter.CriticalOutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP);
+                stat.OutOfDateCriticalSoftPaq = GetCount(criticalOutOfDateRows, workFlow, Parameter.CriticalOutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP, false);
 
                 // Add out-of-date Critical counts to combined out-of-date count
                 stat.OutOfDateRecommendation += stat.OutOfDateCriticalRecommendation;
