@@ -791,10 +791,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             Logger.Default.Verbose($"Debug Before Base Added {DT.Rows.Count} ", false);
             foreach (DataRow row in DT.Rows)
             {
-                if (row is DataRow dataRow)
-                {
-                    Logger.Default.Verbose($"\t\t{dataRow[COL_FRIENDLY_NAME]}\t{dataRow[COL_DEVICEID]}", false);
-                }
+                Logger.Default.Verbose($"\t\t{row[COL_FRIENDLY_NAME]}\t{row[COL_DEVICEID]}", false);
             }
 
             // Find all unique record from base not in foundIndices
@@ -822,14 +819,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         // Sets the update recommendation only if the item is found in the DT.
         private void SetUpdateRecommendation(KnowledgeBase.KBDriver kb, KnowledgeBase.KBInfo kbInfo)
         {
-            foreach (DataRow dt in DT.Rows)
+            foreach (DataRow row in DT.Rows)
             {
-                var deviceId = dt[COL_DEVICEID].ToString();
-                var classGuid = dt[COL_CLASS_GUID].ToString();
+                var deviceId = row[COL_DEVICEID].ToString();
+                var classGuid = row[COL_CLASS_GUID].ToString();
 
                 // Rows found only in the base are skipped. Update rules apply only to devices that
                 // exist on the target.
-                if ((CompareResultType)dt["CompareResultType"] != CompareResultType.InBaseOnly)
+                if ((CompareResultType)row["CompareResultType"] != CompareResultType.InBaseOnly)
                 {
                     if (CompareDeviceId(deviceId, kb.DeviceId, true) == 0)
                     {
@@ -838,7 +835,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                             if (string.IsNullOrEmpty(kb.DriverVersion) == false)
                             {
                                 // target driver version >= Knowledge Base driver           => no update
-                                string verTarget = dt[COL_DRIVER_VERSION_TARGET].ToString();
+                                string verTarget = row[COL_DRIVER_VERSION_TARGET].ToString();
                                 if (String.IsNullOrEmpty(verTarget) == false)
                                 {
                                     if (TRSrv.CompareVersion(verTarget, kb.DriverVersion, false) >= 0)
@@ -848,7 +845,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                                 }
 
                                 // base driver version (reference) != Knowledge Base driver            => no update
-                                string verBase = dt[COL_DRIVER_VERSION_BASE].ToString();
+                                string verBase = row[COL_DRIVER_VERSION_BASE].ToString();
                                 if (String.IsNullOrEmpty(verBase) == false)
                                 {
                                     if (TRSrv.CompareVersion(verBase, kb.DriverVersion, false) != 0)
@@ -862,12 +859,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                             if (kbInfo.Type != KnowledgeBase.KnowledgeType.Undefined)
                             {
                                 bool critical = (kbInfo.Type == KnowledgeBase.KnowledgeType.Critical);
-                                RecommendationRowMethods.RecommendationOutOfDate(dt, critical, null);
+                                RecommendationRowMethods.RecommendationOutOfDate(row, critical, null);
                                 OverallResult = CompareOverallResultTypeMethods.Update(OverallResult, critical);
                             }
                             if (string.IsNullOrEmpty(kbInfo.Comments) == false)
                             {
-                                dt["RecommendationComments"] = kbInfo.Comments;
+                                row["RecommendationComments"] = kbInfo.Comments;
                             }
                         }
                     }
@@ -882,16 +879,16 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             if (kbInfo.Type != KnowledgeBase.KnowledgeType.Recommended && kbInfo.Type != KnowledgeBase.KnowledgeType.Critical)
                 return;
 
-            foreach (DataRow dt in DT.Rows)
+            foreach (DataRow row in DT.Rows)
             {
-                var deviceId = dt[COL_DEVICEID].ToString();
-                var hardwareId = dt[COL_HARDWAREID].ToString();
-                var classGuid = dt[COL_CLASS_GUID].ToString();
+                var deviceId = row[COL_DEVICEID].ToString();
+                var hardwareId = row[COL_HARDWAREID].ToString();
+                var classGuid = row[COL_CLASS_GUID].ToString();
 
                 // A base-only row matches on either its hardware id or its device id. A target row
                 // qualifies only when it has no driver, shown by CLASS_GUID_NO_DRIVER, and its
                 // device id matches.
-                if ((CompareResultType)dt["CompareResultType"] == CompareResultType.InBaseOnly)
+                if ((CompareResultType)row["CompareResultType"] == CompareResultType.InBaseOnly)
                 {
                     if (!(!string.IsNullOrEmpty(hardwareId) && CompareDeviceId(hardwareId, kb.DeviceId, true) == 0)
                         && !(!string.IsNullOrEmpty(deviceId) && CompareDeviceId(deviceId, kb.DeviceId, true) == 0))
@@ -907,7 +904,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (string.IsNullOrEmpty(kb.DriverDate) == false)
                 {
                     // driver date < Knowledge base driver date
-                    string date = dt[COL_DRIVER_DATE_BASE].ToString();
+                    string date = row[COL_DRIVER_DATE_BASE].ToString();
                     if (string.IsNullOrEmpty(date) == false && TRSrv.CompareDate(date, kb.DriverDate) >= 0)
                     {
                         continue;
@@ -916,37 +913,37 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
                 if (string.IsNullOrEmpty(kb.ClassName) == false)
                 {
-                    dt[COL_CLASS_NAME] = kb.ClassName;
+                    row[COL_CLASS_NAME] = kb.ClassName;
                 }
 
                 if (string.IsNullOrEmpty(kb.ClassDesc) == false)
                 {
-                    dt[COL_CLASS_DESC] = kb.ClassDesc;
+                    row[COL_CLASS_DESC] = kb.ClassDesc;
                 }
 
                 if (string.IsNullOrEmpty(kb.FriendlyName) == false)
                 {
-                    dt[COL_FRIENDLY_NAME] = kb.FriendlyName;
+                    row[COL_FRIENDLY_NAME] = kb.FriendlyName;
                 }
 
                 if (string.IsNullOrEmpty(kb.Manufacturer) == false)
                 {
-                    dt[COL_MANUFACTURER_BASE] = kb.Manufacturer;
+                    row[COL_MANUFACTURER_BASE] = kb.Manufacturer;
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverProvider) == false)
                 {
-                    dt[COL_DRIVER_PROVIDER_BASE] = kb.DriverProvider;
+                    row[COL_DRIVER_PROVIDER_BASE] = kb.DriverProvider;
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverDate) == false)
                 {
-                    dt[COL_DRIVER_DATE_BASE] = kb.DriverDate;
+                    row[COL_DRIVER_DATE_BASE] = kb.DriverDate;
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverVersion) == false)
                 {
-                    dt[COL_DRIVER_VERSION_BASE] = kb.DriverVersion;
+                    row[COL_DRIVER_VERSION_BASE] = kb.DriverVersion;
                 }
 
 
@@ -954,28 +951,28 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 // target driver.
                 if (string.IsNullOrEmpty(kb.Manufacturer) == false)
                 {
-                    dt[COL_MANUFACTURER] = CompareResult.JoinTargetAndReference(string.Empty, kb.Manufacturer);
+                    row[COL_MANUFACTURER] = CompareResult.JoinTargetAndReference(string.Empty, kb.Manufacturer);
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverProvider) == false)
                 {
-                    dt[COL_DRIVER_PROVIDER] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverProvider);
+                    row[COL_DRIVER_PROVIDER] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverProvider);
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverDate) == false)
                 {
-                    dt[COL_DRIVER_DATE] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverDate);
+                    row[COL_DRIVER_DATE] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverDate);
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverVersion) == false)
                 {
-                    dt[COL_DRIVER_VERSION] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverVersion);
+                    row[COL_DRIVER_VERSION] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverVersion);
                 }
 
-                dt["CompareResultType"] = (int)CompareResultType.Missing;
+                row["CompareResultType"] = (int)CompareResultType.Missing;
                 OverallResult = CompareOverallResultTypeMethods.Warning(OverallResult);
-                dt["Recommendation"] = (int)RecommendationType.AddRecommended;
-                dt["RecommendationComments"] = Resources.Strings.HP_INSTALL_RECOMMENDED;
+                row["Recommendation"] = (int)RecommendationType.AddRecommended;
+                row["RecommendationComments"] = Resources.Strings.HP_INSTALL_RECOMMENDED;
 
 
                 // Critical replaces the Recommended values set just above. It also raises the
@@ -983,8 +980,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (kbInfo.Type == KnowledgeBase.KnowledgeType.Critical)
                 {
                     OverallResult = CompareOverallResultTypeMethods.Error(OverallResult);
-                    dt["Recommendation"] = (int)RecommendationType.AddCriticalRecommended;
-                    dt["RecommendationComments"] = Resources.Strings.HP_INSTALL_CRITICAL;
+                    row["Recommendation"] = (int)RecommendationType.AddCriticalRecommended;
+                    row["RecommendationComments"] = Resources.Strings.HP_INSTALL_CRITICAL;
                 }
 
                 if (kb.Solutions != null && kb.Solutions.UpdatesInfo != null && kb.Solutions.UpdatesInfo.Length > 0)
@@ -1001,7 +998,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                         list.Add(pSol);
                     }
 
-                    dt["Solutions"] = list;
+                    row["Solutions"] = list;
                 }
 
 
@@ -1009,11 +1006,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 // replaces the install comment set above.
                 if (string.IsNullOrEmpty(kbInfo.Comments) == false)
                 {
-                    dt["RecommendationComments"] = kbInfo.Comments;
+                    row["RecommendationComments"] = kbInfo.Comments;
                 }
                 else if (string.IsNullOrEmpty(kb.DriverProvider) == false && TRSrv.IsProviderMicrosoft(kb.DriverProvider))
                 {
-                    dt["RecommendationComments"] = Resources.Strings.MICROSOFT_UPDATE_RECOMMENDED;
+                    row["RecommendationComments"] = Resources.Strings.MICROSOFT_UPDATE_RECOMMENDED;
                 }
             }
         }
@@ -1075,17 +1072,17 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             // Second, remove Ignore devices
             var rows = new List<DataRow>();
 
-            foreach (DataRow dt in DT.Rows)
+            foreach (DataRow row in DT.Rows)
             {
                 // A row whose Offline target value is DBNull counts as online.
-                var targetOffline = !(dt[COL_OFFLINE_TARGET] is DBNull) ? (int)dt[COL_OFFLINE_TARGET] != 0 : false;
+                var targetOffline = !(row[COL_OFFLINE_TARGET] is DBNull) ? (int)row[COL_OFFLINE_TARGET] != 0 : false;
                 List<SolutionSoftpaq> solutions = null;
-                if (!(dt["Solutions"] is DBNull))
+                if (!(row["Solutions"] is DBNull))
                 {
-                    solutions = (List<SolutionSoftpaq>)dt["Solutions"];
+                    solutions = (List<SolutionSoftpaq>)row["Solutions"];
                 }
-                var classGuid = dt[COL_CLASS_GUID].ToString();
-                var deviceId = dt[COL_DEVICEID].ToString();
+                var classGuid = row[COL_CLASS_GUID].ToString();
+                var deviceId = row[COL_DEVICEID].ToString();
 
                 // ignore offline device from checking those in kb ignore filter
                 // set the solution -> inf install required                
@@ -1097,22 +1094,22 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 {
                     // Rows are collected and removed after the loop, because removing them while
                     // iterating DT.Rows would throw.
-                    rows.Add(dt);
+                    rows.Add(row);
                 }
                 else if (DeviceRequireInfInstallFromKb(deviceId,solutions))
                 {
-                    string informativeMsg = dt["RecommendationComments"].ToString();
+                    string informativeMsg = row["RecommendationComments"].ToString();
                     if (string.IsNullOrEmpty(informativeMsg))
                         informativeMsg = Resources.Strings.INF_INSTALL_REQUIRED;
                     else
                         informativeMsg = informativeMsg + " - " + Resources.Strings.INF_INSTALL_REQUIRED;
-                    dt["RecommendationComments"] = informativeMsg;
+                    row["RecommendationComments"] = informativeMsg;
                 }
             }
 
-            foreach (DataRow dt in rows)
+            foreach (DataRow row in rows)
             {
-                DT.Rows.Remove(dt);
+                DT.Rows.Remove(row);
             }
         }
 
@@ -1137,9 +1134,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         /// </summary>
         private void RemoveInstalledDriverRecommendations()
         {
-            foreach (DataRow dt in DT.Rows)
+            foreach (DataRow row in DT.Rows)
             {
-                var solutions = dt["Solutions"] as List<SolutionSoftpaq>;
+                var solutions = row["Solutions"] as List<SolutionSoftpaq>;
                 if (solutions == null) continue;
 
                 // The list is changed in place. It is the same list object stored in the row, and
@@ -1154,8 +1151,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (solutions.Count == 0)
                 {
                     // Here the enum value is stored, not an int cast as in other places.
-                    dt["Recommendation"] = RecommendationType.RemoveRecommended;
-                    dt["RecommendationComments"] = Resources.Strings.EXTENSION_DRIVER_ALREADY_INSTALLED;
+                    row["Recommendation"] = RecommendationType.RemoveRecommended;
+                    row["RecommendationComments"] = Resources.Strings.EXTENSION_DRIVER_ALREADY_INSTALLED;
                 }
             }
         }
@@ -1942,27 +1939,27 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         private void RemoveOfflineRecommendationsForInstalledSolutions(DataTable tableResult)
         {
             var installedSolutions = new List<SolutionSoftpaq>();
-            foreach (DataRow dt in tableResult.Rows)
+            foreach (DataRow row in tableResult.Rows)
             {
                 // Two passes are needed. All installed solutions must be known before offline rows
                 // are checked against them.
-                if ((CompareResultType)dt["CompareResultType"] == CompareResultType.BothSame
-                    && !(dt["Solutions"] is DBNull))
+                if ((CompareResultType)row["CompareResultType"] == CompareResultType.BothSame
+                    && !(row["Solutions"] is DBNull))
                 {
                     //solutions installed 
-                    var solutions = (List<IXVEVO.ImageAssistant.ImagePal.ViewModels.SolutionSoftpaq>)dt["Solutions"];
+                    var solutions = (List<IXVEVO.ImageAssistant.ImagePal.ViewModels.SolutionSoftpaq>)row["Solutions"];
                     if (solutions != null)
                         installedSolutions.AddRange(solutions);
                 }
             }
-            foreach (DataRow dt in tableResult.Rows)
+            foreach (DataRow row in tableResult.Rows)
             {
-                if (!(dt["Solutions"] is DBNull)
-                    && !(dt[COL_OFFLINE_TARGET] is DBNull)
-                    && (int)dt[COL_OFFLINE_TARGET] != 0)
+                if (!(row["Solutions"] is DBNull)
+                    && !(row[COL_OFFLINE_TARGET] is DBNull)
+                    && (int)row[COL_OFFLINE_TARGET] != 0)
                 {
                     // recheck the solutions in both same to remove the dependent offline devices
-                    var solutions = (List<SolutionSoftpaq>)dt["Solutions"];
+                    var solutions = (List<SolutionSoftpaq>)row["Solutions"];
                     if (solutions != null)
                     {
                         foreach (var sol in solutions)
@@ -1970,10 +1967,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                             // Ids are compared with ==, which is case-sensitive here.
                             if (installedSolutions.Exists(s => sol.Info.Id == s.Info.Id))
                             {
-                                dt["CompareResultType"] = (int)CompareResultType.BothDiff;
-                                dt["Recommendation"] = RecommendationType.None;
-                                dt["RecommendationComments"] = Resources.Strings.INSTALLED;
-                                dt["RecommendationsTooltip"] = string.Empty;
+                                row["CompareResultType"] = (int)CompareResultType.BothDiff;
+                                row["Recommendation"] = RecommendationType.None;
+                                row["RecommendationComments"] = Resources.Strings.INSTALLED;
+                                row["RecommendationsTooltip"] = string.Empty;
                                 break;
                             }
                         }
@@ -2302,23 +2299,23 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 // matches decides the version relation.
                 found = KnowledgeBase.ComparisonOp.NotExist;
 
-                foreach (DataRow dt in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
+                foreach (DataRow row in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
                 {
-                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)dt["CompareResultType"]))
+                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)row["CompareResultType"]))
                     {
                         continue;
                     }
                     // Matching is a substring match on the device id, which ignores case. The
                     // manufacturer must match exactly, apart from case.
-                    if (dt[COL_DEVICEID].ToString().Contains(deviceId, StringComparison.OrdinalIgnoreCase) &&
-                        (String.IsNullOrEmpty(manufacturer) || String.Compare(dt[COL_MANUFACTURER_TARGET].ToString(), manufacturer, StringComparison.OrdinalIgnoreCase) == 0)) 
+                    if (row[COL_DEVICEID].ToString().Contains(deviceId, StringComparison.OrdinalIgnoreCase) &&
+                        (String.IsNullOrEmpty(manufacturer) || String.Compare(row[COL_MANUFACTURER_TARGET].ToString(), manufacturer, StringComparison.OrdinalIgnoreCase) == 0)) 
                     {
                         found = KnowledgeBase.ComparisonOp.Exist;
                         if (String.IsNullOrEmpty(driverVersion))
                         {
                             break;
                         }
-                        var rc = TRSrv.CompareVersion(dt[COL_DRIVER_VERSION_TARGET].ToString(), driverVersion, false);
+                        var rc = TRSrv.CompareVersion(row[COL_DRIVER_VERSION_TARGET].ToString(), driverVersion, false);
                         if (0 == rc)
                         {
                             found = KnowledgeBase.ComparisonOp.EqualTo;
@@ -2348,18 +2345,18 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             {
                 found = KnowledgeBase.ComparisonOp.NotExist;
 
-                foreach (DataRow dt in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
+                foreach (DataRow row in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
                 {
-                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)dt["CompareResultType"]))
+                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)row["CompareResultType"]))
                     {
                         continue;
                     }
-                    if ((String.IsNullOrEmpty(deviceId) || dt[COL_DEVICEID].ToString().IndexOf(deviceId, StringComparison.OrdinalIgnoreCase) >= 0) &&
-                        (String.IsNullOrEmpty(manufacturer) || dt[COL_MANUFACTURER_TARGET].ToString().IndexOf(manufacturer, StringComparison.OrdinalIgnoreCase) >= 0)) 
+                    if ((String.IsNullOrEmpty(deviceId) || row[COL_DEVICEID].ToString().IndexOf(deviceId, StringComparison.OrdinalIgnoreCase) >= 0) &&
+                        (String.IsNullOrEmpty(manufacturer) || row[COL_MANUFACTURER_TARGET].ToString().IndexOf(manufacturer, StringComparison.OrdinalIgnoreCase) >= 0)) 
                     {
                         found = KnowledgeBase.ComparisonOp.Exist;
 
-                        if ((String.IsNullOrEmpty(driverVersion) || dt[COL_DRIVER_VERSION_TARGET].ToString().IndexOf(driverVersion, StringComparison.OrdinalIgnoreCase) >= 0))
+                        if ((String.IsNullOrEmpty(driverVersion) || row[COL_DRIVER_VERSION_TARGET].ToString().IndexOf(driverVersion, StringComparison.OrdinalIgnoreCase) >= 0))
                         {
                             break;
                         }
@@ -2383,18 +2380,18 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             {
                 found = KnowledgeBase.ComparisonOp.NotExist;
 
-                foreach (DataRow dt in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
+                foreach (DataRow row in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
                 {
-                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)dt["CompareResultType"]))
+                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)row["CompareResultType"]))
                     {
                         continue;
                     }
-                    if ((String.IsNullOrEmpty(deviceId) || dt[COL_DEVICEID].ToString().StartsWith(deviceId, StringComparison.OrdinalIgnoreCase)) &&
-                        (String.IsNullOrEmpty(manufacturer) || dt[COL_MANUFACTURER_TARGET].ToString().StartsWith(manufacturer, StringComparison.OrdinalIgnoreCase)))
+                    if ((String.IsNullOrEmpty(deviceId) || row[COL_DEVICEID].ToString().StartsWith(deviceId, StringComparison.OrdinalIgnoreCase)) &&
+                        (String.IsNullOrEmpty(manufacturer) || row[COL_MANUFACTURER_TARGET].ToString().StartsWith(manufacturer, StringComparison.OrdinalIgnoreCase)))
                     {
                         found = KnowledgeBase.ComparisonOp.Exist;
                         if (String.IsNullOrEmpty(driverVersion) ||
-                            dt[COL_DRIVER_VERSION_TARGET].ToString().StartsWith(driverVersion, StringComparison.OrdinalIgnoreCase))
+                            row[COL_DRIVER_VERSION_TARGET].ToString().StartsWith(driverVersion, StringComparison.OrdinalIgnoreCase))
                         {
                             break;
                         }
