@@ -1817,8 +1817,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
             // manufacturerComparison and providerComparison use SAME = 1. Date and version use 0
             // for equal. Each test below follows its own convention.
-            row[COL_MANUFACTURER] = (manufacturerComparison == 1) ? manufacturerTarget : CompareResult.JoinTargetAndReference(manufacturerTarget, manufacturerBase);
-            row[COL_DRIVER_PROVIDER] = (driverProviderComparison == 1) ? driverProviderTarget : CompareResult.JoinTargetAndReference(driverProviderTarget, driverProviderBase);
+            row[COL_MANUFACTURER] = (manufacturerComparison == SAME) ? manufacturerTarget : CompareResult.JoinTargetAndReference(manufacturerTarget, manufacturerBase);
+            row[COL_DRIVER_PROVIDER] = (driverProviderComparison == SAME) ? driverProviderTarget : CompareResult.JoinTargetAndReference(driverProviderTarget, driverProviderBase);
             row[COL_DRIVER_DATE] = (driverDateComparison == 0) ? driverDateTarget : CompareResult.JoinTargetAndReference(driverDateTarget, driverDateBase);
             row[COL_DRIVER_VERSION] = (driverVersionComparison == 0) ? driverVersionTarget : CompareResult.JoinTargetAndReference(driverVersionTarget, driverVersionBase);
             row["CompareResultType"] = compareResultType;
@@ -2490,12 +2490,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
                     int manufacturerComparison =
                         (string.Compare(targetManufacturer, extManufacturer, StringComparison.OrdinalIgnoreCase) == 0)
-                            ? 1
-                            : 0;
+                            ? SAME
+                            : DIFF;
                     int driverProviderComparison =
                         (string.Compare(targetDriverProvider, extDriverProvider, StringComparison.OrdinalIgnoreCase) == 0)
-                            ? 1
-                            : 0;
+                            ? SAME
+                            : DIFF;
                     int driverDateComparison = TRSrv.CompareDate(targetDriverDate, extDriverDate);
                     int driverVersionComparison = TRSrv.CompareVersion(targetDriverVersion, extDriverVersion, false);
                     bool compareBothDriverDateExist = (!string.IsNullOrEmpty(targetDriverDate) &&
@@ -2517,7 +2517,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                     }
 
                     int compareResultType = (int)CompareResultType.BothDiff;
-                    if (manufacturerComparison.Equals(1) && driverProviderComparison.Equals(1) && driverDateComparison == 0 && driverVersionComparison == 0)
+                    if (manufacturerComparison.Equals(SAME) && driverProviderComparison.Equals(SAME) && driverDateComparison == 0 && driverVersionComparison == 0)
                     {
                         compareResultType = (int)CompareResultType.BothSame;
                     }
@@ -2557,10 +2557,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                     newRow[COL_DRIVER_DATE_BASE] = extDriverDate;
                     newRow[COL_DRIVER_VERSION_BASE] = extDriverVersion;
 
-                    newRow[COL_MANUFACTURER] = (manufacturerComparison == 1)
+                    newRow[COL_MANUFACTURER] = (manufacturerComparison == SAME)
                         ? targetManufacturer
                         : CompareResult.JoinTargetAndReference(targetManufacturer, extManufacturer);
-                    newRow[COL_DRIVER_PROVIDER] = (driverProviderComparison == 1)
+                    newRow[COL_DRIVER_PROVIDER] = (driverProviderComparison == SAME)
                         ? targetDriverProvider
                         : CompareResult.JoinTargetAndReference(targetDriverProvider, extDriverProvider);
                     newRow[COL_DRIVER_DATE] = (driverDateComparison == 0)
