@@ -329,19 +329,19 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 		/// <param name="hpSign">Download hp signature file (.hpsign)</param>
         protected void DownloadBin(Stream responseStream, MemoryStream outStream, int bytesPerPercent, ref int currentPercent, bool hpSign = false)
         {
-            var stream = new byte[NUM_BYTES_TO_READ];
+            var buffer = new byte[NUM_BYTES_TO_READ];
             var downloadedBytes = 0;
             var bytesFetched = 0;
             do
             {
-                bytesFetched = responseStream.Read(stream, 0, NUM_BYTES_TO_READ);
+                bytesFetched = responseStream.Read(buffer, 0, NUM_BYTES_TO_READ);
                 downloadedBytes += bytesFetched;
                 if (bytesPerPercent > 0 && currentPercent < DOWNLOAD_PROGRESS_COUNT && downloadedBytes >= bytesPerPercent)
                 {
                     currentPercent += downloadedBytes / bytesPerPercent;
                     downloadedBytes %= bytesPerPercent;
                 }
-                outStream.Write(stream, 0, bytesFetched);
+                outStream.Write(buffer, 0, bytesFetched);
 
                 ReportProgress(currentPercent);
 
@@ -789,13 +789,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 
             log.Verbose($"SendAnalytics {builder}");
             var hadConnection = _hasConnection;
-            int n = 0, m = 6;
-            while (n < m && !CheckInternet(builder.ToString(), out ErrorEnum errorEnum, false))
+            int attempt = 0, maxAttempts = 6;
+            while (attempt < maxAttempts && !CheckInternet(builder.ToString(), out ErrorEnum errorEnum, false))
             {
-                n++;
+                attempt++;
             }
 
-            if(n >= m)
+            if(attempt >= maxAttempts)
             {
                 log.Verbose($"Unable to send Analytics for {builder}");
                 _hasConnection = hadConnection;
