@@ -144,7 +144,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 {
                     #region Parameters
                     string filename;
-                    int i = 0;
+                    int percent = 0;
                     bool fileNotFound;
                     #endregion
 
@@ -156,30 +156,30 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     #region Try to get KB
 
                     // try to get IXVEVO platform specific KB, maybe not exist, we must success for common kb.
-                    string snapshotId = "sysids/";
-                    string filename2 = null;
-                    string filenameToRoot = null;
+                    string platformKbFolder = "sysids/";
+                    string legacyFilename = null;
+                    string cdsFilename = null;
                     // With a null key, filename stays null; the platform-specific step is then
                     // only attempted when DownloadPlatformSpecificKB is set.
-                    filename = _ImageRefKey?.Filenames(Settings.Default.HPSign ? FILE_EXT_SIGNED : FILE_EXT, out filename2, out filenameToRoot);
+                    filename = _ImageRefKey?.Filenames(Settings.Default.HPSign ? FILE_EXT_SIGNED : FILE_EXT, out legacyFilename, out cdsFilename);
                     bool connected = false;
 
                     if (DownloadPlatformSpecificKB)
                     {
                         // Try new-format first
-                        connected = Connect(snapshotId + filename, out fileNotFound);
+                        connected = Connect(platformKbFolder + filename, out fileNotFound);
                         // Try legacy format
-                        if (!connected && fileNotFound && !String.Equals(filename, filename2, StringComparison.CurrentCultureIgnoreCase))
+                        if (!connected && fileNotFound && !String.Equals(filename, legacyFilename, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            connected = Connect(snapshotId + filename2, out fileNotFound);
+                            connected = Connect(platformKbFolder + legacyFilename, out fileNotFound);
                         }
                     }
 
 
                     if (connected)
                     {
-                        i += 10;
-                        ReportProgress(i, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB);
+                        percent += 10;
+                        ReportProgress(percent, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB);
                         Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB,
                             NONINTERACTIVE_STEP);
 
@@ -188,8 +188,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         {
                             // The per-chunk size is the content length split over the progress
                             // points still left before 50, so the platform-specific KB fills the
-                            // first half of the bar; with i at 10 that is ContentLength / 40.
-                            DownloadBin(receiveStream, PlatformSpecificKB, (int)(Job.ContentLength() / ((50 - i))), ref i,
+                            // first half of the bar; with percent at 10 that is ContentLength / 40.
+                            DownloadBin(receiveStream, PlatformSpecificKB, (int)(Job.ContentLength() / ((50 - percent))), ref percent,
                                 Settings.Default.HPSign);
                         }
                     }
@@ -203,7 +203,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                         string commonKBFileName = FILENAME_COMMON_LATEST;
                         // Progress restarts at 50 whether or not the platform-specific KB was
                         // downloaded, so the common KB always reports from the midpoint.
-                        i = 50;
+                        percent = 50;
                         LastError = string.Empty; // reset once again
                         Connect("common/" + commonKBFileName + 
                             (Settings.Default.HPSign ? FILE_EXT_SIGNED : FILE_EXT), out _);
@@ -227,7 +227,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                             }
                             else
                             {
-                                ReportProgress(i, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB);
+                                ReportProgress(percent, global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB);
                                 Utilities.SendNoninteractiveProgressMessage(global::IXVEVO.ImageAssistant.ImagePal.Resources.Strings.DOWNLOADING_KB,
                                     NONINTERACTIVE_STEP);
 
@@ -237,7 +237,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                                     // Here the divisor is the 100 - 50 points left, so the common
                                     // KB fills the second half; a ContentLength of 5,000,000 gives
                                     // chunks of 100,000 bytes.
-                                    DownloadBin(receiveStream, CommonKB, (int)(Job.ContentLength() / ((100 - i))), ref i,
+                                    DownloadBin(receiveStream, CommonKB, (int)(Job.ContentLength() / ((100 - percent))), ref percent,
                                         Settings.Default.HPSign);
                                 }
 
