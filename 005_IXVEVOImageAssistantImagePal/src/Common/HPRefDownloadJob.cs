@@ -76,7 +76,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         /// <returns></returns>
         private bool Connect(out bool tryOtherFilename, ref string legacyFilename,  out string fileCDS)
         {
-            string filenameToRoot = string.Empty;
+            string keyLegacyFilename = string.Empty;
             string filename = string.Empty;
             bool ret = false;
             tryOtherFilename = false;
@@ -89,7 +89,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 {
                     // Only the first attempt asks the key for names; later attempts reuse the
                     // alternate name stored in legacyFilename.
-                    filename = ReferenceKey.Filenames(Settings.Default.HPSign ? ".cab" : ".xml", out filenameToRoot, out fileCDS);
+                    filename = ReferenceKey.Filenames(Settings.Default.HPSign ? ".cab" : ".xml", out keyLegacyFilename, out fileCDS);
                 }
                 else
                 {
@@ -106,9 +106,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     tryOtherFilename = true;
                     // The root name is offered only when it differs, so an equal name leaves
                     // legacyFilename empty and the caller's loop ends.
-                    if (!String.Equals(filename, filenameToRoot, StringComparison.CurrentCultureIgnoreCase))
+                    if (!String.Equals(filename, keyLegacyFilename, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        legacyFilename = filenameToRoot;
+                        legacyFilename = keyLegacyFilename;
                     }
                 }
                 LastError = ex.Message;
@@ -135,7 +135,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 #region Parameter Setting
                 string fileCDS = null;
                 string legacyFilename = null;
-                bool valid = false;
+                bool tryOtherFilename = false;
                 int servicePack = 0;
 
                 // ProgressMax is kept on an int.MaxValue scale, and 0 means a single job that may
@@ -150,17 +150,17 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
 
                 // try repeatedly with SoftPaqs until the Service Pack has a successful download
                 string fileToTry = null;
-                // Connect sets valid only on a not-found error and may swap in the root filename,
+                // Connect sets tryOtherFilename only on a not-found error and may swap in the root filename,
                 // so the loop runs once more under the alternate name and ends when no alternate
                 // is left.
-                while (!Connect(out valid, ref legacyFilename, out fileCDS))
+                while (!Connect(out tryOtherFilename, ref legacyFilename, out fileCDS))
                 {
 
                     // The CDS name is only produced on the first attempt, so it is kept here
                     // before a legacy-name retry leaves fileCDS null.
                     if (Extensions.IsNotNull(fileCDS)) fileToTry = fileCDS;
 
-                    if (!valid) // meaning connection was successful but some other problem
+                    if (!tryOtherFilename) // meaning connection was successful but some other problem
                         break;
                     if (String.IsNullOrEmpty(legacyFilename)) // switch to legacy-name dl attempt
                     {
