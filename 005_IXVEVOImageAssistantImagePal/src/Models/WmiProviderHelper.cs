@@ -116,11 +116,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
             LastOperationStatus = message.OperationStatus;
             LastOperationStatusDescription = message.OperationStatusDescription;
 
-            var ivm = ViewModelLocator.Locator;
-            var sum = ivm.SummaryAnalyzeImage;
+            var locator = ViewModelLocator.Locator;
+            var summary = locator.SummaryAnalyzeImage;
 
             // Overall data is refreshed on every message, before recommendations are added.
-            _data.SetOverallData(sum.OverallQuality, ivm.AnalyzeImageSecurity.SecurityCenter, _hpiaOperation, this);
+            _data.SetOverallData(summary.OverallQuality, locator.AnalyzeImageSecurity.SecurityCenter, _hpiaOperation, this);
 
             if (message.Operation == SubOperationType.EndAnalyze ||
                 message.Operation == SubOperationType.DownloadSoftpaq ||
