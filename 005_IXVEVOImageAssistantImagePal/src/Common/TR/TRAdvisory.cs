@@ -216,24 +216,24 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         {
             // Select() takes a snapshot of the rows, so the table can be replaced later without
             // affecting this loop.
-            foreach (DataRow DataR in DT.Select())
+            foreach (DataRow row in DT.Select())
             {
-                AdvisoryData AD = new()
+                AdvisoryData advisory = new()
                 {
-                    type = DataR[COL_TYPE] as string,
-                    title = DataR[COL_TITLE] as string,
-                    formattedUpdate = DataR[COL_LAST_UPDATED_FORMATTED] as string,
-                    update = (DateTime)DataR[COL_LAST_UPDATED],
-                    docID = DataR[COL_DOCID] as string,
-                    doc = (CDSPlusDoc)DataR[COL_CDSPLUSDOC],
-                    resultType = (int)DataR[CompareResultTypeKey],
-                    titleUrl = DataR[COL_TITLE_URL] as string
+                    type = row[COL_TYPE] as string,
+                    title = row[COL_TITLE] as string,
+                    formattedUpdate = row[COL_LAST_UPDATED_FORMATTED] as string,
+                    update = (DateTime)row[COL_LAST_UPDATED],
+                    docID = row[COL_DOCID] as string,
+                    doc = (CDSPlusDoc)row[COL_CDSPLUSDOC],
+                    resultType = (int)row[CompareResultTypeKey],
+                    titleUrl = row[COL_TITLE_URL] as string
                 };
                 // The merge removes duplicates by document ID alone, ignoring type and case. Only
                 // the first row for an ID is kept.
-                if (!rowsToMerge.Any(ad => ad.docID.EqualsIgnoreCase(AD.docID)))
+                if (!rowsToMerge.Any(ad => ad.docID.EqualsIgnoreCase(advisory.docID)))
                 {
-                    rowsToMerge.Add(AD);
+                    rowsToMerge.Add(advisory);
                 }
             }
         }
