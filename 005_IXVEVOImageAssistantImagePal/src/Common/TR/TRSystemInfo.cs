@@ -532,11 +532,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             // The property name is quoted inside a DataTable filter expression. The PROP_NAME
             // constants contain no apostrophes, so the filter stays well-formed. Only the first
             // match is used.
-            var ar = DT.Select(string.Format("{0} = '{1}'", COL_PROPERTY, propName));
-            if (ar?.Length > 0)
+            var rows = DT.Select(string.Format("{0} = '{1}'", COL_PROPERTY, propName));
+            if (rows?.Length > 0)
             {
-                targetValue = ar[0][COL_TARGET_SYSTEM].ToString();
-                return ar[0];
+                targetValue = rows[0][COL_TARGET_SYSTEM].ToString();
+                return rows[0];
             }
             return null;
         }
@@ -548,7 +548,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
         private void AppendDoubleHtmlResult(string propName1, string propValue1, string propName2, string propValue2)
         {
-            ResultsHtml.AppendFormat(ReportHTML.PROPERTY_DOUBLE_ROW_FMT.ToString(), 
+            ResultsHtml.AppendFormat(ReportHTML.PROPERTY_DOUBLE_ROW_FMT, 
                                      propName1, propValue1, propName2, propValue2);
         }
 
