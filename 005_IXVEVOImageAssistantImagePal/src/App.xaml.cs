@@ -174,15 +174,15 @@ namespace IXVEVO.ImageAssistant.ImagePal
                 // concatenated, so any non-empty text means at least one file failed. The checks
                 // are skipped when /SkipPublisherCheck appears anywhere in the command line, in
                 // any letter case.
-                string listName = CheckForSignedAppAssemblies();
-                listName += CheckForSignedResourcestringsAssemblies();
-                listName += CheckForSignedManageabilitySolutionsAssemblies();
+                string unsignedFiles = CheckForSignedAppAssemblies();
+                unsignedFiles += CheckForSignedResourcestringsAssemblies();
+                unsignedFiles += CheckForSignedManageabilitySolutionsAssemblies();
 
-                if (!string.IsNullOrEmpty(listName))
+                if (!string.IsNullOrEmpty(unsignedFiles))
                 {
                     if (!Settings.Default.Silent)
                     {
-                        PopupMsg.Show($"{Strings.ERR_AUTHENTICODE_CHECK_FAILED}\n\n{listName}",
+                        PopupMsg.Show($"{Strings.ERR_AUTHENTICODE_CHECK_FAILED}\n\n{unsignedFiles}",
                                       Strings.APP_TITLE, MessageBoxButton.OK, MessageBoxImage.Error,
                                       ExitCodeType.AuthenticodeFailed);
                     }
@@ -259,12 +259,12 @@ namespace IXVEVO.ImageAssistant.ImagePal
             WmiProviderHelper.InitializeBaseOnAppParam();
 
             // Verify
-            var exitCode2 = appParameter.VerifyParameters();
+            var verifyResult = appParameter.VerifyParameters();
             // A run that ends without an exit code of its own (Shutdown() with none) reports this
             // one; see OnExit.
-            Environment.ExitCode = (int)exitCode2;
+            Environment.ExitCode = (int)verifyResult;
 
-            if (exitCode2 == ExitCodeType.NoError)
+            if (verifyResult == ExitCodeType.NoError)
             {
                 // With a package path to verify, the tool only verifies it, records the status and
                 // exits without opening the main window.
@@ -290,15 +290,15 @@ namespace IXVEVO.ImageAssistant.ImagePal
                 // supplied.
                 if (Settings.Default.UseBIOSPwdEnv == true && ViewModels.AppParam.IPC.IsNotNull())
                 {
-                    var spuBiosSecurecString = ProtectedString.Decrypt(ProtectedString.Encrypt(Settings.Default.BIOSPwdEnv));
-                    var bios = new PasswordBIOSAdmin(PasswordBIOSAdmin.Usage.Set, null, spuBiosSecurecString);
+                    var biosPassword = ProtectedString.Decrypt(ProtectedString.Encrypt(Settings.Default.BIOSPwdEnv));
+                    var bios = new PasswordBIOSAdmin(PasswordBIOSAdmin.Usage.Set, null, biosPassword);
                     // The target path is computed from the password object before the file is
                     // written.
                     var file = Path.Combine(Settings.Default.DownloadFolder, bios.NewPwdFileName);
                     var result = bios.CreatePasswordFile(Settings.Default.DownloadFolder, ViewModels.AppParam.IPC, null);
                     // The warning is written only when a non-empty password failed to produce a
                     // file. In every other case the expected path is stored in BIOSPwdFile.
-                    if (spuBiosSecurecString != null && spuBiosSecurecString.Length > 0 && result == false)
+                    if (biosPassword != null && biosPassword.Length > 0 && result == false)
                     {
                         Logger.Default.WriteLine("BIOS password file not created from environment variable. Proceeding without BIOS password.");
                         Logger.Default.WriteLine("Error code : " + (int)ExitCodeType.FailedToCreateBiosAdminPasswordFile);
@@ -309,22 +309,22 @@ namespace IXVEVO.ImageAssistant.ImagePal
                     }
                 }
             }
-            else if (exitCode2 == ExitCodeType.ParameterNoLongerSupported)
+            else if (verifyResult == ExitCodeType.ParameterNoLongerSupported)
             {
                 string status = $"Exiting with exit code: {ExitCodeType.ParameterNoLongerSupported} as '{ViewModels.AppParam.ParameterThatIsNoLongerSupported}' is no longer supported";
                 WmiProviderHelper.SetNewLastOperation(SubOperationType.Initialize, LastOperationStatusType.Failure, status);
                 Logger.Default.WriteLine(status);
                 WmiProviderHelper.WriteBeforeExit(false);
-                Current.Shutdown((int)exitCode2);
+                Current.Shutdown((int)verifyResult);
                 return;
             }
-            else if (exitCode2 == ExitCodeType.ReferenceFileViaCommandLineInvalidPath)
+            else if (verifyResult == ExitCodeType.ReferenceFileViaCommandLineInvalidPath)
             {
                 string status = $"Exiting with exit code: {ExitCodeType.ReferenceFileViaCommandLineInvalidPath} reference file path is invalid";
                 WmiProviderHelper.SetNewLastOperation(SubOperationType.Initialize, LastOperationStatusType.Failure, status);
                 Logger.Default.WriteLine(status);
                 WmiProviderHelper.WriteBeforeExit(false);
-                Current.Shutdown((int)exitCode2);
+                Current.Shutdown((int)verifyResult);
                 return;
             }
             else
@@ -412,9 +412,9 @@ namespace IXVEVO.ImageAssistant.ImagePal
                     // otherwise the process keeps running after the popup.
                     if (e.IsTerminating)
                     {
-                        ExitCodeType et2 = ExitCodeType.ExceptionOccurred;
-                        Logger.Default.WriteLine("Exiting with exit code: {0}", et2);
-                        Current.Shutdown((int)et2);
+                        ExitCodeType exitCode = ExitCodeType.ExceptionOccurred;
+                        Logger.Default.WriteLine("Exiting with exit code: {0}", exitCode);
+                        Current.Shutdown((int)exitCode);
                     }
                 }
             }
