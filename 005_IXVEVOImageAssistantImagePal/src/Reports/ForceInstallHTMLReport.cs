@@ -27,13 +27,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Reports
         }
 
         /// <summary>
-        /// reportFolder is opened as a file path, and OpenOrCreate with SetLength(0) empties any
+        /// reportFilePath is opened as a file path, and OpenOrCreate with SetLength(0) empties any
         /// earlier report. The method always returns true. Both streams are already disposed when
         /// it returns, so the out values are usable only as references.
         /// </summary>
-        public bool CreateForcedInstallHtmlReport(string reportFolder, string computerName, List<SolutionSoftpaq> solutions, out FileStream fs, out  SolutionsHTMLReport sw)
+        public bool CreateForcedInstallHtmlReport(string reportFilePath, string computerName, List<SolutionSoftpaq> solutions, out FileStream fs, out  SolutionsHTMLReport sw)
         {
-            fs = new FileStream(reportFolder, FileMode.OpenOrCreate, FileAccess.Write);
+            fs = new FileStream(reportFilePath, FileMode.OpenOrCreate, FileAccess.Write);
             fs.SetLength(0);
 
             sw = new SolutionsHTMLReport(fs, DownloadedAndInstalledSolutionsCols);

@@ -31,7 +31,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Reports
         {
             string version;
             string url;
-            string tmpUrl;
+            string releaseNotesUrl;
 
             // default to recommended version if available
             version = sol.TheRecommendation.ReferenceVersion;
@@ -53,11 +53,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Reports
             // The solution Id goes on its own line inside the same first cell, linked to local
             // release notes when a path is known.
             WriteNewLine();
-            tmpUrl = LocalReleaseNotesLink(sol);
-            if (tmpUrl == null)
+            releaseNotesUrl = LocalReleaseNotesLink(sol);
+            if (releaseNotesUrl == null)
                 WriteLine(solId);
             else
-                WriteLink(solId, tmpUrl);
+                WriteLink(solId, releaseNotesUrl);
 
             TableCellEnd();
             TableCell(compsHTML, false, false);
