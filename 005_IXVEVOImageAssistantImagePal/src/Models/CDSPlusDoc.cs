@@ -215,8 +215,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
         /// </summary>
         public int GetHashCode(CDSPlusDoc doc)
         {
-            string key1 = string.Format("{0}{1}", doc.OriginalDocId, doc.FullTitle);
-            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(key1);
+            string key = string.Format("{0}{1}", doc.OriginalDocId, doc.FullTitle);
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(key);
         }
     }
 }

@@ -196,8 +196,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
                         using (stream)
                         {
-                            XmlSerializer xml = new XmlSerializer(typeof(WinPEDriverPackInfo));
-                            winpeListing = (WinPEDriverPackInfo)xml.Deserialize(stream);
+                            XmlSerializer serializer = new XmlSerializer(typeof(WinPEDriverPackInfo));
+                            winpeListing = (WinPEDriverPackInfo)serializer.Deserialize(stream);
                         }
                     }
                 }
