@@ -196,7 +196,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                     {
                         byte[] bytes = StringToByteArray(hex);
                         string outString = Encoding.Unicode.GetString(bytes);
-                        ReportProgress((int)((_LineOutput * 100) / NUM_LINES_OUTPUT_ESTIMATE), outString);
+                        ReportProgress((_LineOutput * 100) / NUM_LINES_OUTPUT_ESTIMATE, outString);
                     }
                 }
             }

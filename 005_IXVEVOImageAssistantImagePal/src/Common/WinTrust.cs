@@ -42,7 +42,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             private IntPtr pFile = IntPtr.Zero;
             private WinTrust.StateAction dwStateAction = WinTrust.StateAction.Ignore;
             private IntPtr hWVTStateData = IntPtr.Zero;
-            private string pwszURLReference = (string)null;
+            private string pwszURLReference = null;
             private WinTrust.ProvFlags dwProvFlags = ProvFlags.RevocationCheckChainExcludeRoot;
             private WinTrust.UIContext dwUIContext = WinTrust.UIContext.Execute;
             public WinTrustData(string filePath, out WinTrustFileInfo fileInfo)
