@@ -211,18 +211,18 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             // Writes in chunks of 8388608 chars so the full text is never copied into one string.
             // For example, 20000000 chars is written as two full chunks plus a remainder of
             // 3222784.
-            int quotient = stringBuilder.Length / 8388608;
-            int remainder = stringBuilder.Length % 8388608;
+            int quotient = stringBuilder.Length / XmlHelper.ChunkSize;
+            int remainder = stringBuilder.Length % XmlHelper.ChunkSize;
             string xmlChunk;
             for (; index < quotient; index++)
             {
-                xmlChunk = stringBuilder.ToString(index * 8388608, 8388608);
+                xmlChunk = stringBuilder.ToString(index * XmlHelper.ChunkSize, XmlHelper.ChunkSize);
                 byte[] bytes = UnicodeEncoding.Unicode.GetBytes(xmlChunk);
                 fileStream.Write(bytes, 0, bytes.Length);
             }
             if (remainder > 0)
             {
-                xmlChunk = stringBuilder.ToString(index * 8388608, remainder);
+                xmlChunk = stringBuilder.ToString(index * XmlHelper.ChunkSize, remainder);
                 byte[] bytes = UnicodeEncoding.Unicode.GetBytes(xmlChunk);
                 fileStream.Write(bytes, 0, bytes.Length);
             }
