@@ -347,11 +347,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                                     // written, with missing ones as 0. Having every key present is
                                     // what lets the "all categories selected" check compare
                                     // counts.
-                                    config.Category[BIOS] = ValidateDword(ReadDword(categoryKey, BIOS) ?? 0, AllowedBinary, 0, "Selection.Category.BIOS");
-                                    config.Category[DRIVERS] = ValidateDword(ReadDword(categoryKey, DRIVERS) ?? 0, AllowedBinary, 0, "Selection.Category.Drivers");
-                                    config.Category[SOFTWARE] = ValidateDword(ReadDword(categoryKey, SOFTWARE) ?? 0, AllowedBinary, 0, "Selection.Category.Software");
-                                    config.Category[FIRMWARE] = ValidateDword(ReadDword(categoryKey, FIRMWARE) ?? 0, AllowedBinary, 0, "Selection.Category.Firmware");
-                                    config.Category[ACCESSORIES] = ValidateDword(ReadDword(categoryKey, ACCESSORIES) ?? 0, AllowedBinary, 0, "Selection.Category.Accessories");
+                                    config.Category[BIOS] = ValidateDword(ReadDword(categoryKey, BIOS) ?? DefaultCategory, AllowedBinary, DefaultCategory, "Selection.Category.BIOS");
+                                    config.Category[DRIVERS] = ValidateDword(ReadDword(categoryKey, DRIVERS) ?? DefaultCategory, AllowedBinary, DefaultCategory, "Selection.Category.Drivers");
+                                    config.Category[SOFTWARE] = ValidateDword(ReadDword(categoryKey, SOFTWARE) ?? DefaultCategory, AllowedBinary, DefaultCategory, "Selection.Category.Software");
+                                    config.Category[FIRMWARE] = ValidateDword(ReadDword(categoryKey, FIRMWARE) ?? DefaultCategory, AllowedBinary, DefaultCategory, "Selection.Category.Firmware");
+                                    config.Category[ACCESSORIES] = ValidateDword(ReadDword(categoryKey, ACCESSORIES) ?? DefaultCategory, AllowedBinary, DefaultCategory, "Selection.Category.Accessories");
                                 }
                                 // else: leave empty → treated as “not specified”
                             }
@@ -367,14 +367,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                                 if (HasAnyDefinedValues(subCategoryKey))
                                 {
                                     ValidateNoUnknownValues(subCategoryKey, AllowedSubCategoryKeys, "Selection.SubCategory");
-                                    config.SubCategory[GRAPHICS] = ValidateDword(ReadDword(subCategoryKey, GRAPHICS) ?? 0, AllowedBinary, 0, "Selection.SubCategory.Graphics");
-                                    config.SubCategory[CHIPSET] = ValidateDword(ReadDword(subCategoryKey, CHIPSET) ?? 0, AllowedBinary, 0, "Selection.SubCategory.Chipset");
-                                    config.SubCategory[AUDIO] = ValidateDword(ReadDword(subCategoryKey, AUDIO) ?? 0, AllowedBinary, 0, "Selection.SubCategory.Audio");
-                                    config.SubCategory[INPUT_DEVICES] = ValidateDword(ReadDword(subCategoryKey, INPUT_DEVICES) ?? 0, AllowedBinary, 0, "Selection.SubCategory.Input Devices");
-                                    config.SubCategory[ENABLING] = ValidateDword(ReadDword(subCategoryKey, ENABLING) ?? 0, AllowedBinary, 0, "Selection.SubCategory.Enabling");
-                                    config.SubCategory[NETWORK_SUB] = ValidateDword(ReadDword(subCategoryKey, NETWORK_SUB) ?? 0, AllowedBinary, 0, "Selection.SubCategory.Network");
-                                    config.SubCategory[STORAGE] = ValidateDword(ReadDword(subCategoryKey, STORAGE) ?? 0, AllowedBinary, 0, "Selection.SubCategory.Storage");
-                                    config.SubCategory[CONTROLLER] = ValidateDword(ReadDword(subCategoryKey, CONTROLLER) ?? 0, AllowedBinary, 0, "Selection.SubCategory.Controller");
+                                    config.SubCategory[GRAPHICS] = ValidateDword(ReadDword(subCategoryKey, GRAPHICS) ?? DefaultSubcategory, AllowedBinary, DefaultSubcategory, "Selection.SubCategory.Graphics");
+                                    config.SubCategory[CHIPSET] = ValidateDword(ReadDword(subCategoryKey, CHIPSET) ?? DefaultSubcategory, AllowedBinary, DefaultSubcategory, "Selection.SubCategory.Chipset");
+                                    config.SubCategory[AUDIO] = ValidateDword(ReadDword(subCategoryKey, AUDIO) ?? DefaultSubcategory, AllowedBinary, DefaultSubcategory, "Selection.SubCategory.Audio");
+                                    config.SubCategory[INPUT_DEVICES] = ValidateDword(ReadDword(subCategoryKey, INPUT_DEVICES) ?? DefaultSubcategory, AllowedBinary, DefaultSubcategory, "Selection.SubCategory.Input Devices");
+                                    config.SubCategory[ENABLING] = ValidateDword(ReadDword(subCategoryKey, ENABLING) ?? DefaultSubcategory, AllowedBinary, DefaultSubcategory, "Selection.SubCategory.Enabling");
+                                    config.SubCategory[NETWORK_SUB] = ValidateDword(ReadDword(subCategoryKey, NETWORK_SUB) ?? DefaultSubcategory, AllowedBinary, DefaultSubcategory, "Selection.SubCategory.Network");
+                                    config.SubCategory[STORAGE] = ValidateDword(ReadDword(subCategoryKey, STORAGE) ?? DefaultSubcategory, AllowedBinary, DefaultSubcategory, "Selection.SubCategory.Storage");
+                                    config.SubCategory[CONTROLLER] = ValidateDword(ReadDword(subCategoryKey, CONTROLLER) ?? DefaultSubcategory, AllowedBinary, DefaultSubcategory, "Selection.SubCategory.Controller");
                                 }
                             }
                         }
@@ -386,9 +386,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                                 if (HasAnyDefinedValues(severityKey))
                                 {
                                     ValidateNoUnknownValues(severityKey, AllowedSeverityKeys, "Selection.Severity");
-                                    config.Severity[CRITICAL] = ValidateDword(ReadDword(severityKey, CRITICAL) ?? 0, AllowedBinary, 0, "Selection.Severity.Critical");
-                                    config.Severity[RECOMMENDED] = ValidateDword(ReadDword(severityKey, RECOMMENDED) ?? 0, AllowedBinary, 0, "Selection.Severity.Recommended");
-                                    config.Severity[ROUTINE] = ValidateDword(ReadDword(severityKey, ROUTINE) ?? 0, AllowedBinary, 0, "Selection.Severity.Routine");
+                                    config.Severity[CRITICAL] = ValidateDword(ReadDword(severityKey, CRITICAL) ?? DefaultSeverity, AllowedBinary, DefaultSeverity, "Selection.Severity.Critical");
+                                    config.Severity[RECOMMENDED] = ValidateDword(ReadDword(severityKey, RECOMMENDED) ?? DefaultSeverity, AllowedBinary, DefaultSeverity, "Selection.Severity.Recommended");
+                                    config.Severity[ROUTINE] = ValidateDword(ReadDword(severityKey, ROUTINE) ?? DefaultSeverity, AllowedBinary, DefaultSeverity, "Selection.Severity.Routine");
                                 }
                             }
                         }
