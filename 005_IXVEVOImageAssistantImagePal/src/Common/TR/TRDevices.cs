@@ -232,7 +232,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                         // duplicate check, this test is skipped.
                         if (hasIfExistDeviceId && dvSearchSrc != null)
                         {
-                            // Added for PG[7059] - SCOPE_2021.11:Bluetooth Device Class shows as recommended 
+                            // Bluetooth Device Class shows as recommended 
                             // Currently the Target does not have a bluetooth adapter, therefore the bluetooth driver
                             // should NOT be recommended.
                             // ---
@@ -380,8 +380,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             // The GUID is read as a fixed 36 characters after "\res_{". For example,
             // "UEFI\RES_{357849a2-f523-4ef9-8e09-0be960c2fe68}&REV_1A" gives the GUID text and the
             // revision "1A". A GUID shorter than 36 characters throws.
-            var indexVid = deviceId.IndexOf("\\res_{", 0, StringComparison.OrdinalIgnoreCase);
-            if (indexVid > 0)
+            var indexRes = deviceId.IndexOf("\\res_{", 0, StringComparison.OrdinalIgnoreCase);
+            if (indexRes > 0)
             {
                 // The code searches for "&rev_", so an id without '&' before REV, like the sample
                 // above the method, returns false.
@@ -389,7 +389,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (indexRev > 0)
                 {
                     // guid is 36 characters long
-                    guid = deviceId.Substring(indexVid + "\\res_{".Length, 36);
+                    guid = deviceId.Substring(indexRes + "\\res_{".Length, 36);
                     // Unlike the USB parser, the revision here is everything after "&rev_", not 4
                     // characters.
                     revisionId = deviceId.Substring(indexRev + "&rev_".Length);
@@ -699,7 +699,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                         }
                         else
                         {
-                            // Refer to Jira DTD-14039   This is a workaround for the target HD Audio\Function_01&Ven_111D&Dev_AE58&SubSys_103C829E&Rev_1003 missing a driver
+                            // This is a workaround for the target HD Audio\Function_01&Ven_111D&Dev_AE58&SubSys_103C829E&Rev_1003 missing a driver
                             // and because the device is in the IgnoreExceptList in the report;  When the target bus enumerator is HDAUDIO and the base bus enumerator is INTELAUDIO
                             // the target device is considered missing
                             // The concern is whether this kind of comparison would cause issues for desktop or some other platforms. 
@@ -791,10 +791,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             Logger.Default.Verbose($"Debug Before Base Added {DT.Rows.Count} ", false);
             foreach (DataRow row in DT.Rows)
             {
-                if (row is DataRow dataRow)
-                {
-                    Logger.Default.Verbose($"\t\t{dataRow[COL_FRIENDLY_NAME]}\t{dataRow[COL_DEVICEID]}", false);
-                }
+                Logger.Default.Verbose($"\t\t{row[COL_FRIENDLY_NAME]}\t{row[COL_DEVICEID]}", false);
             }
 
             // Find all unique record from base not in foundIndices
@@ -822,14 +819,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         // Sets the update recommendation only if the item is found in the DT.
         private void SetUpdateRecommendation(KnowledgeBase.KBDriver kb, KnowledgeBase.KBInfo kbInfo)
         {
-            foreach (DataRow dt in DT.Rows)
+            foreach (DataRow row in DT.Rows)
             {
-                var deviceId = dt[COL_DEVICEID].ToString();
-                var classGuid = dt[COL_CLASS_GUID].ToString();
+                var deviceId = row[COL_DEVICEID].ToString();
+                var classGuid = row[COL_CLASS_GUID].ToString();
 
                 // Rows found only in the base are skipped. Update rules apply only to devices that
                 // exist on the target.
-                if ((CompareResultType)dt["CompareResultType"] != CompareResultType.InBaseOnly)
+                if ((CompareResultType)row["CompareResultType"] != CompareResultType.InBaseOnly)
                 {
                     if (CompareDeviceId(deviceId, kb.DeviceId, true) == 0)
                     {
@@ -838,7 +835,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                             if (string.IsNullOrEmpty(kb.DriverVersion) == false)
                             {
                                 // target driver version >= Knowledge Base driver           => no update
-                                string verTarget = dt[COL_DRIVER_VERSION_TARGET].ToString();
+                                string verTarget = row[COL_DRIVER_VERSION_TARGET].ToString();
                                 if (String.IsNullOrEmpty(verTarget) == false)
                                 {
                                     if (TRSrv.CompareVersion(verTarget, kb.DriverVersion, false) >= 0)
@@ -848,7 +845,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                                 }
 
                                 // base driver version (reference) != Knowledge Base driver            => no update
-                                string verBase = dt[COL_DRIVER_VERSION_BASE].ToString();
+                                string verBase = row[COL_DRIVER_VERSION_BASE].ToString();
                                 if (String.IsNullOrEmpty(verBase) == false)
                                 {
                                     if (TRSrv.CompareVersion(verBase, kb.DriverVersion, false) != 0)
@@ -862,12 +859,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                             if (kbInfo.Type != KnowledgeBase.KnowledgeType.Undefined)
                             {
                                 bool critical = (kbInfo.Type == KnowledgeBase.KnowledgeType.Critical);
-                                RecommendationRowMethods.RecommendationOutOfDate(dt, critical, null);
+                                RecommendationRowMethods.RecommendationOutOfDate(row, critical, null);
                                 OverallResult = CompareOverallResultTypeMethods.Update(OverallResult, critical);
                             }
                             if (string.IsNullOrEmpty(kbInfo.Comments) == false)
                             {
-                                dt["RecommendationComments"] = kbInfo.Comments;
+                                row["RecommendationComments"] = kbInfo.Comments;
                             }
                         }
                     }
@@ -882,16 +879,16 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             if (kbInfo.Type != KnowledgeBase.KnowledgeType.Recommended && kbInfo.Type != KnowledgeBase.KnowledgeType.Critical)
                 return;
 
-            foreach (DataRow dt in DT.Rows)
+            foreach (DataRow row in DT.Rows)
             {
-                var deviceId = dt[COL_DEVICEID].ToString();
-                var hardwareId = dt[COL_HARDWAREID].ToString();
-                var classGuid = dt[COL_CLASS_GUID].ToString();
+                var deviceId = row[COL_DEVICEID].ToString();
+                var hardwareId = row[COL_HARDWAREID].ToString();
+                var classGuid = row[COL_CLASS_GUID].ToString();
 
                 // A base-only row matches on either its hardware id or its device id. A target row
                 // qualifies only when it has no driver, shown by CLASS_GUID_NO_DRIVER, and its
                 // device id matches.
-                if ((CompareResultType)dt["CompareResultType"] == CompareResultType.InBaseOnly)
+                if ((CompareResultType)row["CompareResultType"] == CompareResultType.InBaseOnly)
                 {
                     if (!(!string.IsNullOrEmpty(hardwareId) && CompareDeviceId(hardwareId, kb.DeviceId, true) == 0)
                         && !(!string.IsNullOrEmpty(deviceId) && CompareDeviceId(deviceId, kb.DeviceId, true) == 0))
@@ -907,7 +904,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (string.IsNullOrEmpty(kb.DriverDate) == false)
                 {
                     // driver date < Knowledge base driver date
-                    string date = dt[COL_DRIVER_DATE_BASE].ToString();
+                    string date = row[COL_DRIVER_DATE_BASE].ToString();
                     if (string.IsNullOrEmpty(date) == false && TRSrv.CompareDate(date, kb.DriverDate) >= 0)
                     {
                         continue;
@@ -916,37 +913,37 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
                 if (string.IsNullOrEmpty(kb.ClassName) == false)
                 {
-                    dt[COL_CLASS_NAME] = kb.ClassName;
+                    row[COL_CLASS_NAME] = kb.ClassName;
                 }
 
                 if (string.IsNullOrEmpty(kb.ClassDesc) == false)
                 {
-                    dt[COL_CLASS_DESC] = kb.ClassDesc;
+                    row[COL_CLASS_DESC] = kb.ClassDesc;
                 }
 
                 if (string.IsNullOrEmpty(kb.FriendlyName) == false)
                 {
-                    dt[COL_FRIENDLY_NAME] = kb.FriendlyName;
+                    row[COL_FRIENDLY_NAME] = kb.FriendlyName;
                 }
 
                 if (string.IsNullOrEmpty(kb.Manufacturer) == false)
                 {
-                    dt[COL_MANUFACTURER_BASE] = kb.Manufacturer;
+                    row[COL_MANUFACTURER_BASE] = kb.Manufacturer;
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverProvider) == false)
                 {
-                    dt[COL_DRIVER_PROVIDER_BASE] = kb.DriverProvider;
+                    row[COL_DRIVER_PROVIDER_BASE] = kb.DriverProvider;
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverDate) == false)
                 {
-                    dt[COL_DRIVER_DATE_BASE] = kb.DriverDate;
+                    row[COL_DRIVER_DATE_BASE] = kb.DriverDate;
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverVersion) == false)
                 {
-                    dt[COL_DRIVER_VERSION_BASE] = kb.DriverVersion;
+                    row[COL_DRIVER_VERSION_BASE] = kb.DriverVersion;
                 }
 
 
@@ -954,28 +951,28 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 // target driver.
                 if (string.IsNullOrEmpty(kb.Manufacturer) == false)
                 {
-                    dt[COL_MANUFACTURER] = CompareResult.JoinTargetAndReference(string.Empty, kb.Manufacturer);
+                    row[COL_MANUFACTURER] = CompareResult.JoinTargetAndReference(string.Empty, kb.Manufacturer);
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverProvider) == false)
                 {
-                    dt[COL_DRIVER_PROVIDER] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverProvider);
+                    row[COL_DRIVER_PROVIDER] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverProvider);
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverDate) == false)
                 {
-                    dt[COL_DRIVER_DATE] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverDate);
+                    row[COL_DRIVER_DATE] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverDate);
                 }
 
                 if (string.IsNullOrEmpty(kb.DriverVersion) == false)
                 {
-                    dt[COL_DRIVER_VERSION] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverVersion);
+                    row[COL_DRIVER_VERSION] = CompareResult.JoinTargetAndReference(string.Empty, kb.DriverVersion);
                 }
 
-                dt["CompareResultType"] = (int)CompareResultType.Missing;
+                row["CompareResultType"] = (int)CompareResultType.Missing;
                 OverallResult = CompareOverallResultTypeMethods.Warning(OverallResult);
-                dt["Recommendation"] = (int)RecommendationType.AddRecommended;
-                dt["RecommendationComments"] = Resources.Strings.HP_INSTALL_RECOMMENDED;
+                row["Recommendation"] = (int)RecommendationType.AddRecommended;
+                row["RecommendationComments"] = Resources.Strings.HP_INSTALL_RECOMMENDED;
 
 
                 // Critical replaces the Recommended values set just above. It also raises the
@@ -983,8 +980,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (kbInfo.Type == KnowledgeBase.KnowledgeType.Critical)
                 {
                     OverallResult = CompareOverallResultTypeMethods.Error(OverallResult);
-                    dt["Recommendation"] = (int)RecommendationType.AddCriticalRecommended;
-                    dt["RecommendationComments"] = Resources.Strings.HP_INSTALL_CRITICAL;
+                    row["Recommendation"] = (int)RecommendationType.AddCriticalRecommended;
+                    row["RecommendationComments"] = Resources.Strings.HP_INSTALL_CRITICAL;
                 }
 
                 if (kb.Solutions != null && kb.Solutions.UpdatesInfo != null && kb.Solutions.UpdatesInfo.Length > 0)
@@ -1001,7 +998,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                         list.Add(pSol);
                     }
 
-                    dt["Solutions"] = list;
+                    row["Solutions"] = list;
                 }
 
 
@@ -1009,11 +1006,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 // replaces the install comment set above.
                 if (string.IsNullOrEmpty(kbInfo.Comments) == false)
                 {
-                    dt["RecommendationComments"] = kbInfo.Comments;
+                    row["RecommendationComments"] = kbInfo.Comments;
                 }
                 else if (string.IsNullOrEmpty(kb.DriverProvider) == false && TRSrv.IsProviderMicrosoft(kb.DriverProvider))
                 {
-                    dt["RecommendationComments"] = Resources.Strings.MICROSOFT_UPDATE_RECOMMENDED;
+                    row["RecommendationComments"] = Resources.Strings.MICROSOFT_UPDATE_RECOMMENDED;
                 }
             }
         }
@@ -1075,17 +1072,17 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             // Second, remove Ignore devices
             var rows = new List<DataRow>();
 
-            foreach (DataRow dt in DT.Rows)
+            foreach (DataRow row in DT.Rows)
             {
                 // A row whose Offline target value is DBNull counts as online.
-                var targetOffline = !(dt[COL_OFFLINE_TARGET] is DBNull) ? (int)dt[COL_OFFLINE_TARGET] != 0 : false;
+                var targetOffline = !(row[COL_OFFLINE_TARGET] is DBNull) ? (int)row[COL_OFFLINE_TARGET] != 0 : false;
                 List<SolutionSoftpaq> solutions = null;
-                if (!(dt["Solutions"] is DBNull))
+                if (!(row["Solutions"] is DBNull))
                 {
-                    solutions = (List<SolutionSoftpaq>)dt["Solutions"];
+                    solutions = (List<SolutionSoftpaq>)row["Solutions"];
                 }
-                var classGuid = dt[COL_CLASS_GUID].ToString();
-                var deviceId = dt[COL_DEVICEID].ToString();
+                var classGuid = row[COL_CLASS_GUID].ToString();
+                var deviceId = row[COL_DEVICEID].ToString();
 
                 // ignore offline device from checking those in kb ignore filter
                 // set the solution -> inf install required                
@@ -1097,22 +1094,22 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 {
                     // Rows are collected and removed after the loop, because removing them while
                     // iterating DT.Rows would throw.
-                    rows.Add(dt);
+                    rows.Add(row);
                 }
                 else if (DeviceRequireInfInstallFromKb(deviceId,solutions))
                 {
-                    string informativeMsg = dt["RecommendationComments"].ToString();
+                    string informativeMsg = row["RecommendationComments"].ToString();
                     if (string.IsNullOrEmpty(informativeMsg))
                         informativeMsg = Resources.Strings.INF_INSTALL_REQUIRED;
                     else
                         informativeMsg = informativeMsg + " - " + Resources.Strings.INF_INSTALL_REQUIRED;
-                    dt["RecommendationComments"] = informativeMsg;
+                    row["RecommendationComments"] = informativeMsg;
                 }
             }
 
-            foreach (DataRow dt in rows)
+            foreach (DataRow row in rows)
             {
-                DT.Rows.Remove(dt);
+                DT.Rows.Remove(row);
             }
         }
 
@@ -1137,9 +1134,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         /// </summary>
         private void RemoveInstalledDriverRecommendations()
         {
-            foreach (DataRow dt in DT.Rows)
+            foreach (DataRow row in DT.Rows)
             {
-                var solutions = dt["Solutions"] as List<SolutionSoftpaq>;
+                var solutions = row["Solutions"] as List<SolutionSoftpaq>;
                 if (solutions == null) continue;
 
                 // The list is changed in place. It is the same list object stored in the row, and
@@ -1154,8 +1151,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (solutions.Count == 0)
                 {
                     // Here the enum value is stored, not an int cast as in other places.
-                    dt["Recommendation"] = RecommendationType.RemoveRecommended;
-                    dt["RecommendationComments"] = Resources.Strings.EXTENSION_DRIVER_ALREADY_INSTALLED;
+                    row["Recommendation"] = RecommendationType.RemoveRecommended;
+                    row["RecommendationComments"] = Resources.Strings.EXTENSION_DRIVER_ALREADY_INSTALLED;
                 }
             }
         }
@@ -1820,8 +1817,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
             // manufacturerComparison and providerComparison use SAME = 1. Date and version use 0
             // for equal. Each test below follows its own convention.
-            row[COL_MANUFACTURER] = (manufacturerComparison == 1) ? manufacturerTarget : CompareResult.JoinTargetAndReference(manufacturerTarget, manufacturerBase);
-            row[COL_DRIVER_PROVIDER] = (driverProviderComparison == 1) ? driverProviderTarget : CompareResult.JoinTargetAndReference(driverProviderTarget, driverProviderBase);
+            row[COL_MANUFACTURER] = (manufacturerComparison == SAME) ? manufacturerTarget : CompareResult.JoinTargetAndReference(manufacturerTarget, manufacturerBase);
+            row[COL_DRIVER_PROVIDER] = (driverProviderComparison == SAME) ? driverProviderTarget : CompareResult.JoinTargetAndReference(driverProviderTarget, driverProviderBase);
             row[COL_DRIVER_DATE] = (driverDateComparison == 0) ? driverDateTarget : CompareResult.JoinTargetAndReference(driverDateTarget, driverDateBase);
             row[COL_DRIVER_VERSION] = (driverVersionComparison == 0) ? driverVersionTarget : CompareResult.JoinTargetAndReference(driverVersionTarget, driverVersionBase);
             row["CompareResultType"] = compareResultType;
@@ -1942,27 +1939,27 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
         private void RemoveOfflineRecommendationsForInstalledSolutions(DataTable tableResult)
         {
             var installedSolutions = new List<SolutionSoftpaq>();
-            foreach (DataRow dt in tableResult.Rows)
+            foreach (DataRow row in tableResult.Rows)
             {
                 // Two passes are needed. All installed solutions must be known before offline rows
                 // are checked against them.
-                if ((CompareResultType)dt["CompareResultType"] == CompareResultType.BothSame
-                    && !(dt["Solutions"] is DBNull))
+                if ((CompareResultType)row["CompareResultType"] == CompareResultType.BothSame
+                    && !(row["Solutions"] is DBNull))
                 {
                     //solutions installed 
-                    var solutions = (List<IXVEVO.ImageAssistant.ImagePal.ViewModels.SolutionSoftpaq>)dt["Solutions"];
+                    var solutions = (List<IXVEVO.ImageAssistant.ImagePal.ViewModels.SolutionSoftpaq>)row["Solutions"];
                     if (solutions != null)
                         installedSolutions.AddRange(solutions);
                 }
             }
-            foreach (DataRow dt in tableResult.Rows)
+            foreach (DataRow row in tableResult.Rows)
             {
-                if (!(dt["Solutions"] is DBNull)
-                    && !(dt[COL_OFFLINE_TARGET] is DBNull)
-                    && (int)dt[COL_OFFLINE_TARGET] != 0)
+                if (!(row["Solutions"] is DBNull)
+                    && !(row[COL_OFFLINE_TARGET] is DBNull)
+                    && (int)row[COL_OFFLINE_TARGET] != 0)
                 {
                     // recheck the solutions in both same to remove the dependent offline devices
-                    var solutions = (List<SolutionSoftpaq>)dt["Solutions"];
+                    var solutions = (List<SolutionSoftpaq>)row["Solutions"];
                     if (solutions != null)
                     {
                         foreach (var sol in solutions)
@@ -1970,10 +1967,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                             // Ids are compared with ==, which is case-sensitive here.
                             if (installedSolutions.Exists(s => sol.Info.Id == s.Info.Id))
                             {
-                                dt["CompareResultType"] = (int)CompareResultType.BothDiff;
-                                dt["Recommendation"] = RecommendationType.None;
-                                dt["RecommendationComments"] = Resources.Strings.INSTALLED;
-                                dt["RecommendationsTooltip"] = string.Empty;
+                                row["CompareResultType"] = (int)CompareResultType.BothDiff;
+                                row["Recommendation"] = RecommendationType.None;
+                                row["RecommendationComments"] = Resources.Strings.INSTALLED;
+                                row["RecommendationsTooltip"] = string.Empty;
                                 break;
                             }
                         }
@@ -2068,56 +2065,56 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             ignoreExcept = false;
             foreach (KnowledgeBase.KBDriver kb in _devicesToIgnoreFromKb)
             {
-                bool kbOperator = false;
+                bool ignoreMatched = false;
                 ignoreExcept = false;
 
-                // [820-10603-01] WN10 target with MS Pluton Driver is installed will no longer 
+                // WN10 target with MS Pluton Driver is installed will no longer 
                 // show out of date security driver as critical
                 // Reference : User input turning Target PC offline fixes the Critical Pluton alert, but need some other fix for field use.
                 if (kb.Offline != offlineDevice) continue;
 
                 if ((kb.Mode == KnowledgeBase.KBDriverModes.Ignore) || (kb.Mode == KnowledgeBase.KBDriverModes.IgnoreExcept))
                 {
-                    bool bRetVal = false;
+                    bool criterionMatched = false;
                     // Within one entry, each non-empty criterion (class GUID, then device prefix,
                     // then SoftPaq) must match, or the entry is skipped. Together they act as AND.
                     if (String.IsNullOrEmpty(kb.ClassGuid) == false)
                     {
-                        bRetVal = (TRDevices.CompareClassGuid(classGuid, kb.ClassGuid) == 0);
+                        criterionMatched = (TRDevices.CompareClassGuid(classGuid, kb.ClassGuid) == 0);
                         if (kb.Mode == KnowledgeBase.KBDriverModes.Ignore)
-                            kbOperator = bRetVal;
+                            ignoreMatched = criterionMatched;
                         else if (kb.Mode == KnowledgeBase.KBDriverModes.IgnoreExcept)
-                            ignoreExcept = bRetVal;
+                            ignoreExcept = criterionMatched;
 
-                        if (kbOperator == false && ignoreExcept == false)
+                        if (ignoreMatched == false && ignoreExcept == false)
                             continue;
 
                     }
                     if (String.IsNullOrEmpty(kb.DeviceId) == false)
                     {
-                        bRetVal = deviceId.StartsWith(kb.DeviceId, StringComparison.OrdinalIgnoreCase);
+                        criterionMatched = deviceId.StartsWith(kb.DeviceId, StringComparison.OrdinalIgnoreCase);
                         if (kb.Mode == KnowledgeBase.KBDriverModes.Ignore)
-                            kbOperator = bRetVal;
+                            ignoreMatched = criterionMatched;
                         else if (kb.Mode == KnowledgeBase.KBDriverModes.IgnoreExcept)
-                            ignoreExcept = bRetVal;
+                            ignoreExcept = criterionMatched;
 
-                        if (kbOperator == false && ignoreExcept == false)
+                        if (ignoreMatched == false && ignoreExcept == false)
                             continue;
 
                     }
                     if (kb.Softpaq != null && string.IsNullOrEmpty(kb.Softpaq.Id) == false)
                     {
-                        bRetVal = (solutions?.Find(p => string.Compare(p.Info.Id, kb.Softpaq.Id, StringComparison.OrdinalIgnoreCase) == 0) != null);
+                        criterionMatched = (solutions?.Find(p => string.Compare(p.Info.Id, kb.Softpaq.Id, StringComparison.OrdinalIgnoreCase) == 0) != null);
                         if (kb.Mode == KnowledgeBase.KBDriverModes.Ignore)
-                            kbOperator = bRetVal;
+                            ignoreMatched = criterionMatched;
                         else if (kb.Mode == KnowledgeBase.KBDriverModes.IgnoreExcept)
-                            ignoreExcept = bRetVal;
+                            ignoreExcept = criterionMatched;
 
-                        if (kbOperator == false && ignoreExcept == false)
+                        if (ignoreMatched == false && ignoreExcept == false)
                             continue;
 
                     }
-                    if (kbOperator)
+                    if (ignoreMatched)
                     {
                         isFound = true;
                         Logger.Default.Verbose($"KB {kb.Mode.ToString()} device {kb.DeviceId} in Softpaq {kb.Softpaq?.Id}");
@@ -2186,11 +2183,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
                 stat.OutOfDateSoftPaq = GetCount(currentResultsFilteredDistinctRows, workFlow, Parameter.OutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP, false);
 
-                var outOfcurrentResultsCritical = DT.AsEnumerable().Where(row => row.Field<int>("Recommendation") == (int)RecommendationType.OutOfDateCriticalRecommended)
+                var criticalOutOfDateRows = DT.AsEnumerable().Where(row => row.Field<int>("Recommendation") == (int)RecommendationType.OutOfDateCriticalRecommended)
                     .Distinct(new TRDeviceRowComparer());
 
-                stat.OutOfDateCriticalRecommendation = GetCount(outOfcurrentResultsCritical, workFlow, Parameter.CriticalOutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP);
-                stat.OutOfDateCriticalSoftPaq = GetCount(outOfcurrentResultsCritical, workFlow, Parameter.CriticalOutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP, false);
+                stat.OutOfDateCriticalRecommendation = GetCount(criticalOutOfDateRows, workFlow, Parameter.CriticalOutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP);
+                stat.OutOfDateCriticalSoftPaq = GetCount(criticalOutOfDateRows, workFlow, Parameter.CriticalOutOfDateDrivers, TRSrv.ReferenceGeneralInfo.FromHP, false);
 
                 // Add out-of-date Critical counts to combined out-of-date count
                 stat.OutOfDateRecommendation += stat.OutOfDateCriticalRecommendation;
@@ -2302,23 +2299,23 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 // matches decides the version relation.
                 found = KnowledgeBase.ComparisonOp.NotExist;
 
-                foreach (DataRow dt in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
+                foreach (DataRow row in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
                 {
-                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)dt["CompareResultType"]))
+                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)row["CompareResultType"]))
                     {
                         continue;
                     }
                     // Matching is a substring match on the device id, which ignores case. The
                     // manufacturer must match exactly, apart from case.
-                    if (dt[COL_DEVICEID].ToString().Contains(deviceId, StringComparison.OrdinalIgnoreCase) &&
-                        (String.IsNullOrEmpty(manufacturer) || String.Compare(dt[COL_MANUFACTURER_TARGET].ToString(), manufacturer, StringComparison.OrdinalIgnoreCase) == 0)) 
+                    if (row[COL_DEVICEID].ToString().Contains(deviceId, StringComparison.OrdinalIgnoreCase) &&
+                        (String.IsNullOrEmpty(manufacturer) || String.Compare(row[COL_MANUFACTURER_TARGET].ToString(), manufacturer, StringComparison.OrdinalIgnoreCase) == 0)) 
                     {
                         found = KnowledgeBase.ComparisonOp.Exist;
                         if (String.IsNullOrEmpty(driverVersion))
                         {
                             break;
                         }
-                        var rc = TRSrv.CompareVersion(dt[COL_DRIVER_VERSION_TARGET].ToString(), driverVersion, false);
+                        var rc = TRSrv.CompareVersion(row[COL_DRIVER_VERSION_TARGET].ToString(), driverVersion, false);
                         if (0 == rc)
                         {
                             found = KnowledgeBase.ComparisonOp.EqualTo;
@@ -2348,18 +2345,18 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             {
                 found = KnowledgeBase.ComparisonOp.NotExist;
 
-                foreach (DataRow dt in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
+                foreach (DataRow row in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
                 {
-                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)dt["CompareResultType"]))
+                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)row["CompareResultType"]))
                     {
                         continue;
                     }
-                    if ((String.IsNullOrEmpty(deviceId) || dt[COL_DEVICEID].ToString().IndexOf(deviceId, StringComparison.OrdinalIgnoreCase) >= 0) &&
-                        (String.IsNullOrEmpty(manufacturer) || dt[COL_MANUFACTURER_TARGET].ToString().IndexOf(manufacturer, StringComparison.OrdinalIgnoreCase) >= 0)) 
+                    if ((String.IsNullOrEmpty(deviceId) || row[COL_DEVICEID].ToString().IndexOf(deviceId, StringComparison.OrdinalIgnoreCase) >= 0) &&
+                        (String.IsNullOrEmpty(manufacturer) || row[COL_MANUFACTURER_TARGET].ToString().IndexOf(manufacturer, StringComparison.OrdinalIgnoreCase) >= 0)) 
                     {
                         found = KnowledgeBase.ComparisonOp.Exist;
 
-                        if ((String.IsNullOrEmpty(driverVersion) || dt[COL_DRIVER_VERSION_TARGET].ToString().IndexOf(driverVersion, StringComparison.OrdinalIgnoreCase) >= 0))
+                        if ((String.IsNullOrEmpty(driverVersion) || row[COL_DRIVER_VERSION_TARGET].ToString().IndexOf(driverVersion, StringComparison.OrdinalIgnoreCase) >= 0))
                         {
                             break;
                         }
@@ -2383,18 +2380,18 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             {
                 found = KnowledgeBase.ComparisonOp.NotExist;
 
-                foreach (DataRow dt in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
+                foreach (DataRow row in DT.Select("ClassGuid= '" + TRSrv.EscSqlValue(classGuid) + "'"))
                 {
-                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)dt["CompareResultType"]))
+                    if (targetOnly && !CompareResultTypeMethods.InTarget((CompareResultType)row["CompareResultType"]))
                     {
                         continue;
                     }
-                    if ((String.IsNullOrEmpty(deviceId) || dt[COL_DEVICEID].ToString().StartsWith(deviceId, StringComparison.OrdinalIgnoreCase)) &&
-                        (String.IsNullOrEmpty(manufacturer) || dt[COL_MANUFACTURER_TARGET].ToString().StartsWith(manufacturer, StringComparison.OrdinalIgnoreCase)))
+                    if ((String.IsNullOrEmpty(deviceId) || row[COL_DEVICEID].ToString().StartsWith(deviceId, StringComparison.OrdinalIgnoreCase)) &&
+                        (String.IsNullOrEmpty(manufacturer) || row[COL_MANUFACTURER_TARGET].ToString().StartsWith(manufacturer, StringComparison.OrdinalIgnoreCase)))
                     {
                         found = KnowledgeBase.ComparisonOp.Exist;
                         if (String.IsNullOrEmpty(driverVersion) ||
-                            dt[COL_DRIVER_VERSION_TARGET].ToString().StartsWith(driverVersion, StringComparison.OrdinalIgnoreCase))
+                            row[COL_DRIVER_VERSION_TARGET].ToString().StartsWith(driverVersion, StringComparison.OrdinalIgnoreCase))
                         {
                             break;
                         }
@@ -2493,12 +2490,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
 
                     int manufacturerComparison =
                         (string.Compare(targetManufacturer, extManufacturer, StringComparison.OrdinalIgnoreCase) == 0)
-                            ? 1
-                            : 0;
+                            ? SAME
+                            : DIFF;
                     int driverProviderComparison =
                         (string.Compare(targetDriverProvider, extDriverProvider, StringComparison.OrdinalIgnoreCase) == 0)
-                            ? 1
-                            : 0;
+                            ? SAME
+                            : DIFF;
                     int driverDateComparison = TRSrv.CompareDate(targetDriverDate, extDriverDate);
                     int driverVersionComparison = TRSrv.CompareVersion(targetDriverVersion, extDriverVersion, false);
                     bool compareBothDriverDateExist = (!string.IsNullOrEmpty(targetDriverDate) &&
@@ -2520,7 +2517,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                     }
 
                     int compareResultType = (int)CompareResultType.BothDiff;
-                    if (manufacturerComparison.Equals(1) && driverProviderComparison.Equals(1) && driverDateComparison == 0 && driverVersionComparison == 0)
+                    if (manufacturerComparison.Equals(SAME) && driverProviderComparison.Equals(SAME) && driverDateComparison == 0 && driverVersionComparison == 0)
                     {
                         compareResultType = (int)CompareResultType.BothSame;
                     }
@@ -2560,10 +2557,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                     newRow[COL_DRIVER_DATE_BASE] = extDriverDate;
                     newRow[COL_DRIVER_VERSION_BASE] = extDriverVersion;
 
-                    newRow[COL_MANUFACTURER] = (manufacturerComparison == 1)
+                    newRow[COL_MANUFACTURER] = (manufacturerComparison == SAME)
                         ? targetManufacturer
                         : CompareResult.JoinTargetAndReference(targetManufacturer, extManufacturer);
-                    newRow[COL_DRIVER_PROVIDER] = (driverProviderComparison == 1)
+                    newRow[COL_DRIVER_PROVIDER] = (driverProviderComparison == SAME)
                         ? targetDriverProvider
                         : CompareResult.JoinTargetAndReference(targetDriverProvider, extDriverProvider);
                     newRow[COL_DRIVER_DATE] = (driverDateComparison == 0)
