@@ -12,8 +12,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
         public OSInfo SelectedOS { get; set; }
         public int SelectedIndex { get; set; }
         /// <summary>
-        /// True if we should filter to just OSes that have platforms that can generate a driver pack bundle.
+        /// True to show every platform; false to show only platforms that can generate a driver pack bundle.
         /// </summary>
-        public bool ShowDPBCompliantPlatforms { get; set; }
+        public bool ShowNonDPBCompliantPlatforms { get; set; }
     }
 }

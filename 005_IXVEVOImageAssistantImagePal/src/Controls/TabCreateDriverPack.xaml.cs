@@ -49,7 +49,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Controls
 					msg.SelectedIndex = -1;
 				}
 				msg.Target = viewModelLocator.WfGetDriversViewModel;
-                msg.ShowDPBCompliantPlatforms = false;
+                msg.ShowNonDPBCompliantPlatforms = false;
                 WeakReferenceMessenger.Default.Send(msg);
 			}
         }

@@ -462,7 +462,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     selectedOSFilterIndex = message.SelectedIndex;
                     selectedOSFilter = message.SelectedOS;
                     SelectedOSFilterName = SelectedOSFilter == null || string.IsNullOrEmpty(SelectedOSFilter.Name) ? string.Empty : SelectedOSFilter.Name;
-                    ShowNonDPBCompliantPlatforms = message.ShowDPBCompliantPlatforms;
+                    ShowNonDPBCompliantPlatforms = message.ShowNonDPBCompliantPlatforms;
                     if (!_selectedOsFilterChanging)
                     {
                         OnPropertyChanged(nameof(SearchResultsList));

@@ -72,8 +72,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.Views
                     message.Target = this.DataContext;
                     message.SelectedOS = selectedOS;
                     message.SelectedIndex = item.SelectedIndex;
-                    // This path always asks for compliant platforms to be shown.
-                    message.ShowDPBCompliantPlatforms = true;
+                    // This path always asks for every platform to be shown, compliant or not.
+                    message.ShowNonDPBCompliantPlatforms = true;
                     WeakReferenceMessenger.Default.Send(message);
                 }
             }
