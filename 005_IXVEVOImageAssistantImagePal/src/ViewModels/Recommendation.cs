@@ -773,7 +773,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// <param name="row">The row to mark as a recommendation.</param>
         /// <param name="isCritical">Indicates whether this recommendation is critical (true) or just recommended (false).</param>
         /// <param name="comments">The comments to set. If null, the comments for this recommendation type will be set.</param>
-        public static void RecommedationAdd(this DataRow row, bool isCritical, string comments = null)
+        public static void RecommendationAdd(this DataRow row, bool isCritical, string comments = null)
         {
             // Recommended is written first and replaced when critical. A non-empty comments
             // argument then overrides either default text.

@@ -95,7 +95,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
             {
                 // The article of "KB5034441" is number 5034441.
                 string article = id.StartsWith("KB", StringComparison.OrdinalIgnoreCase) ? id.Substring(2) : id;
-                row.RecommedationAdd(false, Strings.MICROSOFT_UPDATE_RECOMMENDED);
+                row.RecommendationAdd(false, Strings.MICROSOFT_UPDATE_RECOMMENDED);
                 row[Recommendation.COL_RECOMMENDATION_LINK] = string.Format(KB_ARTICLE_URL_FMT, article);
                 OverallResult = OverallResult.Warning();
             }

@@ -142,7 +142,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common.TR
                 if (Solutions.GetSolution(row) != null)
                 {
                     row[CompareResultTypeKey] = (int)CompareResultType.Missing;
-                    row.RecommedationAdd(critical);
+                    row.RecommendationAdd(critical);
                     OverallResult = OverallResult.Update(critical);
                 }
                 else
