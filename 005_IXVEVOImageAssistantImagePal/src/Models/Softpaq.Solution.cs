@@ -120,7 +120,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Models
             File.WriteAllText(installCmd, script.ToString(), Encoding.Default);
 
             sol.InstallCmdSha256 = CryptographyHelper.GetSHA256Hash(installCmd);
-            sol.OnInstallScriptedCreated(installCmd);
+            sol.OnInstallScriptCreated(installCmd);
         }
 
         /// <summary>

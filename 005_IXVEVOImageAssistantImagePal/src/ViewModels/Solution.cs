@@ -566,7 +566,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			}
 		}
 
-		public virtual void OnInstallScriptedCreated(string installScriptPath)
+		public virtual void OnInstallScriptCreated(string installScriptPath)
 		{
 			if (this.InstallScriptCreated != null)
 			{
