@@ -23,7 +23,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 		public static readonly char REMOVE = '-';
 
 		public static readonly string STR_OPERATION_ANALYZE = "Analyze";
-		public static readonly string STR_OPERAITON_DOWNLOADSOFTPAQS = "DownloadSoftpaqs";
+		public static readonly string STR_OPERATION_DOWNLOADSOFTPAQS = "DownloadSoftpaqs";
 
 		public static readonly string STR_ACTION_DOWNLOAD = "Download";
 		public static readonly string STR_ACTION_LIST = "List";
@@ -605,14 +605,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			}
 			else if (String.Compare(arg, "/SELECTUPDATE", StringComparison.OrdinalIgnoreCase) == 0)
 			{// special switch for SoftPaq
-				Settings.Default.Operation = STR_OPERAITON_DOWNLOADSOFTPAQS;
+				Settings.Default.Operation = STR_OPERATION_DOWNLOADSOFTPAQS;
 				Operation = TR.WorkFlowType.DownloadSoftpaqs;
 				SoftpaqDownloadMode = DownloadSoftpaqMode.SelectUpdate;
 				Settings.Default.Silent = true;
 			}
 			else if (String.Compare(arg, "/SELECTLATEST", StringComparison.OrdinalIgnoreCase) == 0)
 			{// special switch for SoftPaq
-				Settings.Default.Operation = STR_OPERAITON_DOWNLOADSOFTPAQS;
+				Settings.Default.Operation = STR_OPERATION_DOWNLOADSOFTPAQS;
 				Operation = TR.WorkFlowType.DownloadSoftpaqs;
 				SoftpaqDownloadMode = DownloadSoftpaqMode.SelectLatest;
 				Settings.Default.Silent = true;
@@ -640,7 +640,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			{
 				Operation = TR.WorkFlowType.AnalyzeImage;
 			}
-			if (String.Compare(Settings.Default.Operation, STR_OPERAITON_DOWNLOADSOFTPAQS, StringComparison.OrdinalIgnoreCase) == 0)
+			if (String.Compare(Settings.Default.Operation, STR_OPERATION_DOWNLOADSOFTPAQS, StringComparison.OrdinalIgnoreCase) == 0)
 			{
 				Operation = TR.WorkFlowType.DownloadSoftpaqs;
 			}
