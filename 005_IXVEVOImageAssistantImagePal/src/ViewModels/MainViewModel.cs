@@ -697,14 +697,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 xml.BaseStream.Seek(0, SeekOrigin.Begin);
             }
 
-            var reportFolder = FileDialog.GetSaveFilename(Strings.FILEDIALOG_CONFIG_FILTER, Strings.CONFIG_FILE_HPIA, TRSystemInfo.CaptureDefaultFilename);
+            var captureFilePath = FileDialog.GetSaveFilename(Strings.FILEDIALOG_CONFIG_FILTER, Strings.CONFIG_FILE_HPIA, TRSystemInfo.CaptureDefaultFilename);
             var langId = UILanguages.GetCurrentLangId();
             // The language id is read before the cancel check. Cancelling the dialog does nothing
             // else.
-            if (reportFolder.IsNullOrEmpty()) return;
+            if (captureFilePath.IsNullOrEmpty()) return;
 
             Logger.Default.WriteLine("Capturing/Saving of 'This Computer' configuration started");
-            Logger.Default.WriteLine("Saving captured information to '{0}'", reportFolder);
+            Logger.Default.WriteLine("Saving captured information to '{0}'", captureFilePath);
 
             var title = Strings.SAVING_IMAGE_CONFIG;
             StreamReader capturedTargetXml = null;
@@ -724,20 +724,20 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     if (imgCaptureProgressClient.Cancelled)
                     {
                         Logger.Default.WriteLine("Capturing/Saving of 'This Computer' cancelled");
-                        Logger.Default.WriteLine("Deleteing '{0}'", reportFolder);
+                        Logger.Default.WriteLine("Deleteing '{0}'", captureFilePath);
                         // When the capture is cancelled or fails, any existing file at the chosen
                         // path is deleted, so no stale or partial capture remains there.
-                        if (File.Exists(reportFolder))
+                        if (File.Exists(captureFilePath))
                         {
-                            File.Delete(reportFolder);
+                            File.Delete(captureFilePath);
                         }
                         return;
                     }
                     else if (imgCaptureProgressClient.LastError.IsNotNullOrEmpty())
                     {
-                        if (File.Exists(reportFolder))
+                        if (File.Exists(captureFilePath))
                         {
-                            File.Delete(reportFolder);
+                            File.Delete(captureFilePath);
                         }
                         throw new Exception(imgCaptureProgressClient.LastError);
                     }
@@ -761,16 +761,16 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     exportedXml = DetailFileInformationAnalyzer.InjectIntoTargetXml(capturedTargetXml, detailFileInformationCollection);
                 }
 
-                SaveStreamReaderToFile(exportedXml ?? capturedTargetXml, reportFolder);
+                SaveStreamReaderToFile(exportedXml ?? capturedTargetXml, captureFilePath);
 
                 Logger.Default.WriteLine("Capturing/Saving of 'This Computer' configuration completed");
             }
             catch (Exception ex)
             {
                 Logger.Default.HandledException(ex);
-                if (File.Exists(reportFolder))
+                if (File.Exists(captureFilePath))
                 {
-                    File.Delete(reportFolder);
+                    File.Delete(captureFilePath);
                 }
                 // An unsupported platform maps to its own exit code and a warning instead of a
                 // generic failure.
@@ -1057,22 +1057,22 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     return;
 
                 var filename = ViewModelLocator.Locator.MainViewModel.CurrentWorkFlow.DefaultReportName();
-                var reportFolder = FileDialog.GetSaveFilename(Strings.FILEDIALOG_RESULTS_FILTER, null, filename);
+                var reportFilePath = FileDialog.GetSaveFilename(Strings.FILEDIALOG_RESULTS_FILTER, null, filename);
 
-                if (!reportFolder.IsNullOrEmpty()) 
+                if (!reportFilePath.IsNullOrEmpty()) 
                 {
-                    var fileDetail = new FileInfo(reportFolder);
+                    var fileDetail = new FileInfo(reportFilePath);
                     // The file extension chooses the format, compared case-sensitively. Any other
                     // extension saves nothing.
-                    if (Path.GetExtension(reportFolder) == ".html")
+                    if (Path.GetExtension(reportFilePath) == ".html")
                     {
                         ViewModelLocator.Locator.MainViewModel.SaveRecommendationsHtml(fileDetail.Directory.FullName, Path.GetFileNameWithoutExtension(fileDetail.Name));
                     }
-                    else if (Path.GetExtension(reportFolder) == ".xml")
+                    else if (Path.GetExtension(reportFilePath) == ".xml")
                     {
                         ViewModelLocator.Locator.MainViewModel.SaveRecommendationsXML(fileDetail.Directory.FullName, Path.GetFileNameWithoutExtension(fileDetail.Name));
                     }
-                    else if (Path.GetExtension(reportFolder) == ".json")
+                    else if (Path.GetExtension(reportFilePath) == ".json")
                     {
                         ViewModelLocator.Locator.MainViewModel.SaveRecommendationsJSON(fileDetail.Directory.FullName, Path.GetFileNameWithoutExtension(fileDetail.Name));
                     }
@@ -1513,8 +1513,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 Logger.Default.WriteLine("DownloadSoftpaqs SPList started");
                 Logger.Default.Indent();
 
-                CfgSettings.Default.SPListFolders(out var rootFolder, out var downloadFolder);
-                Locator.RecommendationsDownloadSoftpaqs.DownloadSPList(rootFolder, downloadFolder, AppParam.Action == Solutions.JobOperation.DownloadCVA);
+                CfgSettings.Default.SPListFolders(out var downloadFolder, out var unpackFolder);
+                Locator.RecommendationsDownloadSoftpaqs.DownloadSPList(downloadFolder, unpackFolder, AppParam.Action == Solutions.JobOperation.DownloadCVA);
 
                 Logger.Default.Indent(false);
                 Logger.Default.WriteLine("DownloadSoftpaqs SPList completed");
