@@ -232,16 +232,16 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                         if (wnd.ViewModel.GoDownload)
                         {
                             var userSelected = wfViewModel.DownloadRequestList.ToDictionary(r => r.Id);
-                            var udpateList = wfViewModel.RecommendationsList;
+                            var recommendationsList = wfViewModel.RecommendationsList;
                             // Cloned so that the merge below and the IsSelected changes do not
                             // alter the first list's own Recommendations.
-                            var recommendations = (udpateList != null && udpateList.Count > 0) ? udpateList[0].Recommendations.Clone() : null;
+                            var recommendations = (recommendationsList != null && recommendationsList.Count > 0) ? recommendationsList[0].Recommendations.Clone() : null;
                             if (recommendations != null)
                             {
                                 // first merge all the list so that dependents are found
-                                for (int i = 1; i < udpateList.Count; i++)
+                                for (int i = 1; i < recommendationsList.Count; i++)
                                 {
-                                    recommendations.Merge(udpateList[i].Recommendations);
+                                    recommendations.Merge(recommendationsList[i].Recommendations);
                                 }
                                 foreach (Recommendation r in recommendations.Items)
                                 {
@@ -405,60 +405,60 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 // The reader is not disposed separately; closing spStream releases the file.
                 StreamReader sr = new StreamReader(spStream, Encoding.UTF8, true);
                 string spnum;
-                int iTempSP;
-                string archive, checkSum, sig;
-                string archiveURL, checkSumURL, sigURL;
+                int spNumber;
+                string archive, cvaFile, htmlFile;
+                string archiveURL, cvaURL, htmlURL;
 
                 while ((spnum = sr.ReadLine()) != null)
                 {
                     // Only whole numbers from 10000 to 999999 are accepted, so "12345" passes
                     // while "9999", blank lines and text are rejected and set InvalidArg.
                     // Processing goes on with the next line.
-                    if (int.TryParse(spnum, out iTempSP) && iTempSP >= 10000 && iTempSP <= 999999)
+                    if (int.TryParse(spnum, out spNumber) && spNumber >= 10000 && spNumber <= 999999)
                     {
                         // Get Filenames and URLs to download
-                        archive = Models.Softpaq.Filenames(spnum, out checkSum, out sig);
-                        archiveURL = Models.Softpaq.Uri(spnum, out checkSumURL, out sigURL);
+                        archive = Models.Softpaq.Filenames(spnum, out cvaFile, out htmlFile);
+                        archiveURL = Models.Softpaq.Uri(spnum, out cvaURL, out htmlURL);
                         string spDownloadPath = Path.Combine(sDownloadFolder, archive);
                         // The checksum and signature files share the archive's base name, with
                         // .cva and .html extensions.
                         string cvaDownloadPath = Path.ChangeExtension(spDownloadPath, ".cva");
-                        string sigDownloadPath = Path.ChangeExtension(spDownloadPath, ".html");
+                        string htmlDownloadPath = Path.ChangeExtension(spDownloadPath, ".html");
                         SPDownloadInfo[] all =
                         {
                             new SPDownloadInfo(archive, archiveURL, spDownloadPath),
-                            new SPDownloadInfo(checkSum, checkSumURL, cvaDownloadPath),
-                            new SPDownloadInfo(sig, sigURL, sigDownloadPath)
+                            new SPDownloadInfo(cvaFile, cvaURL, cvaDownloadPath),
+                            new SPDownloadInfo(htmlFile, htmlURL, htmlDownloadPath)
                         };
                         SPDownloadInfo[] cvaOnlyList =
                         {
-                            new SPDownloadInfo(checkSum, checkSumURL, cvaDownloadPath)
+                            new SPDownloadInfo(cvaFile, cvaURL, cvaDownloadPath)
                         };
                         // Each file gets its own try block, so one failure sets DownloadFailed but
                         // does not stop the remaining files.
-                        foreach (SPDownloadInfo filesToDownload in (cvaOnly ? cvaOnlyList : all))
+                        foreach (SPDownloadInfo file in (cvaOnly ? cvaOnlyList : all))
                         {
                             // Download Softaq & CVA
                             try
                             {
                                 // FileMode.Create truncates any existing file. A failed download
                                 // can leave an empty or partial file behind.
-                                using (FileStream tempStream = new FileStream(filesToDownload.sDownloadPath, FileMode.Create))
+                                using (FileStream tempStream = new FileStream(file.sDownloadPath, FileMode.Create))
                                 {
-                                    if (!job.Download(filesToDownload.sURL, tempStream, 100, null))
+                                    if (!job.Download(file.sURL, tempStream, 100, null))
                                     {
-                                        Logger.Default.Error($"Failed to download softpaq file '{filesToDownload.sShortName}'.");
+                                        Logger.Default.Error($"Failed to download softpaq file '{file.sShortName}'.");
                                         Environment.ExitCode = (int)ExitCodeType.DownloadFailed;
                                     }
                                     else
                                     {
-                                        filesToDownload.IsDownloaded = true;
+                                        file.IsDownloaded = true;
                                     }
                                 }
                             }
                             catch (Exception e)
                             {
-                                Logger.Default.Error($"Exception downloading softpaq file '{filesToDownload.sShortName}' - {e.Message}.");
+                                Logger.Default.Error($"Exception downloading softpaq file '{file.sShortName}' - {e.Message}.");
                                 Environment.ExitCode = (int)ExitCodeType.DownloadFailed;
                             }
                         }
@@ -548,14 +548,14 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 {
                     var wfViewModel = ViewModelLocator.Locator.WfDownloadSoftpaqsViewModel;
                     var downloaded = wfViewModel.GetFilteredUpdatesList(downloadedOnly: false).ToDictionary(r => r.Id);
-                    var udpateList = wfViewModel.RecommendationsList;
-                    var recommendations = (udpateList != null && udpateList.Count > 0) ? udpateList[0].Recommendations.Clone() : null;
+                    var recommendationsList = wfViewModel.RecommendationsList;
+                    var recommendations = (recommendationsList != null && recommendationsList.Count > 0) ? recommendationsList[0].Recommendations.Clone() : null;
                     if (recommendations != null)
                     {
                         // first merge all the list so that dependents are found
-                        for (int i = 1; i < udpateList.Count; i++)
+                        for (int i = 1; i < recommendationsList.Count; i++)
                         {
-                            recommendations.Merge(udpateList[i].Recommendations);
+                            recommendations.Merge(recommendationsList[i].Recommendations);
                         }
                         foreach (Recommendation r in recommendations.Items)
                         {
