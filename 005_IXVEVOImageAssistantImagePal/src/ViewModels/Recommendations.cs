@@ -138,26 +138,26 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         protected void SystemInformation()
         {
             RecommendationType recommendationType;
-            string category = string.Empty;
-            string component = string.Empty;
+            string productName = string.Empty;
+            string targetBiosVersion = string.Empty;
             string settingName = string.Empty;
             string targetVersion;
 
             // Row order matters: "Product Name" must come before "BIOS Version", and both before
             // "BIOS Date". The recommendation is only built when the "BIOS Date" row is reached,
-            // and it uses the category and component captured from the earlier rows.
+            // and it uses the productName and targetBiosVersion captured from the earlier rows.
             foreach (DataRow row in InfoSystem.DT.Rows)
             {
                 if (row["Property"].ToString() == "Product Name")
                 {
-                    category = row["CustomerSystem"].ToString();
+                    productName = row["CustomerSystem"].ToString();
                 }
                 else
                 {
                     settingName = row["Property"].ToString();
                     if (settingName.Equals("BIOS Version"))
                     {
-                        component = row["CustomerSystem"].ToString();
+                        targetBiosVersion = row["CustomerSystem"].ToString();
                     }
                     else if (settingName == "BIOS Date")
                     {
@@ -167,15 +167,15 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                         // The first solution's version is the preferred target. A missing list, an
                         // empty list or a null Info all give an empty string or null, which falls
                         // back to BaseSystem on the next line.
-                        var tmpTargetVersion = solutions != null && solutions.Count > 0 ? solutions[0].Info?.Version : String.Empty;
-                        targetVersion = string.IsNullOrEmpty(tmpTargetVersion) ? row["BaseSystem"].ToString() : tmpTargetVersion;
-                        Recommendation r = new Recommendation(row, RecommendationCategory.BIOS, category, targetVersion, false);
+                        var solutionVersion = solutions != null && solutions.Count > 0 ? solutions[0].Info?.Version : String.Empty;
+                        targetVersion = string.IsNullOrEmpty(solutionVersion) ? row["BaseSystem"].ToString() : solutionVersion;
+                        Recommendation r = new Recommendation(row, RecommendationCategory.BIOS, productName, targetVersion, false);
                         recommendationType = (RecommendationType)row["Recommendation"];
                         r.Comments = row["RecommendationComments"].ToString();
                         // TargetVersion receives the customer's BIOS version captured from the
                         // "BIOS Version" row, while the constructor receives the version derived
                         // above.
-                        r.TargetVersion = component;
+                        r.TargetVersion = targetBiosVersion;
 
                         SetupSoftpaqInfo(row, r, true);
 
@@ -227,8 +227,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                             OnNewRecommendation(r, recommendationType);
                         }
 
-                        // Reset category        
-                        category = string.Empty;
+                        // Reset productName        
+                        productName = string.Empty;
                     }
                 }
             }
@@ -245,10 +245,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             {
                 // Casting the boxed cell throws if "Recommendation" is DBNull.
                 recommendationType = (RecommendationType)row["Recommendation"];
-                string category = row["Name"].ToString();
-                string component = row["VersionBase"].ToString();
+                string name = row["Name"].ToString();
+                string versionBase = row["VersionBase"].ToString();
 
-                Recommendation r = new Recommendation(row, RecommendationCategory.Firmware, category, component, false);
+                Recommendation r = new Recommendation(row, RecommendationCategory.Firmware, name, versionBase, false);
                 r.Comments = row["RecommendationComments"].ToString();
                 r.TargetVersion = row["VersionTarget"].ToString();
 
@@ -295,8 +295,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             foreach (DataRow row in InfoSecurity.DTBIOSSecurity.Rows)
             {
                 string component = row["Name"].ToString();
-                string BioSetting = row["StateBase"].ToString();
-                Recommendation r = new Recommendation(row, RecommendationCategory.BIOSSettings, component, BioSetting, false);
+                string stateBase = row["StateBase"].ToString();
+                Recommendation r = new Recommendation(row, RecommendationCategory.BIOSSettings, component, stateBase, false);
 
                 // to use for success and failure processing
                 SetupSoftpaqInfo(row, r, true);
@@ -615,7 +615,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// <summary>
         /// Initializes a new instance of the <see cref="RecommendationsGetDrivers"/> class.
         /// </summary>
-        public RecommendationsGetDrivers(bool useAWS) : base(useAWS)
+        public RecommendationsGetDrivers(bool setBIOSAdminPasswordRequiredInSolution) : base(setBIOSAdminPasswordRequiredInSolution)
         {
             // Workflow is set after the base constructor, overriding the AnalyzeImage value set
             // there.
@@ -720,7 +720,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// <summary>
         /// Initializes a new instance of the <see cref="RecommendationsSoftpaqs"/> class.
         /// </summary>
-        public RecommendationsSoftpaqs(bool useFTP) : base(useFTP)
+        public RecommendationsSoftpaqs(bool setBIOSAdminPasswordRequiredInSolution) : base(setBIOSAdminPasswordRequiredInSolution)
         {
             Workflow = WorkFlowType.DownloadSoftpaqs;
         }
