@@ -96,9 +96,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
             // The two flags select how this workflow's comparer behaves. Derived workflows pass
             // the opposite pair.
-            RecommendationComparer recommendationComparer = new RecommendationComparer(true, false);
-
-            return recommendationComparer;
+            return new RecommendationComparer(true, false);
         }
 
         /// <summary>
@@ -632,8 +630,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             // the reference came from the maker.
             Items = new ObservableCollection<Recommendation>();
             Drivers();
-            RecommendationComparer recommendationComparer = new RecommendationComparer(false, true);
-            return recommendationComparer;
+            return new RecommendationComparer(false, true);
         }
 
         /// <summary>
@@ -734,8 +731,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             // No rows are built from image data in this workflow. Items are filled only through
             // AdditionalRecommendations.
             Items = new ObservableCollection<Recommendation>();
-            RecommendationComparer recommendationComparer = new RecommendationComparer(false, true);
-            return recommendationComparer;
+            return new RecommendationComparer(false, true);
         }
 
         /// <summary>
