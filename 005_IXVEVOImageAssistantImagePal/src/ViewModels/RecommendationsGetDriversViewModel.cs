@@ -56,8 +56,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             }
 
             s.StartCard(Strings.TAB_SOFTPAQS, "");
-            s.StartTable(vm.GetReportHeadersArray(DgUpdateAllSoftpaqs, out var headers, out var vmSpecificColumnHeader, true, false));
-            s.WriteLine(vm.ResultsInHtml(headers, vmSpecificColumnHeader));
+            s.StartTable(vm.GetReportHeadersArray(DgUpdateAllSoftpaqs, out var columns, out var componentColumn, true, false));
+            s.WriteLine(vm.ResultsInHtml(columns, componentColumn));
             s.EndTable();
             s.EndCard();
         }
@@ -210,14 +210,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     // Counts only requests marked DPB compliant, compared as the text "true" in
                     // any case. The window uses the count to show driver pack options.
                     var dpSolQty = vm.DownloadRequestList.Where(i => i.DPBCompliant.Equals("true", StringComparison.CurrentCultureIgnoreCase)).Count();
-                    MainWindow mw = (MainWindow)Application.Current.MainWindow;
-                    GetSolutionGetDriversWnd GetSolutionGetDriversWnd = new(dpSolQty);
-                    GetSolutionGetDriversWnd.Owner = (MainWindow)Application.Current.MainWindow;
+                    GetSolutionGetDriversWnd wnd = new(dpSolQty);
+                    wnd.Owner = (MainWindow)Application.Current.MainWindow;
 
                     // Invalid file name characters are removed because the driver pack name is
                     // used in file names.
                     viewModelLocator.GetSolutionGetDrivers.DriverPackName = vm.SelectedProduct.Name.ReplaceByEmpty(Utilities.InvalidFileNameCharacters);
-                    GetSolutionGetDriversWnd.ShowDialog();
+                    wnd.ShowDialog();
 
                     // The request list is checked after the dialog closes, because the dialog can
                     // change it. An empty list exits the application instead of just returning.
@@ -225,7 +224,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     {
                         PopupMsg.ExitApp(TR.ExitCodeType.NoRecommendationsSelected);
                     }
-                    else if(GetSolutionGetDriversWnd.ViewModel.GoDownload)
+                    else if(wnd.ViewModel.GoDownload)
                     {
                         // ToDictionary throws on duplicate ids, which ends the whole operation in
                         // the catch below with nothing downloaded.
@@ -271,7 +270,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                                 using (new GetDrivers())
                                 {
                                     if (DownloadSolutionSrv.DownloadSolutions(recommendations, downloadFolder,
-                                                                        GetSolutionGetDriversWnd.ViewModel.JobOperation,
+                                                                        wnd.ViewModel.JobOperation,
                                                                         ref successfullyDownloaded, ref failedToDownload))
                                     {
                                         StringBuilder sb = new();
@@ -279,7 +278,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                                         sb.AppendFormat("<br>&nbsp;&nbsp;&nbsp;{0}", vm.SelectedOS.Name);
                                         TextInfo myTI = Thread.CurrentThread.CurrentCulture.TextInfo;
                                         ProcessDownloadedSolutions(Strings.APP_TITLE, myTI.ToTitleCase(Strings.CREATE_DRIVER_PACK), downloadFolder, successfullyDownloaded,
-                                                                failedToDownload, GetSolutionGetDriversWnd.ViewModel.JobOperation, sb.ToString());
+                                                                failedToDownload, wnd.ViewModel.JobOperation, sb.ToString());
                                     }
                                 }
 
@@ -423,7 +422,6 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         public override void SetDisplayData(string filters)
         {
             Logger.Default.WriteLine("Setting up Software grid filter");
-            ViewModelLocator vml = ViewModelLocator.Locator;
             UiVisibility = Visibility.Visible;
             ContentVisibility = Visibility.Visible;
 
