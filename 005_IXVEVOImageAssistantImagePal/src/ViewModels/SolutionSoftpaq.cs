@@ -150,24 +150,24 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             }
             if (CVASilentInstall == null)
             {
-                string[] lineIndent = SolutionSoftpaq.GetPrivateProfileSection("Install Execution", solCVAFilepath);
-                if (lineIndent != null && lineIndent.Length > 0)
+                string[] installExecutionRows = SolutionSoftpaq.GetPrivateProfileSection("Install Execution", solCVAFilepath);
+                if (installExecutionRows != null && installExecutionRows.Length > 0)
                 {
-                    int num = lineIndent.Length;
+                    int num = installExecutionRows.Length;
                     // Find the first line with string "SilentInstall"
                     // Note there may be more than 1 'SilentInstall'
                     for (int i = 0; i < num; i++)
                     {
-                        int pos = lineIndent[i].IndexOf('=');
+                        int pos = installExecutionRows[i].IndexOf('=');
                         // The key must sit before the first '=' at position 1 or later; a line
                         // starting with '=' or without one is skipped. The key match ignores case
                         // and surrounding spaces, so " silentinstall =x" matches.
-                        if (pos > 0 && string.Compare(lineIndent[i].Substring(0, pos).Trim(), "SilentInstall", true) == 0)
+                        if (pos > 0 && string.Compare(installExecutionRows[i].Substring(0, pos).Trim(), "SilentInstall", true) == 0)
                         {
                             // Only the text after the first '=' is taken, so any further '='
                             // characters stay in the command. For "SilentInstall=setup.exe /s" the
                             // value passed on is "setup.exe /s".
-                            this.CVASilentInstall = SanitizeInstallCmd(lineIndent[i].Substring(pos + 1));
+                            this.CVASilentInstall = SanitizeInstallCmd(installExecutionRows[i].Substring(pos + 1));
                             break; // only need to look at the first SilentInstall section
                         }
                     }
@@ -630,11 +630,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 sol.Info.ContentTypes = ContentType.Unknown;
                 if (row.Table.Columns.Contains(COL_CONTENTTYPES) && row[COL_CONTENTTYPES] != DBNull.Value)
                 {
-                    string strcnt = (string)row[COL_CONTENTTYPES];
+                    string contentTypesText = (string)row[COL_CONTENTTYPES];
 
-                    if (!string.IsNullOrEmpty(strcnt) && Enum.TryParse(strcnt, true, out ContentType cnt))
+                    if (!string.IsNullOrEmpty(contentTypesText) && Enum.TryParse(contentTypesText, true, out ContentType contentType))
                     {
-                        sol.Info.ContentTypes = cnt;
+                        sol.Info.ContentTypes = contentType;
                     }
                 }
                 if (row.Table.Columns.Contains(COL_SUPPORTEDLANGS))
