@@ -212,48 +212,48 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			{
 				if (item != null)
 				{
-					XmlNode xmlNode = item.SelectSingleNode(COL_ID);
-					XmlNode xmlNode2 = item.SelectSingleNode(COL_NAME);
-					XmlNode xmlNode3 = item.SelectSingleNode(COL_VERSION);
-					XmlNode xmlNode4 = item.SelectSingleNode(COL_VENDOR);
-					XmlNode xmlNode5 = item.SelectSingleNode(COL_RELEASETYPE);
-					XmlNode xmlNode6 = item.SelectSingleNode(COL_SSMCOMPLIANT);
-					XmlNode xmlNode7 = item.SelectSingleNode(COL_DPBCOMPLIANT);
-					XmlNode xmlNode8 = item.SelectSingleNode(COL_URL);
-					XmlNode xmlNode9 = item.SelectSingleNode(COL_RELEASENOTESURL);
-					XmlNode xmlNode10 = item.SelectSingleNode(COL_CVAURL);
-					XmlNode xmlNode11 = item.SelectSingleNode(COL_MD5);
-					XmlNode xmlNode12 = item.SelectSingleNode(COL_SHA256);
-					XmlNode xmlNode13 = item.SelectSingleNode(COL_SIZE);
-					XmlNode xmlNode14 = item.SelectSingleNode(COL_DATERELEASED);
-					XmlNode xmlNode15 = item.SelectSingleNode(COL_CATEGORY);
-					XmlNode xmlNode16 = item.SelectSingleNode(COL_SILENTINSTALL);
-					XmlNode xmlNode18 = item.SelectSingleNode(COL_DESCRIPTION);
-					XmlNode xmlNode20 = item.SelectSingleNode(COL_SUPPORTEDOS);
-					this.Id = ((xmlNode == null) ? string.Empty : xmlNode.InnerText);
-					this.Name = ((xmlNode2 == null) ? string.Empty : xmlNode2.InnerText);
-					this.Version = ((xmlNode3 == null) ? string.Empty : xmlNode3.InnerText);
-					this.ReleaseType = ((xmlNode5 == null) ? string.Empty : xmlNode5.InnerText);
-					this.SSMCompliant = ((xmlNode6 == null) ? string.Empty : xmlNode6.InnerText);
-					this.DPBCompliant = ((xmlNode7 == null) ? string.Empty : xmlNode7.InnerText);
-					this.Url = ((xmlNode8 == null) ? string.Empty : xmlNode8.InnerText);
-					this.ReleaseNotesUrl = ((xmlNode9 == null) ? string.Empty : xmlNode9.InnerText);
-					this.CvaUrl = ((xmlNode10 == null) ? string.Empty : xmlNode10.InnerText);
-					this.MD5 = ((xmlNode11 == null) ? string.Empty : xmlNode11.InnerText);
-					this.Sha256 = ((xmlNode12 == null) ? string.Empty : xmlNode12.InnerText);
-					this.Size = ((xmlNode13 == null) ? string.Empty : xmlNode13.InnerText);
-					this.DateReleased = ((xmlNode14 == null) ? string.Empty : xmlNode14.InnerText);
-					this.Category = ((xmlNode15 == null) ? string.Empty : xmlNode15.InnerText);
-					this.Vendor = ((xmlNode4 == null) ? string.Empty : xmlNode4.InnerText);
-					this.SilentInstall = ((xmlNode16 == null) ? string.Empty : xmlNode16.InnerText);
-					this.Description = ((xmlNode18 == null) ? string.Empty : xmlNode18.InnerText);
-					this.SupportedOS = ((xmlNode20 == null) ? string.Empty : xmlNode20.InnerText);
-					XmlNode xmlNode21 = item.SelectSingleNode(COL_CONTENTTYPES);
+					XmlNode idNode = item.SelectSingleNode(COL_ID);
+					XmlNode nameNode = item.SelectSingleNode(COL_NAME);
+					XmlNode versionNode = item.SelectSingleNode(COL_VERSION);
+					XmlNode vendorNode = item.SelectSingleNode(COL_VENDOR);
+					XmlNode releaseTypeNode = item.SelectSingleNode(COL_RELEASETYPE);
+					XmlNode ssmCompliantNode = item.SelectSingleNode(COL_SSMCOMPLIANT);
+					XmlNode dpbCompliantNode = item.SelectSingleNode(COL_DPBCOMPLIANT);
+					XmlNode urlNode = item.SelectSingleNode(COL_URL);
+					XmlNode releaseNotesUrlNode = item.SelectSingleNode(COL_RELEASENOTESURL);
+					XmlNode cvaUrlNode = item.SelectSingleNode(COL_CVAURL);
+					XmlNode md5Node = item.SelectSingleNode(COL_MD5);
+					XmlNode sha256Node = item.SelectSingleNode(COL_SHA256);
+					XmlNode sizeNode = item.SelectSingleNode(COL_SIZE);
+					XmlNode dateReleasedNode = item.SelectSingleNode(COL_DATERELEASED);
+					XmlNode categoryNode = item.SelectSingleNode(COL_CATEGORY);
+					XmlNode silentInstallNode = item.SelectSingleNode(COL_SILENTINSTALL);
+					XmlNode descriptionNode = item.SelectSingleNode(COL_DESCRIPTION);
+					XmlNode supportedOSNode = item.SelectSingleNode(COL_SUPPORTEDOS);
+					this.Id = ((idNode == null) ? string.Empty : idNode.InnerText);
+					this.Name = ((nameNode == null) ? string.Empty : nameNode.InnerText);
+					this.Version = ((versionNode == null) ? string.Empty : versionNode.InnerText);
+					this.ReleaseType = ((releaseTypeNode == null) ? string.Empty : releaseTypeNode.InnerText);
+					this.SSMCompliant = ((ssmCompliantNode == null) ? string.Empty : ssmCompliantNode.InnerText);
+					this.DPBCompliant = ((dpbCompliantNode == null) ? string.Empty : dpbCompliantNode.InnerText);
+					this.Url = ((urlNode == null) ? string.Empty : urlNode.InnerText);
+					this.ReleaseNotesUrl = ((releaseNotesUrlNode == null) ? string.Empty : releaseNotesUrlNode.InnerText);
+					this.CvaUrl = ((cvaUrlNode == null) ? string.Empty : cvaUrlNode.InnerText);
+					this.MD5 = ((md5Node == null) ? string.Empty : md5Node.InnerText);
+					this.Sha256 = ((sha256Node == null) ? string.Empty : sha256Node.InnerText);
+					this.Size = ((sizeNode == null) ? string.Empty : sizeNode.InnerText);
+					this.DateReleased = ((dateReleasedNode == null) ? string.Empty : dateReleasedNode.InnerText);
+					this.Category = ((categoryNode == null) ? string.Empty : categoryNode.InnerText);
+					this.Vendor = ((vendorNode == null) ? string.Empty : vendorNode.InnerText);
+					this.SilentInstall = ((silentInstallNode == null) ? string.Empty : silentInstallNode.InnerText);
+					this.Description = ((descriptionNode == null) ? string.Empty : descriptionNode.InnerText);
+					this.SupportedOS = ((supportedOSNode == null) ? string.Empty : supportedOSNode.InnerText);
+					XmlNode contentTypesNode = item.SelectSingleNode(COL_CONTENTTYPES);
 					this.ContentTypes = ContentType.Unknown;
-					if (xmlNode21 != null && !string.IsNullOrEmpty(xmlNode21.InnerText))
+					if (contentTypesNode != null && !string.IsNullOrEmpty(contentTypesNode.InnerText))
 					{
 						ContentType value;
-						if (Enum.TryParse<ContentType>(xmlNode21.InnerText, true, out value))
+						if (Enum.TryParse<ContentType>(contentTypesNode.InnerText, true, out value))
 						{
 							this.ContentTypes = value;
 						}
