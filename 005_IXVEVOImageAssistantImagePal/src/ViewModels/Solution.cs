@@ -370,8 +370,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 				// "BIOS Update Credential Policy" Not Supported Device
 				// Below value need get from
 				//  Get-WMIObject -Namespace "root\IXVEVO\InstrumentedBIOS" -Class "HP_BIOSSettingInterface"  |Invoke-WmiMethod -Name "GetBiosSetting" -ArgumentList "BIOS Update Credential Policy"
-				BiosCredentialPolicyHelper.BiosUpdateCredentialPolicy _CredentialPolicyValue;
-				_CredentialPolicyValue = BiosCredentialPolicyHelper.GetPolicyFromWmi();
+				BiosCredentialPolicyHelper.BiosUpdateCredentialPolicy credentialPolicy;
+				credentialPolicy = BiosCredentialPolicyHelper.GetPolicyFromWmi();
 
 				Logger.Default.WriteLine("Solution is a BIOS softpaq " + installCmd);
 				TRSecurityCenter trSecurityCenter = (ViewModelLocator.Locator)?.AnalyzeImageSecurity?.SecurityCenter;
@@ -390,7 +390,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 					}
 					else if (trSecurityCenter.IsBeamEnabled == true
 						&& trSecurityCenter.IsSecurePlatformManagementProvisioned == true
-						&& (_CredentialPolicyValue == BiosCredentialPolicyHelper.BiosUpdateCredentialPolicy.AlwaysRequireCredentials || _CredentialPolicyValue == BiosCredentialPolicyHelper.BiosUpdateCredentialPolicy.NotPresent))
+						&& (credentialPolicy == BiosCredentialPolicyHelper.BiosUpdateCredentialPolicy.AlwaysRequireCredentials || credentialPolicy == BiosCredentialPolicyHelper.BiosUpdateCredentialPolicy.NotPresent))
 					{
 						Logger.Default.WriteLine("SureAdmin is enabled, cannot install.");
 						this.InstallationStatus = InstallStatus.INSTALL_SKIPPED_BEAM_ENABLED;
@@ -596,18 +596,18 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			bool isQuoted = false;
 			bool isEndQuotation = false;
 			bool isSpaceAdded = false;
-			foreach (char cAstr in installCmd)
+			foreach (char c in installCmd)
 			{
 				if (isEndQuotation)
 				{
 					// Add a space between two consecutive arguments
-					if (cAstr != ' ' && isSpaceAdded)
+					if (c != ' ' && isSpaceAdded)
 					{
 						str.Append(' ');
 					}
 					isEndQuotation = false;
 				}
-				if (cAstr == '"')
+				if (c == '"')
 				{
 					if (!isQuoted)
 					{
@@ -620,12 +620,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 						isSpaceAdded = true;
 					}
 				}
-				else if (cAstr == ' ' && !isQuoted)
+				else if (c == ' ' && !isQuoted)
 				{
 					isEndQuotation = true;
 					isSpaceAdded = false;
 				}
-				str.Append(cAstr);
+				str.Append(c);
 			}
 
 			return str.ToString();
@@ -637,15 +637,15 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 		public static string[] GetPrivateProfileSection(string section, string iniFilePath)
 		{
 			int bufferSize = 2048;
-			byte[] retVal = new byte[bufferSize];
+			byte[] buffer = new byte[bufferSize];
 
-			while (GetPrivateProfileSection(section, retVal, bufferSize / 2, iniFilePath) >= bufferSize / 2 - 2)
+			while (GetPrivateProfileSection(section, buffer, bufferSize / 2, iniFilePath) >= bufferSize / 2 - 2)
 			{
 				bufferSize += 1024;
-				retVal = new byte[bufferSize];
+				buffer = new byte[bufferSize];
 			}
 
-			return Encoding.Unicode.GetString(retVal).Trim('\0').Split('\0');
+			return Encoding.Unicode.GetString(buffer).Trim('\0').Split('\0');
 		}
 
 
