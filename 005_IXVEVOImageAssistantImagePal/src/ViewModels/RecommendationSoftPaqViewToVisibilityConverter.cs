@@ -27,10 +27,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 }
 
                 //get the recommendation that has the same SoftpaqId and is first in list
-                var firstItem = ViewModels.ViewModelLocator.Locator.RecommendationsAnalyzeImage.Recommendations.Items.Where(r => r.SoftpaqIdAsInt == rec.SoftpaqIdAsInt).ToList();
+                var sameSoftpaqItems = ViewModels.ViewModelLocator.Locator.RecommendationsAnalyzeImage.Recommendations.Items.Where(r => r.SoftpaqIdAsInt == rec.SoftpaqIdAsInt).ToList();
                 // IndexOf uses reference equality here unless Recommendation overrides Equals, so
                 // only the exact first instance in the filtered list gets index 0.
-                if (firstItem.IndexOf(rec) == 0)
+                if (sameSoftpaqItems.IndexOf(rec) == 0)
                 {
                     visibility = Visibility.Visible;
                 }

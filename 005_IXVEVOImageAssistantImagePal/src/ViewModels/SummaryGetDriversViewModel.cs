@@ -20,13 +20,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         {
             // The product selection comes from the shared locator instance, so it reflects
             // whatever the user currently has selected in the driver pack workflow.
-            WfGetDriversViewModel wfGetSoftPaqsViewModel = ViewModels.ViewModelLocator.Locator.WfGetDriversViewModel;
+            WfGetDriversViewModel wfGetDriversViewModel = ViewModels.ViewModelLocator.Locator.WfGetDriversViewModel;
             s.BeginHTML(Strings.CREATE_DRIVER_PACK, true, null, notification);
             s.StartCard(Strings.LIST_HDR_PRODUCT);
             // The header row has two columns, so the product info HTML must supply rows with
             // product name and OS version in that order.
             s.StartTable(new[]{Strings.HP_PRODUCT_NAME_LABEL, Strings.OS_VERSION}, false);
-            s.WriteLine(wfGetSoftPaqsViewModel.GetSelectedProductInfoHTML());
+            s.WriteLine(wfGetDriversViewModel.GetSelectedProductInfoHTML());
             s.EndTable();
             s.EndCard();
         }
