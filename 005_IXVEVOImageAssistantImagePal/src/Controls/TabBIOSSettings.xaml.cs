@@ -26,7 +26,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Controls
         /// </summary>
         private void OnSelectItem(object recipient, ViewModelSelectItemMessage message)
         {
-            var vm = ViewModelLocator.Locator;
+            var locator = ViewModelLocator.Locator;
             if (message.Sender is BiosSettingsViewModel biosSettingsVM)
             {
                 var targetRow = biosSettingsVM.SelectItemTarget;
@@ -34,28 +34,28 @@ namespace IXVEVO.ImageAssistant.ImagePal.Controls
                 // are set, so only those flags stay on.
                 if (targetRow == null)
                 {
-                    vm.MainViewModel.CurrentWorkFlow.CmpFilter.UnselectAll();
+                    locator.MainViewModel.CurrentWorkFlow.CmpFilter.UnselectAll();
                 }
 
                 if (biosSettingsVM.SelectItemInTarget)
                 {
-                    vm.MainViewModel.CurrentWorkFlow.CmpFilter.InTarget = true;
+                    locator.MainViewModel.CurrentWorkFlow.CmpFilter.InTarget = true;
                 }
 
                 if (biosSettingsVM.SelectItemInBase)
                 {
-                    vm.MainViewModel.CurrentWorkFlow.CmpFilter.InBase = true;
+                    locator.MainViewModel.CurrentWorkFlow.CmpFilter.InBase = true;
                 }
 
                 if (biosSettingsVM.SelectItemBothDiff)
                 {
-                    vm.MainViewModel.CurrentWorkFlow.CmpFilter.BothDiff = true;
+                    locator.MainViewModel.CurrentWorkFlow.CmpFilter.BothDiff = true;
                 }
 
                 // The filter must be applied before the grid is scanned, because the rows found
                 // depend on what the filter leaves visible.
-                vm.MainViewModel.CurrentWorkFlow.SetCompareFilterDataContext();
-                vm.MainViewModel.CurrentWorkFlow.UpdateCompareFilterViews(this);
+                locator.MainViewModel.CurrentWorkFlow.SetCompareFilterDataContext();
+                locator.MainViewModel.CurrentWorkFlow.UpdateCompareFilterViews(this);
                 DataRowView selectedRow = null;
                 // Searches the filtered grid rows, not the target's table, and picks the first row
                 // that is the BIOS version.

@@ -23,21 +23,21 @@ namespace IXVEVO.ImageAssistant.ImagePal.Controls
         /// </summary>
         private void OnSelectItem(object recipient, ViewModelSelectItemMessage message)
         {
-            ViewModelLocator vm = ViewModelLocator.Locator;
+            ViewModelLocator locator = ViewModelLocator.Locator;
             if (message.Sender is DriversViewModel driversVM)
             {
                 var targetRow = driversVM.SelectItemTarget;
                 if (targetRow == null)
                 {
-                    vm.MainViewModel.CurrentWorkFlow.CmpFilter.UnselectAll();
+                    locator.MainViewModel.CurrentWorkFlow.CmpFilter.UnselectAll();
                 }
 
                 // Both flags are set on every request, on top of any filter already set when a
                 // target row is given.
-                vm.MainViewModel.CurrentWorkFlow.CmpFilter.YellowBang = true;
-                vm.MainViewModel.CurrentWorkFlow.CmpFilter.OutOfDate = true;
-                vm.MainViewModel.CurrentWorkFlow.SetCompareFilterDataContext();
-                vm.MainViewModel.CurrentWorkFlow.UpdateCompareFilterViews(this);
+                locator.MainViewModel.CurrentWorkFlow.CmpFilter.YellowBang = true;
+                locator.MainViewModel.CurrentWorkFlow.CmpFilter.OutOfDate = true;
+                locator.MainViewModel.CurrentWorkFlow.SetCompareFilterDataContext();
+                locator.MainViewModel.CurrentWorkFlow.UpdateCompareFilterViews(this);
 
                 DataRowView selectedRow = null;
                 // The row is looked up through the table's default view, since the grid shows

@@ -23,20 +23,20 @@ namespace IXVEVO.ImageAssistant.ImagePal.Controls
         /// </summary>
         private void OnSelectItem(object recipient, ViewModelSelectItemMessage message)
         {
-            ViewModelLocator vm = ViewModelLocator.Locator;
+            ViewModelLocator locator = ViewModelLocator.Locator;
             if (message.Sender is QfeViewModel qfeViewModel)
             {
                 var targetRow = qfeViewModel.SelectItemTarget;
                 if (targetRow == null)
                 {
-                    vm.MainViewModel.CurrentWorkFlow.CmpFilter.UnselectAll();
+                    locator.MainViewModel.CurrentWorkFlow.CmpFilter.UnselectAll();
                 }
 
                 // Only the in-base flag is set; without a target row all other flags were cleared
                 // just before.
-                vm.MainViewModel.CurrentWorkFlow.CmpFilter.InBase = true;
-                vm.MainViewModel.CurrentWorkFlow.SetCompareFilterDataContext();
-                vm.MainViewModel.CurrentWorkFlow.UpdateCompareFilterViews(this);
+                locator.MainViewModel.CurrentWorkFlow.CmpFilter.InBase = true;
+                locator.MainViewModel.CurrentWorkFlow.SetCompareFilterDataContext();
+                locator.MainViewModel.CurrentWorkFlow.UpdateCompareFilterViews(this);
 
                 DataRowView selectedRow = null;
                 if (targetRow?.Table != null)
