@@ -61,17 +61,17 @@ namespace IXVEVO.ImageAssistant.ImagePal.Views
         private void ComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             var message = new Common.OSFilterSelectionMessage();
-            var item = e.Source as System.Windows.Controls.ComboBox;
-            if (item != null)
+            var comboBox = e.Source as System.Windows.Controls.ComboBox;
+            if (comboBox != null)
             {
-                var selectedOS = item.SelectedItem as OSInfo;
+                var selectedOS = comboBox.SelectedItem as OSInfo;
                 if (selectedOS != null)
                 {
                     // The target is set to this window's data context so that only the view model
                     // bound here acts on the filter change.
                     message.Target = this.DataContext;
                     message.SelectedOS = selectedOS;
-                    message.SelectedIndex = item.SelectedIndex;
+                    message.SelectedIndex = comboBox.SelectedIndex;
                     // This path always asks for every platform to be shown, compliant or not.
                     message.ShowNonDPBCompliantPlatforms = true;
                     WeakReferenceMessenger.Default.Send(message);
