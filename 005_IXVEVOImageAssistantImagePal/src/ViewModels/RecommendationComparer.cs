@@ -89,10 +89,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             int htargetVersion = (CmpTargetVersion) ? r.TargetVersion.Trim().GetHashCode() : -1;
             int hcomponent = r.Component.Trim().GetHashCode();
             int hreferenceVersion = r.ReferenceVersion.Trim().GetHashCode();
-            int hriUriText = r.SolutionUriText.Trim().GetHashCode();
+            int hSolutionUriText = r.SolutionUriText.Trim().GetHashCode();
             // Values are combined with XOR, so equal items under Equals always produce equal
             // hashes.
-            return hcomponent ^ htargetVersion ^ hreferenceVersion ^ hriUriText;
+            return hcomponent ^ htargetVersion ^ hreferenceVersion ^ hSolutionUriText;
         }
     }
 }

@@ -84,11 +84,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels {
             // matches both the Storage and the Controller filters.
             foreach (var subCat in subCategories) {
                 // Convert subcategory to CVA patterns and iterate over each pattern.
-                foreach(var patter in subCat.ToCvaPatterns()) {
+                foreach(var pattern in subCat.ToCvaPatterns()) {
                     // This is a case-insensitive substring test, not an equality test. For
                     // example, "Graphics Display Driver" matches the Graphics subcategory through
                     // either of its patterns.
-                    if (cvaCategory.IndexOf(patter, StringComparison.OrdinalIgnoreCase) >= 0) {
+                    if (cvaCategory.IndexOf(pattern, StringComparison.OrdinalIgnoreCase) >= 0) {
                         // Return true if the CVA category contains the pattern.
                         return true;
                     }

@@ -332,8 +332,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
 			// DriverPackExists reflects current Items only, never superseded ones, and is
 			// refreshed only at the end of GetAll.
-			SolutionSoftpaq[] dvrpcs = DriverPacks(false);
-			DriverPackExists = (dvrpcs?.Length > 0);
+			SolutionSoftpaq[] driverPacks = DriverPacks(false);
+			DriverPackExists = (driverPacks?.Length > 0);
 		}
 
 		public static void AttachAdvisories(CDSPlusDoc[] docs)
