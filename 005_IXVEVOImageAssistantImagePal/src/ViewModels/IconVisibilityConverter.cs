@@ -44,8 +44,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 param = (Parameter)Enum.Parse(typeof(Parameter), (string)parameter);
             }
 
-            ObservableCollection<Recommendation> rm = value as ObservableCollection<Recommendation>;
-            if (rm != null)
+            ObservableCollection<Recommendation> recommendations = value as ObservableCollection<Recommendation>;
+            if (recommendations != null)
             {
                 IEnumerable<Recommendation> categoryRecs = new List<Recommendation>();
 
@@ -59,7 +59,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     case Parameter.MissingDriversCritical:
                     case Parameter.OutOfDateDriversCritical:
                         {
-                            categoryRecs = rm.Where(r => r.CategoryInt == RecommendationCategory.Drivers);
+                            categoryRecs = recommendations.Where(r => r.CategoryInt == RecommendationCategory.Drivers);
                         }
                         break;
 
@@ -69,7 +69,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     case Parameter.MissingSoftwareCritical:
                     case Parameter.OutOfDateSoftwareCritical:
                         {
-                            categoryRecs = rm.Where(r => r.CategoryInt == RecommendationCategory.Software);
+                            categoryRecs = recommendations.Where(r => r.CategoryInt == RecommendationCategory.Software);
                         }
                         break;
 
@@ -79,7 +79,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     case Parameter.OutOfDateFirmwareCritical:
                     case Parameter.MissingFirmwareCritical:
                         {
-                            categoryRecs = rm.Where(r => r.CategoryInt == RecommendationCategory.Firmware);
+                            categoryRecs = recommendations.Where(r => r.CategoryInt == RecommendationCategory.Firmware);
                         }
                         break;
                 }

@@ -39,8 +39,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 param = (Parameter)Enum.Parse(typeof(Parameter), (string)parameter);
             }
 
-            ObservableCollection<Recommendation> rm = value as ObservableCollection<Recommendation>;
-            if (rm != null)
+            ObservableCollection<Recommendation> recommendations = value as ObservableCollection<Recommendation>;
+            if (recommendations != null)
             {
                 IEnumerable<Recommendation> categoryRecs = new List<Recommendation>();
 
@@ -49,21 +49,21 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     case Parameter.MissingDrivers:
                     case Parameter.OutOfDateDrivers:
                         {
-                            categoryRecs = rm.Where(r => r.CategoryInt == RecommendationCategory.Drivers);
+                            categoryRecs = recommendations.Where(r => r.CategoryInt == RecommendationCategory.Drivers);
                         }
                         break;
 
                     case Parameter.MissingSoftware:
                     case Parameter.OutOfDateSoftware:
                         {
-                            categoryRecs = rm.Where(r => r.CategoryInt == RecommendationCategory.Software);
+                            categoryRecs = recommendations.Where(r => r.CategoryInt == RecommendationCategory.Software);
                         }
                         break;
 
                     case Parameter.OutOfDateFirmware:
                     case Parameter.MissingFirmware:
                         {
-                            categoryRecs = rm.Where(r => r.CategoryInt == RecommendationCategory.Firmware);
+                            categoryRecs = recommendations.Where(r => r.CategoryInt == RecommendationCategory.Firmware);
                         }
                         break;
                 }
