@@ -22,10 +22,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             if (value is int)
             {
                 int softpaqId = (int)value;
-                AnalyzeImageSoftpaqViewDictionaryEntry t;
-                if (softpaqId > 0 && ViewModels.ViewModelLocator.Locator.RecommendationsAnalyzeImage.RecommendationComponentDictionary.TryGetValue(softpaqId, out t))
+                AnalyzeImageSoftpaqViewDictionaryEntry entry;
+                if (softpaqId > 0 && ViewModels.ViewModelLocator.Locator.RecommendationsAnalyzeImage.RecommendationComponentDictionary.TryGetValue(softpaqId, out entry))
                 {
-                    return t.Items;
+                    return entry.Items;
                 }
             }
 
