@@ -114,15 +114,15 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
 			foreach (string arg in args)
 			{//check command line switches...
-				string tmpArg = CleanArg(arg);
+				string cleanedArg = CleanArg(arg);
 				// Parsers are tried in a fixed order, and the first that returns true claims the
 				// argument. ParseParamString accepts any "/x:y" argument it recognizes, so
 				// /ProxyPort never reaches it because it is not listed there, while /ProxyURL and
 				// /HTTPURL fall through to ParseParamUrl. A deprecated FTP argument returns false
 				// everywhere and simply ends unmatched, with the flag already recorded.
-				if (!ParseParamIPC(tmpArg) && !ParseParamBool(tmpArg) && !ParseParamString(tmpArg) && !ParseParamUrl(tmpArg) && !ParseParamInt(tmpArg))
+				if (!ParseParamIPC(cleanedArg) && !ParseParamBool(cleanedArg) && !ParseParamString(cleanedArg) && !ParseParamUrl(cleanedArg) && !ParseParamInt(cleanedArg))
 				{
-					ParseParamSDM(tmpArg);
+					ParseParamSDM(cleanedArg);
 				}// end if
 			}// end foreach
 
@@ -708,11 +708,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 			// "all"/"-all" fill or clear the set. For example, "all,-Drivers" leaves every
 			// category but Drivers and Extension. One unknown token leaves Categories null, which
 			// silent mode rejects.
-			string[] cates = Settings.Default.Category.Split(',');
-			foreach (var cate in cates)
+			string[] tokens = Settings.Default.Category.Split(',');
+			foreach (var token in tokens)
 			{
 				bool bAdd = true;
-				string cat = cate.Trim();
+				string cat = token.Trim();
 				if (cat.Length <= 0)
 					continue;
 				if (cat[0] == ADD)
@@ -794,8 +794,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 				return;
 			}
 
-			string[] tmpSubCate = subcategory.Split(',');
-			foreach (var cate in tmpSubCate)
+			string[] tokens = subcategory.Split(',');
+			foreach (var cate in tokens)
 			{
 				bool bAdd = true;
 				// Inner spaces are removed as well, so "Chipset Driver" matches an enum name
