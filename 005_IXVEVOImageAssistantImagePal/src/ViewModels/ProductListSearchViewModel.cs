@@ -47,7 +47,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             Logger.Default.WriteLine("ProductListSearchViewModel {0}", GetHashCode());
             Messenger.Register<SupportedPlatformListReadyMessage>(this,
                 OnSupportedPlatformListReady);
-            Messenger.Register<OSFilterSelectionMessage>(this, OnOSFilterSectionChanged);
+            Messenger.Register<OSFilterSelectionMessage>(this, OnOSFilterSelectionChanged);
 
             SearchTextCommand = new RelayCommand<string>(OnSearchTextCommand);
         }
@@ -86,7 +86,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 // completion message are raised from the worker thread.
                 Task.Run(() =>
                 {
-                    var sppProductInfoList =
+                    var productInfoList =
                         new ProductInfoCollection(OnSupportListItemSelectedCommand);
                     foreach (var p in SupportedPlatforms.Items)
                     {
@@ -142,11 +142,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                                             // The shared list is copied, extended, sorted and
                                             // replaced as a whole, which raises a change
                                             // notification for every new OS added.
-                                            var tmpList = this.SupportedOSList.ToList();
-                                            tmpList.Add(info);
-                                            tmpList.Sort(icompare);
+                                            var osList = this.SupportedOSList.ToList();
+                                            osList.Add(info);
+                                            osList.Sort(icompare);
                                             this.SupportedOSList =
-                                                new ObservableCollection<OSInfo>(tmpList);
+                                                new ObservableCollection<OSInfo>(osList);
                                         }
                                     }
                                 }
@@ -156,12 +156,12 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                                 // A product with the same ID and name on another platform is
                                 // merged by adding that platform's system ID instead of adding a
                                 // second entry.
-                                if (!sppProductInfoList.FindItemWithProductIdAndName(
+                                if (!productInfoList.FindItemWithProductIdAndName(
                                         prodInfo.ProductID, prodInfo.Name,
                                         out prodInfoFromList))
                                 {
                                     prodInfo.FilterFunc = SupportedOSFilterFunction;
-                                    sppProductInfoList.Add(prodInfo);
+                                    productInfoList.Add(prodInfo);
                                 }
                                 else
                                 {
@@ -177,7 +177,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     }
 
                     // Results are ordered by product name before being published.
-                    var prodInfos = sppProductInfoList.OrderBy(product => product.Name);
+                    var prodInfos = productInfoList.OrderBy(product => product.Name);
 
                     SupportedProductList = new ProductInfoCollection(prodInfos, OnSupportListItemSelectedCommand, OnSearchListItemOSSelectedCommand);
                     isHandlingSupportedPlatformListReady = false;
@@ -290,7 +290,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             set
             {
                 selectedOSFilterIndex = value;
-                // The flag stops OnOSFilterSectionChanged from refreshing the results while this
+                // The flag stops OnOSFilterSelectionChanged from refreshing the results while this
                 // notification is being raised.
                 _selectedOsFilterChanging = true;
                 OnPropertyChanged(nameof(SelectedOSFilterIndex));
@@ -450,7 +450,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                                                        (onClearOSFilterCommand =
                                                            new RelayCommand(() => ExecuteOnClearOSFilterCommand()));
 
-        protected void OnOSFilterSectionChanged(object recipient, OSFilterSelectionMessage message)
+        protected void OnOSFilterSelectionChanged(object recipient, OSFilterSelectionMessage message)
         {
             // The message is broadcast, so only the instance it targets responds.
             if (message.Target == this)
