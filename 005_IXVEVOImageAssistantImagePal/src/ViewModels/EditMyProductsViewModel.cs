@@ -590,13 +590,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                 {
                     // A saved product with no match by ProductID in the supported list is skipped,
                     // so the sync goes on for the remaining products.
-                    var spi = SupportedProductList.FirstOrDefault(pi => pi.ProductID == product.ProductID);
-                    if (spi is null) continue;
-                    if (spi is not null)
+                    var supportedProduct = SupportedProductList.FirstOrDefault(pi => pi.ProductID == product.ProductID);
+                    if (supportedProduct is null) continue;
+                    if (supportedProduct is not null)
                     {
-                        product.Name = spi.Name;
-                        product.SystemFamily = spi.SystemFamily;
-                        product.SystemIdList = spi.SystemIdList;
+                        product.Name = supportedProduct.Name;
+                        product.SystemFamily = supportedProduct.SystemFamily;
+                        product.SystemIdList = supportedProduct.SystemIdList;
                     }
 
                     foreach (var os in product.OSList)
@@ -610,7 +610,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                             os.OSDescription = supportedOS.OSDescription;
                             os.OSBranch = supportedOS.OSBranch;
                         }
-                        var supportedInfo = spi.OSList.FirstOrDefault(oi => oi.SupportedOSID == os.SupportedOSID);
+                        var supportedInfo = supportedProduct.OSList.FirstOrDefault(oi => oi.SupportedOSID == os.SupportedOSID);
                         if (supportedInfo is not null)
                         {
                             supportedInfo.IsSelected = true;
@@ -618,13 +618,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     }
                     // Comparing counts marks the search product fully checked only when the saved
                     // entry has every OS; otherwise it is set to indeterminate.
-                    if (spi.OSList.Count == product.OSList.Count)
+                    if (supportedProduct.OSList.Count == product.OSList.Count)
                     {
-                        spi.IsSelected = true;
+                        supportedProduct.IsSelected = true;
                     }
                     else
                     {
-                        spi.IsSelected = null;
+                        supportedProduct.IsSelected = null;
                     }
                 }
             }
