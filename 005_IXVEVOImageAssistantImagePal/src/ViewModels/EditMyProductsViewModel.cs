@@ -484,8 +484,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             editableMyProductsList.Remove(parent);
             if (parent.OSList.Count > 0) //if there are no OSs left, don't put it back.  If it wasn't in the edit list, MyProduct list should not be affected
             {
-                var productToAdd = parent.Clone();
-                editableMyProductsList.Add(productToAdd);
+                editableMyProductsList.Add(parent.Clone());
             }
 
             OnPropertyChanged("EditableMyProductsList");
