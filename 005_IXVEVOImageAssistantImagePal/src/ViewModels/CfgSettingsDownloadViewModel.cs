@@ -159,8 +159,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
                 // Sent after SetProperty, so listeners get the new folder even when the value did
                 // not change.
-                var msg = new DownloadFolderChangeMessage(_DownloadFolder);
-                Messenger.Send(msg);
+                Messenger.Send(new DownloadFolderChangeMessage(_DownloadFolder));
 
                 // PreviewText depends on the folder, so its binding must be told to refresh as
                 // well.
