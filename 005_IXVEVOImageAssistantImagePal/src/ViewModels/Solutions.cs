@@ -58,8 +58,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
 		public static void AddDataColumns(DataTable table)
 		{
-			DataColumn[] supercols = { new DataColumn(COL_SOLUTIONS, typeof(List<SolutionSoftpaq>)) };
-			table.Columns.AddRange(supercols);
+			table.Columns.AddRange(new DataColumn[] { new DataColumn(COL_SOLUTIONS, typeof(List<SolutionSoftpaq>)) });
 		}
 		/// <summary>
 		/// Returns null rather than an empty list when no UpdateInfo rows exist. Callers test for
@@ -138,8 +137,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 		{
 			if (sol != null)
 			{
-				List<SolutionSoftpaq> sols = new List<SolutionSoftpaq> { sol };
-				resultRow[COL_SOLUTIONS] = sols;
+				resultRow[COL_SOLUTIONS] = new List<SolutionSoftpaq> { sol };
 			}
 			else
 			{
