@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 {
     /// <summary>
-    /// Provide the 3rd scenario comparison facility
+    /// Compares recommendations by component, reference version and SoftPaq link, and by target
+    /// version and category when their flags are set. Sorting orders them by SoftPaq link.
     /// </summary>
     public class RecommendationComparer : IEqualityComparer<Recommendation>, IComparer<Recommendation>
     {
