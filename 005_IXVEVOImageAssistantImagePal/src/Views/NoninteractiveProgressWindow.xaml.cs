@@ -30,7 +30,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Views
             InitializeComponent();
             ViewModelLocator Locator = ViewModelLocator.Locator;
             this.DataContext = Locator.NoninteractiveProgressWindowViewModel;
-            ProgressBarControl.Maximum = 100;
+            ProgressBarControl.Maximum = NoninteractiveProgressWindowViewModel.Maximum;
             // The native handle only exists after SourceInitialized, so the system menu can't be
             // stripped any earlier.
             SourceInitialized += DisableCloseWindow;
