@@ -534,7 +534,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 
         private void ExportToCsv()
         {
-            var tab = ResultTabs().Cast<TRBaseViewModel>().FirstOrDefault(t => t.IsSelected && t.HasData);
+            var tab = ResultTabs().FirstOrDefault(t => t.IsSelected && t.HasData);
             if (tab != null)
             {
                 tab.OnExportToCsv();
