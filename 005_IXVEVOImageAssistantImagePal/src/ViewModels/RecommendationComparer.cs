@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
 {
     /// <summary>
-    /// Provide the 3rd scenario comparison facility
+    /// Compares recommendations by component, reference version and SoftPaq link, and by target
+    /// version and category when their flags are set. Sorting orders them by SoftPaq link.
     /// </summary>
     public class RecommendationComparer : IEqualityComparer<Recommendation>, IComparer<Recommendation>
     {
@@ -89,10 +90,10 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
             int htargetVersion = (CmpTargetVersion) ? r.TargetVersion.Trim().GetHashCode() : -1;
             int hcomponent = r.Component.Trim().GetHashCode();
             int hreferenceVersion = r.ReferenceVersion.Trim().GetHashCode();
-            int hriUriText = r.SolutionUriText.Trim().GetHashCode();
+            int hSolutionUriText = r.SolutionUriText.Trim().GetHashCode();
             // Values are combined with XOR, so equal items under Equals always produce equal
             // hashes.
-            return hcomponent ^ htargetVersion ^ hreferenceVersion ^ hriUriText;
+            return hcomponent ^ htargetVersion ^ hreferenceVersion ^ hSolutionUriText;
         }
     }
 }
