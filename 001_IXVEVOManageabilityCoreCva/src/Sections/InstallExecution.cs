@@ -44,48 +44,48 @@ public class InstallExecution
     {
         if (this.SilentInstall == null) return null;
 
-        var c = this.SilentInstall;
-        var op = string.Empty;
+        var command = this.SilentInstall;
+        var msiPath = string.Empty;
 
-        if (!string.IsNullOrEmpty(c))
+        if (!string.IsNullOrEmpty(command))
         {
-            var n = c.IndexOf(".msi", StringComparison.OrdinalIgnoreCase);
+            var n = command.IndexOf(".msi", StringComparison.OrdinalIgnoreCase);
 
             if (n >= 0)
             {
                 n += ".msi".Length;
-                var e = n;
-                for (; n < c.Length && c[n] == ' '; n++)
+                var msiEnd = n;
+                for (; n < command.Length && command[n] == ' '; n++)
                 {
                 }
 
                 // A quote after the extension means the path is quoted, so the text back to the
                 // opening quote is taken.
-                if (c.Length > n && c[n] == '\"')
+                if (command.Length > n && command[n] == '\"')
                 {
-                    var l = c.Substring(0, n).LastIndexOf('\"');
-                    op = (l < 0) ? c.Substring(0, n) : c.Substring(l + 1, n - l - 1);
+                    var openQuote = command.Substring(0, n).LastIndexOf('\"');
+                    msiPath = (openQuote < 0) ? command.Substring(0, n) : command.Substring(openQuote + 1, n - openQuote - 1);
                 }
                 else
                 {
                     // For msiexec commands the path is the word before ".msi"; otherwise
                     // everything before it is taken.
-                    if (c.IndexOf("msiexec", StringComparison.CurrentCultureIgnoreCase) >= 0)
+                    if (command.IndexOf("msiexec", StringComparison.CurrentCultureIgnoreCase) >= 0)
                     {
-                        var ol = c.Substring(0, e).LastIndexOf(' ');
-                        if (ol >= 0)
+                        var lastSpace = command.Substring(0, msiEnd).LastIndexOf(' ');
+                        if (lastSpace >= 0)
                         {
-                            op = c.Substring(ol + 1, e - ol - 1);
+                            msiPath = command.Substring(lastSpace + 1, msiEnd - lastSpace - 1);
                         }
                     }
                     else
                     {
-                        op = c.Substring(0, e);
+                        msiPath = command.Substring(0, msiEnd);
                     }
                 }
             }
         }
 
-        return op;
+        return msiPath;
     }
 }

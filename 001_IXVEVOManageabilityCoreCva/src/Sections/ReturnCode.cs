@@ -79,8 +79,8 @@ namespace IXVEVO.Manageability.Core.Cva.Sections {
 		/// Matching is case-insensitive; any unrecognised result text maps to Invalid instead of
 		/// failing the entry.
 		/// </summary>
-		private ReturnCodeResultType GetResult(string split) {
-			return Enum.TryParse(split, true, out ReturnCodeResultType result) ? result : ReturnCodeResultType.Invalid;
+		private ReturnCodeResultType GetResult(string resultText) {
+			return Enum.TryParse(resultText, true, out ReturnCodeResultType result) ? result : ReturnCodeResultType.Invalid;
 		}
 
 		/// <summary>
