@@ -71,8 +71,8 @@ namespace IXVEVO.Manageability.Core.DriverPack
             xmlWriter.WriteStartElement("CreatedTime");
             // Written without an offset, e.g. 2021-03-04T09:05:00, which satisfies xs:dateTime as
             // local time.
-            var dtDotNet = System.DateTime.SpecifyKind(System.DateTime.Now, System.DateTimeKind.Local);
-            xmlWriter.WriteString(dtDotNet.ToString("yyyy-MM-ddTHH:mm:ss"));
+            var createdTime = System.DateTime.SpecifyKind(System.DateTime.Now, System.DateTimeKind.Local);
+            xmlWriter.WriteString(createdTime.ToString("yyyy-MM-ddTHH:mm:ss"));
             xmlWriter.WriteEndElement();
             // The element name reuses the Author label, so changing that label also changes the
             // manifest element and breaks the schema's Author element.
@@ -106,8 +106,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
             {
                 xmlWriter.WriteStartElement("SoftPaq");
                 xmlWriter.WriteStartElement("SoftPaqNumber");
-                var softPaqNumber = analyzeResult.GetId();
-                xmlWriter.WriteString(softPaqNumber);
+                xmlWriter.WriteString(analyzeResult.GetId());
                 xmlWriter.WriteEndElement();
                 xmlWriter.WriteStartElement("SoftPaqTitle");
                 // Interpolation turns a null title into an empty element instead of passing null
