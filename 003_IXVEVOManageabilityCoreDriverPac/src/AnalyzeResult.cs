@@ -72,8 +72,7 @@ namespace IXVEVO.Manageability.Core.DriverPack
 
         public string GetCvaFileName()
         {
-            var fileInfo = new FileInfo(CvaPath);
-            return fileInfo.Name;
+            return new FileInfo(CvaPath).Name;
         }
 
         public void Analyze()
