@@ -84,17 +84,17 @@ namespace IXVEVO.Manageability.Data.DAL.ReferenceCdsDAL
 
         public static ReferenceCds GetAdvisory(FileInfo fileInfo)
         {
-            var xml = fileInfo?.ReadAllText().DeserializeXml<ReferenceCds>();
+            var referenceCds = fileInfo?.ReadAllText().DeserializeXml<ReferenceCds>();
 
-            if (!xml.IsNotNull())
+            if (!referenceCds.IsNotNull())
             {
                 return null;
             }
 
             // The source path is kept so that Save writes back to the same file.
-            xml.FileName = fileInfo?.FullName;
+            referenceCds.FileName = fileInfo?.FullName;
 
-            return xml;
+            return referenceCds;
         }
     }
 }
