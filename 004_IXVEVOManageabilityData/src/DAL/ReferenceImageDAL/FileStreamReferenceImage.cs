@@ -37,16 +37,16 @@ namespace IXVEVO.Manageability.Data.DAL.ReferenceImageDAL
 
             // Unpack returns null when the stream is not an archive, which selects the raw XML
             // branch below.
-            using (ICompressionUnpackStream cabStream = CompressionStream.Unpack(_stream))
+            using (ICompressionUnpackStream archive = CompressionStream.Unpack(_stream))
             {
-                if (cabStream.IsNotNull())
+                if (archive.IsNotNull())
                 {
                     // Each instance extracts into its own random temp folder, so parallel
                     // instances never share files; Dispose deletes it.
                     _extractDirectory = Path.GetTempPath().ToDirectoryInfo().PathCombineDirectory(Path.GetRandomFileName());
                     _extractDirectory.EnsureDirectoryExists();
 
-                    cabStream.ExtractFiles(_extractDirectory.FullName);
+                    archive.ExtractFiles(_extractDirectory.FullName);
                 }
                 else // Attempt to read the stream as normal raw xml stream
                 {
