@@ -178,15 +178,15 @@ namespace IXVEVO.Manageability.Data.DAL.PlatformListDAL
 
         private void ExtractZip()
         {
-            using (var stream = ZipFile.OpenRead(_fileInfo.FullName))
+            using (var archive = ZipFile.OpenRead(_fileInfo.FullName))
             {
                 // Takes the first entry whose path contains the name, so any folder prefix is
                 // accepted.
-                var zipFile = stream.Entries.FirstOrDefault(q => q.FullName.Contains("platformList.xml", StringComparison.OrdinalIgnoreCase));
+                var entry = archive.Entries.FirstOrDefault(q => q.FullName.Contains("platformList.xml", StringComparison.OrdinalIgnoreCase));
 
-                if (zipFile.IsNotNull())
+                if (entry.IsNotNull())
                 {
-                    _platformList = zipFile.Open().ReadToEnd().DeserializeXml<PlatformListRoot>();
+                    _platformList = entry.Open().ReadToEnd().DeserializeXml<PlatformListRoot>();
                     _platformList.Filename = _fileInfo.FullName;
                 }
             }
