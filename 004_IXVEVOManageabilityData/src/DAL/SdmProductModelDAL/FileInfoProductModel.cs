@@ -65,11 +65,11 @@ namespace IXVEVO.Manageability.Data.DAL.SdmProductModelDAL
             {
                 // Names are snapshotted first because deleting and recreating an entry changes
                 // archive.Entries while the loop runs.
-                var entries = archive.Entries.Select(entry => entry.FullName).ToList();
+                var entryNames = archive.Entries.Select(entry => entry.FullName).ToList();
 
-                foreach (var entry in entries)
+                foreach (var entryName in entryNames)
                 {
-                    var archiveEntry = archive.GetEntry(entry);
+                    var archiveEntry = archive.GetEntry(entryName);
 
                     if (!archiveEntry.IsNull() && archiveEntry.Name.EqualsIgnoreCase($"{model.Id}.xml"))
                     {
@@ -86,9 +86,9 @@ namespace IXVEVO.Manageability.Data.DAL.SdmProductModelDAL
                             // name, since the content is rewritten rather than patched in place.
                             archiveEntry.Delete();
 
-                            using (var zipStream = new System.IO.StreamWriter(archive.CreateEntry(productModelRoot.Filename).Open()))
+                            using (var writer = new System.IO.StreamWriter(archive.CreateEntry(productModelRoot.Filename).Open()))
                             {
-                                zipStream.Write(content);
+                                writer.Write(content);
                             }
 
                             // Only the first matching entry is rewritten; later entries with the
@@ -108,17 +108,17 @@ namespace IXVEVO.Manageability.Data.DAL.SdmProductModelDAL
         /// </summary>
         private SdmProductModel GetProductModelFromZip(long modelId)
         {
-            using (var zipper = ZipFile.OpenRead(_fileInfo.FullName))
+            using (var archive = ZipFile.OpenRead(_fileInfo.FullName))
             {
-                foreach (ZipArchiveEntry entry in zipper.Entries)
+                foreach (ZipArchiveEntry entry in archive.Entries)
                 {
                     if (entry.Name.EqualsIgnoreCase($"{modelId}.xml"))
                     {
-                        var productModel = entry.Open().ReadToEnd().DeserializeXml<ProductModelRoot>();
+                        var productModelRoot = entry.Open().ReadToEnd().DeserializeXml<ProductModelRoot>();
                         // Filename here is the bare entry name, whereas Save stores the full path
                         // inside the archive.
-                        productModel.Filename = entry.Name;
-                        return productModel.ProductCatalog.ProductModel;
+                        productModelRoot.Filename = entry.Name;
+                        return productModelRoot.ProductCatalog.ProductModel;
                     }
                 }
             }
