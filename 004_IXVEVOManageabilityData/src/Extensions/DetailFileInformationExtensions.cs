@@ -37,7 +37,7 @@ public static class DetailFileInformationExtensions
         string[] biosInfo = data[1].Split(",");
         // The second comma-separated field is taken as the BIOS family, so a ROM value with a
         // single field throws here.
-        string biosFolder = biosInfo[1];
+        string biosFamily = biosInfo[1];
         // Only the numeric fields count as date parts; at least four are needed, and the bin file
         // name must contain a dot.
         string[] biosDates = biosInfo.Where(info => info.IsNumeric()).ToArray();
@@ -46,7 +46,7 @@ public static class DetailFileInformationExtensions
           // The first three numeric parts go in order with slashes, and the third and fourth are
           // joined, e.g. "03", "15", "20", "21" gives "03/15/2021".
           string biosDate = $"{biosDates[0]}/{biosDates[1]}/{biosDates[2]}{biosDates[3]}";
-          BiosDetail biosDetail = new() { BinFile = data[0], BiosDate = biosDate, BiosFamily = biosFolder, BiosVersion = version };
+          BiosDetail biosDetail = new() { BinFile = data[0], BiosDate = biosDate, BiosFamily = biosFamily, BiosVersion = version };
           detailFileInformation.BiosDetails ??= new List<BiosDetail>();
           detailFileInformation.BiosDetails.Add(biosDetail);
         }
