@@ -152,8 +152,8 @@ internal sealed class DirectoryInfoSoftpaqInfo : ISoftpaqInfoApi
     {
         // The record is written to the block file that covers its id, and the file is created when
         // it does not yet exist.
-        string spInfoFilenName = GetSpInfoFileName(softpaqInfo!.SoftpaqId);
-        FileInfo spInfoFile = _directory.PathCombineFile(spInfoFilenName);
+        string spInfoFileName = GetSpInfoFileName(softpaqInfo!.SoftpaqId);
+        FileInfo spInfoFile = _directory.PathCombineFile(spInfoFileName);
         MemoryCache.Default.Remove(GetCacheKey(softpaqInfo.SoftpaqId));
         if (spInfoFile.Exists)
         {
