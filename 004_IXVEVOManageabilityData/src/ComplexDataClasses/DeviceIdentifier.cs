@@ -381,10 +381,10 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
                     var lastNdx = _deviceId.LastIndexOf("\\", StringComparison.Ordinal);
                     if (lastNdx >= 0 && _deviceId.Length > lastNdx + 1 && char.IsDigit(_deviceId[lastNdx + 1]))
                     {
-                        var temp = _deviceId.Substring(0, lastNdx);
-                        if (!temp.Equals(@"ROOT\SYSTEM", StringComparison.OrdinalIgnoreCase))
+                        var withoutInstance = _deviceId.Substring(0, lastNdx);
+                        if (!withoutInstance.Equals(@"ROOT\SYSTEM", StringComparison.OrdinalIgnoreCase))
                         {
-                            _sections = new[] { _deviceId, temp };
+                            _sections = new[] { _deviceId, withoutInstance };
                             return;
                         }
                         _sections = new[] { _deviceId };
@@ -393,15 +393,15 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
                 }
             }
 
-            // The identifier is split on both '&' and '\', so parts1[0] is the bus enumerator.
+            // The identifier is split on both '&' and '\', so parts[0] is the bus enumerator.
             // Each part is found by its prefix wherever it occurs.
-            var parts1 = _deviceId.Split('&', '\\');
+            var parts = _deviceId.Split('&', '\\');
             foreach (var parameter in SegmentCompare[busType])
             {
                 for (var j = 0; j < parameter.Length; j++)
                 {
                     var segmentName = parameter[j];
-                    var part = Array.Find(parts1, s => s.StartsWith(segmentName, StringComparison.OrdinalIgnoreCase));
+                    var part = Array.Find(parts, s => s.StartsWith(segmentName, StringComparison.OrdinalIgnoreCase));
                     // If any part of a pattern is missing, that slot gets the whole identifier and
                     // the rest of the pattern is skipped, so the slot still holds something
                     // comparable.
@@ -415,7 +415,7 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
                     // "PCI\VEN_8086&DEV_1234".
                     if (_sections[startSegments].IsNullOrEmpty())
                     {
-                        _sections[startSegments] = parts1[0] + @"\";
+                        _sections[startSegments] = parts[0] + @"\";
                         _sections[startSegments] += part;
                         continue;
                     }
@@ -464,15 +464,15 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
                 return _hashCode;
             }
 
-            var subject = _deviceId.ToUpper().Split('\\')[0];
+            var busEnumerator = _deviceId.ToUpper().Split('\\')[0];
 
             // Enum.TryParse leaves the default value on failure, so an unknown enumerator falls
             // through to the GUID test and then to BUS_UNKNOWN.
-            Enum.TryParse("BUS_" + subject, out DeviceBusType outType);
+            Enum.TryParse("BUS_" + busEnumerator, out DeviceBusType outType);
             if (outType == default(DeviceBusType))
             {
 
-                if (subject.ReplaceByEmpty(new[] { "{", "}" }).ToGuidOrDefault().IsNotEmpty())
+                if (busEnumerator.ReplaceByEmpty(new[] { "{", "}" }).ToGuidOrDefault().IsNotEmpty())
                 {
                     DeviceBus = DeviceBusType.BUS_GUID;
                 }
@@ -525,10 +525,10 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
                             // identifier.
                             if (lastNdx >= 0 && _deviceId.Length > lastNdx + 1 && char.IsDigit(_deviceId[lastNdx + 1]))
                             {
-                                var temp = _deviceId.Substring(0, lastNdx);
-                                if (!temp.Equals(@"ROOT\SYSTEM", StringComparison.OrdinalIgnoreCase))
+                                var withoutInstance = _deviceId.Substring(0, lastNdx);
+                                if (!withoutInstance.Equals(@"ROOT\SYSTEM", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    _sections = new[] { _deviceId, temp };
+                                    _sections = new[] { _deviceId, withoutInstance };
                                 }
                                 else
                                 {
