@@ -544,67 +544,67 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
                 throw new ArgumentNullException("version");
             }
             _version = version;
-            var chartoparse = new char[] { '.' };
+            var separators = new char[] { '.' };
             // An empty string splits into one empty segment, and the _version check stops it from
             // being parsed as a number.
-            string[] array = version.Split(chartoparse);
-            int num = array.Length;
+            string[] segments = version.Split(separators);
+            int remaining = segments.Length;
             // Any segment that is not numeric, for example "1.2a", skips numeric parsing and
             // leaves only the raw string.
-            bool allNumeric = array.All((string q) => q.IsNumeric());
+            bool allNumeric = segments.All((string q) => q.IsNumeric());
             if (allNumeric && !(string.IsNullOrEmpty(_version)))
             {
                 // Split always returns at least one segment, so in practice only seven or more
                 // segments throw here, despite the wording of the message.
-                if (num < 1 || num > 6)
+                if (remaining < 1 || remaining > 6)
                 {
                     throw new ArgumentException("Version must be between 2 to 4 segments");
                 }
                 // Invariant culture keeps the parse independent of the machine locale. int.Parse
                 // throws on values that overflow int.
-                _major = int.Parse(array[0], CultureInfo.InvariantCulture);
+                _major = int.Parse(segments[0], CultureInfo.InvariantCulture);
                 if (_major < 0)
                 {
                     throw new ArgumentOutOfRangeException("Major", string.Format("Argument Out Of Range {0}", _major));
                 }
-                // num counts the segments still to parse. Each nested level reads the next index
-                // only while segments remain.
-                num--;
-                if (num > 0)
+                // remaining counts the segments still to parse. Each nested level reads the next
+                // index only while segments remain.
+                remaining--;
+                if (remaining > 0)
                 {
-                    _minor = int.Parse(array[1], CultureInfo.InvariantCulture);
+                    _minor = int.Parse(segments[1], CultureInfo.InvariantCulture);
                     if (_minor < 0)
                     {
                         throw new ArgumentOutOfRangeException("Minor", string.Format("Argument Out Of Range {0}", _minor));
                     }
-                    num--;
-                    if (num > 0)
+                    remaining--;
+                    if (remaining > 0)
                     {
-                        _build = int.Parse(array[2], CultureInfo.InvariantCulture);
+                        _build = int.Parse(segments[2], CultureInfo.InvariantCulture);
                         if (_build < 0)
                         {
                             throw new ArgumentOutOfRangeException("Build", string.Format("Argument Out Of Range {0}", _build));
                         }
-                        num--;
-                        if (num > 0)
+                        remaining--;
+                        if (remaining > 0)
                         {
-                            _revision = int.Parse(array[3], CultureInfo.InvariantCulture);
+                            _revision = int.Parse(segments[3], CultureInfo.InvariantCulture);
                             if (_revision < 0)
                             {
                                 throw new ArgumentOutOfRangeException("Revision", string.Format("Argument Out Of Range {0}", _revision));
                             }
-                            num--;
-                            if (num > 0)
+                            remaining--;
+                            if (remaining > 0)
                             {
-                                _subPart1 = int.Parse(array[4], CultureInfo.InvariantCulture);
+                                _subPart1 = int.Parse(segments[4], CultureInfo.InvariantCulture);
                                 if (_subPart1 < 0)
                                 {
                                     throw new ArgumentOutOfRangeException("SubPart1", string.Format("Argument Out Of Range {0}", _subPart1));
                                 }
-                                num--;
-                                if (num > 0)
+                                remaining--;
+                                if (remaining > 0)
                                 {
-                                    _subPart2 = int.Parse(array[5], CultureInfo.InvariantCulture);
+                                    _subPart2 = int.Parse(segments[5], CultureInfo.InvariantCulture);
                                     if (_subPart2 < 0)
                                     {
                                         throw new ArgumentOutOfRangeException("SubPart2", string.Format("Argument Out Of Range {0}", _subPart2));
