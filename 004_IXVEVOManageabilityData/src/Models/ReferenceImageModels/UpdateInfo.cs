@@ -189,10 +189,10 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             if (obj == null) return 1;
             if (ReferenceEquals(this, obj)) return 0;
 
-            var i = obj as UpdateInfo;
-            if (i == null)
+            var other = obj as UpdateInfo;
+            if (other == null)
                 throw new ArgumentException("Object must be of type UpdateInfo");
-            return CompareTo(i);
+            return CompareTo(other);
         }
 
         /// <summary>

@@ -80,10 +80,10 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             if (obj == null) return 1;
             if (ReferenceEquals(this, obj)) return 0;
 
-            var i = obj as UwpApplication;
-            if (i == null)
+            var other = obj as UwpApplication;
+            if (other == null)
                 throw new ArgumentException("Object must be of type UwpApplication");
-            return CompareTo(i);
+            return CompareTo(other);
         }
 
         /// <summary>
