@@ -94,8 +94,7 @@ namespace IXVEVO.Manageability.Data.DAL.SdmModelCatalogDAL
         /// </summary>
         public void Save()
         {
-            var xml = _modelCatalog.Serialize();
-            _modelCatalogFile.WriteAllText(xml);
+            _modelCatalogFile.WriteAllText(_modelCatalog.Serialize());
         }
 
         public List<ProductModel> GetProductModels() =>

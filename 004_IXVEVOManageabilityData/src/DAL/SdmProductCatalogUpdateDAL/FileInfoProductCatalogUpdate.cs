@@ -70,8 +70,7 @@ namespace IXVEVO.Manageability.Data.DAL.SdmProductCatalogUpdateDAL
         {
             // Serializes the whole in-memory document, including changes made through the object
             // returned by GetCatalogUpdate.
-            string xmlContent = _productCatalogUpdate.Serialize();
-            _fileInfo.WriteAllText(xmlContent);
+            _fileInfo.WriteAllText(_productCatalogUpdate.Serialize());
         }
     }
 }
