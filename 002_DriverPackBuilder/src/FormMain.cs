@@ -942,7 +942,6 @@ namespace DriverPackBuilder
 
 		private void toolStripTextBox_Extension_TextChanged(object sender, EventArgs e)
 		{
-			string strText = toolStripTextBox_Extension.Text.Trim();
 			toolStripButton_AddExt.Enabled = !string.IsNullOrEmpty(toolStripTextBox_Extension.Text.Trim());
 		}
 
@@ -1615,7 +1614,6 @@ namespace DriverPackBuilder
 			if (splitString.Length >= 3)
 			{
 				string strDrive = splitString[0];
-				string strPackDirectory = splitString[splitString.Length - 1];
 				string strFilename = Path.GetFileName(strOriginalFilename);
 				strModifiedPathFilename = Path.Combine(strDrive, "...");
 				strModifiedPathFilename = Path.Combine(strModifiedPathFilename, strFilename);
