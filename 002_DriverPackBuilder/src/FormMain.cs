@@ -72,7 +72,7 @@ namespace DriverPackBuilder
 		private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_Help_About;
 		private System.Windows.Forms.StatusStrip statusStrip_Main;
 		private System.Windows.Forms.ToolStrip toolStrip_Main;
-        private FolderBrowserDialog folderBrowserDialog1;
+        private FolderBrowserDialog folderBrowserDialog_Directory;
         private TabPage tabPage_Build;
         private TabPage tabPage_Setup;
         private TableLayoutPanel tableLayoutPanel_Setup;
@@ -2187,15 +2187,15 @@ namespace DriverPackBuilder
 				{
 					if (Directory.Exists(tbDirectory))
 					{
-						folderBrowserDialog1.SelectedPath = tbDirectory;
+						folderBrowserDialog_Directory.SelectedPath = tbDirectory;
 					}
 				}
 
-				folderBrowserDialog1.ShowNewFolderButton = true;
-				folderBrowserDialog1.Description = strDescription;
-				if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
+				folderBrowserDialog_Directory.ShowNewFolderButton = true;
+				folderBrowserDialog_Directory.Description = strDescription;
+				if (folderBrowserDialog_Directory.ShowDialog() == DialogResult.OK)
 				{
-					tb.Text = folderBrowserDialog1.SelectedPath;
+					tb.Text = folderBrowserDialog_Directory.SelectedPath;
 				}
 			}
 			catch (Exception ex)
@@ -3350,7 +3350,7 @@ namespace DriverPackBuilder
             this.toolStrip_Navigation = new System.Windows.Forms.ToolStrip();
             this.toolStripButton_Back = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_Next = new System.Windows.Forms.ToolStripButton();
-            this.folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
+            this.folderBrowserDialog_Directory = new System.Windows.Forms.FolderBrowserDialog();
             this.tabPage_Build = new System.Windows.Forms.TabPage();
             this.tableLayoutPanel_Build = new System.Windows.Forms.TableLayoutPanel();
             this.toolStrip_Build = new System.Windows.Forms.ToolStrip();
