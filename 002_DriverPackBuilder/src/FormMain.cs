@@ -949,12 +949,12 @@ namespace DriverPackBuilder
 		{
 			// Only the text after the last dot is kept. "File.INF" becomes "inf" and ".sys"
 			// becomes "sys", while "inf." leaves an empty string and the box is cleared.
-			string[] ex = toolStripTextBox_Extension.Text.Trim().ToLower().Split(new char[] { '.' });
+			string[] parts = toolStripTextBox_Extension.Text.Trim().ToLower().Split(new char[] { '.' });
             string strExtension = toolStripTextBox_Extension.Text.Trim().ToLower();
 			
-			if(ex.Length > 1)
+			if(parts.Length > 1)
 			{
-				strExtension = ex[ex.Length - 1];
+				strExtension = parts[parts.Length - 1];
 			}
 
 			if (!string.IsNullOrEmpty(strExtension))
@@ -1350,13 +1350,13 @@ namespace DriverPackBuilder
 
 				// Only checked rows go into the build. Column 6 holds the CVA file path, as laid
 				// out by listView_Build_Fill.
-				List<string> inputArray = new List<string>();
+				List<string> cvaFilenames = new List<string>();
 				foreach (ListViewItem lvi in listView_Build.Items)
 				{
 					if (lvi.Checked)
 					{
 						string cvaFilename = lvi.SubItems[6].Text.Trim();
-						inputArray.Add(cvaFilename);
+						cvaFilenames.Add(cvaFilename);
 					}
 				}
 
@@ -1369,7 +1369,7 @@ namespace DriverPackBuilder
 				// The extension list is pushed to m_dpb before the worker starts, so the build
 				// uses the current list box contents.
 				SaveExtensions();
-				m_dpb.backgroundWorker_Build.RunWorkerAsync(inputArray.ToArray());
+				m_dpb.backgroundWorker_Build.RunWorkerAsync(cvaFilenames.ToArray());
 				// This waits here, pumping messages, until the build worker completes.
 				// EndBuildInBackground runs from the completed event during one of these DoEvents
 				// calls.
@@ -1524,14 +1524,14 @@ namespace DriverPackBuilder
                                      cab.Pack(strSourceDir, true, Microsoft.Deployment.Compression.CompressionLevel.Max, 
                                      new EventHandler<Microsoft.Deployment.Compression.ArchiveProgressEventArgs>(CabProgressEventHandler));
                                      // Simulate BackgroundWorker Complete Event Args for Consistency	
-                                     System.ComponentModel.RunWorkerCompletedEventArgs tempE = 
+                                     System.ComponentModel.RunWorkerCompletedEventArgs completedArgs = 
                                      new System.ComponentModel.RunWorkerCompletedEventArgs(
                                      new string[]{strDestinationZipFile, strSourceDir, ""},null,false);
 									 // The Cab path has no worker, so it builds a completed-event
 									 // argument itself. Its Result uses the same three-slot layout
 									 // that EndCompressInBackground reads: {destination, source,
 									 // error}. The empty error slot marks success.
-									 EndCompressInBackground(tempE);									
+									 EndCompressInBackground(completedArgs);									
 									break;
 						}
 					}
@@ -1780,10 +1780,10 @@ namespace DriverPackBuilder
 
 				// UserState is an object array of {files compressed, total files}.
 				object[] userState = (object[])e.UserState;
-				int iSoftPaq = Convert.ToInt32(userState[0]);
-				int iSoftPaqCount = Convert.ToInt32(userState[1]);
-				UpdateProgress(iSoftPaq, iSoftPaqCount, string.Format("{0:d} of {1:d} files compressed",
-						 iSoftPaq, iSoftPaqCount));
+				int iFiles = Convert.ToInt32(userState[0]);
+				int iFileCount = Convert.ToInt32(userState[1]);
+				UpdateProgress(iFiles, iFileCount, string.Format("{0:d} of {1:d} files compressed",
+						 iFiles, iFileCount));
 			}
 			catch (Exception ex)
 			{
@@ -1906,13 +1906,13 @@ namespace DriverPackBuilder
 			{
 				UpdateStatus("Building Driver Pack...", ProgressBarStyle.Blocks);
 
-				List<string> inputArray = new List<string>();
+				List<string> cvaFilenames = new List<string>();
 				foreach (ListViewItem lvi in listView_Build.Items)
 				{
 					if (lvi.Checked)
 					{
 						string cvaFilename = lvi.SubItems[6].Text.Trim();
-						inputArray.Add(cvaFilename);
+						cvaFilenames.Add(cvaFilename);
 					}
 				}
 
@@ -1921,7 +1921,7 @@ namespace DriverPackBuilder
 				m_dpb.Level2 = lvl2path;
             
 				SaveExtensions();
-				m_dpb.backgroundWorker_Build.RunWorkerAsync(inputArray.ToArray());
+				m_dpb.backgroundWorker_Build.RunWorkerAsync(cvaFilenames.ToArray());
 				while (m_dpb.backgroundWorker_Build.IsBusy)
 				{
 					Application.DoEvents();
