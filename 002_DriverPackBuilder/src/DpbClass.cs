@@ -504,7 +504,7 @@ namespace IXVEVO.Libraries.DriverPackBuilder
 		private AnalyzeResult NewAnalyzeResult(string strCvaFilename, string[] arrayInfPaths, string strFailure)
 		{
 			CvaEntity cva = CvaParser.Parse(File.ReadAllLines(strCvaFilename));
-			AnalyzeResult ar = new AnalyzeResult(strCvaFilename, OsCode)
+			return new AnalyzeResult(strCvaFilename, OsCode)
 			{
 				Status = arrayInfPaths.Length > 0 ? AnalyzeStatus.Ok : AnalyzeStatus.InvalidInfPathSectionError,
 				Cva = cva,
@@ -512,7 +512,6 @@ namespace IXVEVO.Libraries.DriverPackBuilder
 				InfPaths = arrayInfPaths,
 				StatusDescription = arrayInfPaths.Length > 0 ? "Ok" : strFailure
 			};
-			return ar;
 		}
 	}
 }
