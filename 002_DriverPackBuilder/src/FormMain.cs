@@ -72,7 +72,7 @@ namespace DriverPackBuilder
 		private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_Help_About;
 		private System.Windows.Forms.StatusStrip statusStrip_Main;
 		private System.Windows.Forms.ToolStrip toolStrip_Main;
-        private FolderBrowserDialog folderBrowserDialog1;
+        private FolderBrowserDialog folderBrowserDialog_Directory;
         private TabPage tabPage_Build;
         private TabPage tabPage_Setup;
         private TableLayoutPanel tableLayoutPanel_Setup;
@@ -942,7 +942,6 @@ namespace DriverPackBuilder
 
 		private void toolStripTextBox_Extension_TextChanged(object sender, EventArgs e)
 		{
-			string strText = toolStripTextBox_Extension.Text.Trim();
 			toolStripButton_AddExt.Enabled = !string.IsNullOrEmpty(toolStripTextBox_Extension.Text.Trim());
 		}
 
@@ -950,12 +949,12 @@ namespace DriverPackBuilder
 		{
 			// Only the text after the last dot is kept. "File.INF" becomes "inf" and ".sys"
 			// becomes "sys", while "inf." leaves an empty string and the box is cleared.
-			string[] ex = toolStripTextBox_Extension.Text.Trim().ToLower().Split(new char[] { '.' });
+			string[] parts = toolStripTextBox_Extension.Text.Trim().ToLower().Split(new char[] { '.' });
             string strExtension = toolStripTextBox_Extension.Text.Trim().ToLower();
 			
-			if(ex.Length > 1)
+			if(parts.Length > 1)
 			{
-				strExtension = ex[ex.Length - 1];
+				strExtension = parts[parts.Length - 1];
 			}
 
 			if (!string.IsNullOrEmpty(strExtension))
@@ -1351,13 +1350,13 @@ namespace DriverPackBuilder
 
 				// Only checked rows go into the build. Column 6 holds the CVA file path, as laid
 				// out by listView_Build_Fill.
-				List<string> inputArray = new List<string>();
+				List<string> cvaFilenames = new List<string>();
 				foreach (ListViewItem lvi in listView_Build.Items)
 				{
 					if (lvi.Checked)
 					{
 						string cvaFilename = lvi.SubItems[6].Text.Trim();
-						inputArray.Add(cvaFilename);
+						cvaFilenames.Add(cvaFilename);
 					}
 				}
 
@@ -1370,7 +1369,7 @@ namespace DriverPackBuilder
 				// The extension list is pushed to m_dpb before the worker starts, so the build
 				// uses the current list box contents.
 				SaveExtensions();
-				m_dpb.backgroundWorker_Build.RunWorkerAsync(inputArray.ToArray());
+				m_dpb.backgroundWorker_Build.RunWorkerAsync(cvaFilenames.ToArray());
 				// This waits here, pumping messages, until the build worker completes.
 				// EndBuildInBackground runs from the completed event during one of these DoEvents
 				// calls.
@@ -1525,14 +1524,14 @@ namespace DriverPackBuilder
                                      cab.Pack(strSourceDir, true, Microsoft.Deployment.Compression.CompressionLevel.Max, 
                                      new EventHandler<Microsoft.Deployment.Compression.ArchiveProgressEventArgs>(CabProgressEventHandler));
                                      // Simulate BackgroundWorker Complete Event Args for Consistency	
-                                     System.ComponentModel.RunWorkerCompletedEventArgs tempE = 
+                                     System.ComponentModel.RunWorkerCompletedEventArgs completedArgs = 
                                      new System.ComponentModel.RunWorkerCompletedEventArgs(
                                      new string[]{strDestinationZipFile, strSourceDir, ""},null,false);
 									 // The Cab path has no worker, so it builds a completed-event
 									 // argument itself. Its Result uses the same three-slot layout
 									 // that EndCompressInBackground reads: {destination, source,
 									 // error}. The empty error slot marks success.
-									 EndCompressInBackground(tempE);									
+									 EndCompressInBackground(completedArgs);									
 									break;
 						}
 					}
@@ -1615,7 +1614,6 @@ namespace DriverPackBuilder
 			if (splitString.Length >= 3)
 			{
 				string strDrive = splitString[0];
-				string strPackDirectory = splitString[splitString.Length - 1];
 				string strFilename = Path.GetFileName(strOriginalFilename);
 				strModifiedPathFilename = Path.Combine(strDrive, "...");
 				strModifiedPathFilename = Path.Combine(strModifiedPathFilename, strFilename);
@@ -1782,10 +1780,10 @@ namespace DriverPackBuilder
 
 				// UserState is an object array of {files compressed, total files}.
 				object[] userState = (object[])e.UserState;
-				int iSoftPaq = Convert.ToInt32(userState[0]);
-				int iSoftPaqCount = Convert.ToInt32(userState[1]);
-				UpdateProgress(iSoftPaq, iSoftPaqCount, string.Format("{0:d} of {1:d} files compressed",
-						 iSoftPaq, iSoftPaqCount));
+				int iFiles = Convert.ToInt32(userState[0]);
+				int iFileCount = Convert.ToInt32(userState[1]);
+				UpdateProgress(iFiles, iFileCount, string.Format("{0:d} of {1:d} files compressed",
+						 iFiles, iFileCount));
 			}
 			catch (Exception ex)
 			{
@@ -1908,13 +1906,13 @@ namespace DriverPackBuilder
 			{
 				UpdateStatus("Building Driver Pack...", ProgressBarStyle.Blocks);
 
-				List<string> inputArray = new List<string>();
+				List<string> cvaFilenames = new List<string>();
 				foreach (ListViewItem lvi in listView_Build.Items)
 				{
 					if (lvi.Checked)
 					{
 						string cvaFilename = lvi.SubItems[6].Text.Trim();
-						inputArray.Add(cvaFilename);
+						cvaFilenames.Add(cvaFilename);
 					}
 				}
 
@@ -1923,7 +1921,7 @@ namespace DriverPackBuilder
 				m_dpb.Level2 = lvl2path;
             
 				SaveExtensions();
-				m_dpb.backgroundWorker_Build.RunWorkerAsync(inputArray.ToArray());
+				m_dpb.backgroundWorker_Build.RunWorkerAsync(cvaFilenames.ToArray());
 				while (m_dpb.backgroundWorker_Build.IsBusy)
 				{
 					Application.DoEvents();
@@ -2189,15 +2187,15 @@ namespace DriverPackBuilder
 				{
 					if (Directory.Exists(tbDirectory))
 					{
-						folderBrowserDialog1.SelectedPath = tbDirectory;
+						folderBrowserDialog_Directory.SelectedPath = tbDirectory;
 					}
 				}
 
-				folderBrowserDialog1.ShowNewFolderButton = true;
-				folderBrowserDialog1.Description = strDescription;
-				if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
+				folderBrowserDialog_Directory.ShowNewFolderButton = true;
+				folderBrowserDialog_Directory.Description = strDescription;
+				if (folderBrowserDialog_Directory.ShowDialog() == DialogResult.OK)
 				{
-					tb.Text = folderBrowserDialog1.SelectedPath;
+					tb.Text = folderBrowserDialog_Directory.SelectedPath;
 				}
 			}
 			catch (Exception ex)
@@ -3352,7 +3350,7 @@ namespace DriverPackBuilder
             this.toolStrip_Navigation = new System.Windows.Forms.ToolStrip();
             this.toolStripButton_Back = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_Next = new System.Windows.Forms.ToolStripButton();
-            this.folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
+            this.folderBrowserDialog_Directory = new System.Windows.Forms.FolderBrowserDialog();
             this.tabPage_Build = new System.Windows.Forms.TabPage();
             this.tableLayoutPanel_Build = new System.Windows.Forms.TableLayoutPanel();
             this.toolStrip_Build = new System.Windows.Forms.ToolStrip();
