@@ -217,7 +217,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Services
                     {
                         string SoftPaqID = sol.Info.Id.ToLower();
                         // DownloadOnly points at the download folder, the other operations at the
-                        // unpack folder, and the path is made relative for the script extension.
+                        // unpack folder, and the path is made relative to the base folder.
                         string unpackFilePath= ReportHTML.RelativePath(baseFolder, ((jobOperation == JobOperation.DownloadOnly) ?
                             CfgSettings.Default.DownloadFolder(sol, downloadFolder) :
                             CfgSettings.Default.UnpackFolder(sol, null, false, downloadFolder))) ;
