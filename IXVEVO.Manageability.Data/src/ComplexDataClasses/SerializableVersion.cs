@@ -101,7 +101,6 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
             }
             _major = major;
             _minor = minor;
-            _major = major;
             _version = ToString();
         }
 
