@@ -248,7 +248,7 @@ namespace IXVEVO.Manageability.Data.ComplexDataClasses
 
         public static bool operator !=(DeviceIdentifier deviceId1, DeviceIdentifier deviceId2)
         {
-            return deviceId1?.Equals(deviceId2) == false;
+            return !(deviceId1 == deviceId2);
         }
 
         public override string ToString()
