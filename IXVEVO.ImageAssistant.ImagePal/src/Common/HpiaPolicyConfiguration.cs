@@ -733,7 +733,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
                 Properties.Settings.Default.UIBehavior = config.UIBehavior;
             }
 
-            // Silent flag follows UIBehavior
+            // Silent flag follows UIBehavior; offline mode keeps it set
             if (!string.IsNullOrEmpty(config.UIBehavior))
             {
                 Properties.Settings.Default.Silent = config.UIBehavior.Equals(UI_SILENT, StringComparison.OrdinalIgnoreCase) || !string.IsNullOrEmpty(config.OfflineMode);
