@@ -2,8 +2,8 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Xml.Serialization;
+using IXVEVO.Manageability.Data.Extensions;
 
 namespace IXVEVO.Manageability.Data.Models.PlatformListModels
 {
@@ -80,14 +80,9 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
                 && string.Equals(DateLastModified, other.DateLastModified, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(SystemId, other.SystemId, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(SystemFamily, other.SystemFamily, StringComparison.OrdinalIgnoreCase)
-                && ListsEqual(ProductNames, other.ProductNames)
-                && ListsEqual(Oses, other.Oses)
-                && ListsEqual(OsInProgress, other.OsInProgress);
-        }
-
-        private static bool ListsEqual<T>(List<T> left, List<T> right)
-        {
-            return ReferenceEquals(left, right) || (left != null && right != null && left.SequenceEqual(right));
+                && ProductNames.ItemsEqual(other.ProductNames)
+                && Oses.ItemsEqual(other.Oses)
+                && OsInProgress.ItemsEqual(other.OsInProgress);
         }
 
         public override bool Equals(object obj)

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
+using IXVEVO.Manageability.Data.Extensions;
 
 namespace IXVEVO.Manageability.Data.Models.PlatformListModels
 {
@@ -75,7 +75,7 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
 			       && string.Equals(Id, other.Id, StringComparison.OrdinalIgnoreCase) 
 			       && string.Equals(DateAdded, other.DateAdded, StringComparison.OrdinalIgnoreCase) 
 			       && string.Equals(DateLastModifiedFromXml, other.DateLastModifiedFromXml, StringComparison.OrdinalIgnoreCase) 
-			       && ListsEqual(SupportedProductNames, other.SupportedProductNames);
+			       && SupportedProductNames.ItemsEqual(other.SupportedProductNames, StringComparer.OrdinalIgnoreCase);
 		}
 
 		public override bool Equals(object obj)
@@ -108,13 +108,6 @@ namespace IXVEVO.Manageability.Data.Models.PlatformListModels
 				}
 			}
 			return hash.ToHashCode();
-		}
-
-		private static bool ListsEqual(List<string> left, List<string> right)
-		{
-			if (ReferenceEquals(left, right)) return true;
-			if (left == null || right == null) return false;
-			return left.SequenceEqual(right, StringComparer.OrdinalIgnoreCase);
 		}
 
 		public static bool operator ==(PlatformOs left, PlatformOs right)

@@ -1,9 +1,9 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Diagnostics;
 using System.Xml.Serialization;
+using IXVEVO.Manageability.Data.Extensions;
 
 namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
 {
@@ -145,7 +145,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
             return string.Equals(ZipName, other.ZipName, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(Priority, other.Priority, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(DocumentType, other.DocumentType, StringComparison.OrdinalIgnoreCase)
-                && ListEquals(DocumentTypeDetails, other.DocumentTypeDetails)
+                && DocumentTypeDetails.ItemsEqual(other.DocumentTypeDetails)
                 && string.Equals(OriginalDocId, other.OriginalDocId, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(ContentVersion, other.ContentVersion, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(CreationDate, other.CreationDate, StringComparison.OrdinalIgnoreCase)
@@ -153,12 +153,12 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
                 && string.Equals(ObjectName, other.ObjectName, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(IaIdentifier, other.IaIdentifier, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(LanguageCode, other.LanguageCode, StringComparison.OrdinalIgnoreCase)
-                && ListEquals(Regions, other.Regions)
+                && Regions.ItemsEqual(other.Regions)
                 && string.Equals(FullTitle, other.FullTitle, StringComparison.OrdinalIgnoreCase)
-                && ListEquals(ProductGroupNames, other.ProductGroupNames)
+                && ProductGroupNames.ItemsEqual(other.ProductGroupNames)
                 && Equals(OperatingSystems, other.OperatingSystems)
-                && ListEquals(ComponentVersions, other.ComponentVersions)
-                && ListEquals(Softpaqs, other.Softpaqs);
+                && ComponentVersions.ItemsEqual(other.ComponentVersions)
+                && Softpaqs.ItemsEqual(other.Softpaqs);
         }
 
         public override bool Equals(object obj)
@@ -189,7 +189,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
             hashCode.Add(ZipName ?? "", StringComparer.OrdinalIgnoreCase);
             hashCode.Add(Priority ?? "", StringComparer.OrdinalIgnoreCase);
             hashCode.Add(DocumentType ?? "", StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(ListHash(DocumentTypeDetails));
+            hashCode.Add(DocumentTypeDetails.ItemsHash());
             hashCode.Add(OriginalDocId ?? "", StringComparer.OrdinalIgnoreCase);
             hashCode.Add(ContentVersion ?? "", StringComparer.OrdinalIgnoreCase);
             hashCode.Add(CreationDate ?? "", StringComparer.OrdinalIgnoreCase);
@@ -197,12 +197,12 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
             hashCode.Add(ObjectName ?? "", StringComparer.OrdinalIgnoreCase);
             hashCode.Add(IaIdentifier ?? "", StringComparer.OrdinalIgnoreCase);
             hashCode.Add(LanguageCode ?? "", StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(ListHash(Regions));
+            hashCode.Add(Regions.ItemsHash());
             hashCode.Add(FullTitle ?? "", StringComparer.OrdinalIgnoreCase);
-            hashCode.Add(ListHash(ProductGroupNames));
+            hashCode.Add(ProductGroupNames.ItemsHash());
             hashCode.Add(OperatingSystems);
-            hashCode.Add(ListHash(ComponentVersions));
-            hashCode.Add(ListHash(Softpaqs));
+            hashCode.Add(ComponentVersions.ItemsHash());
+            hashCode.Add(Softpaqs.ItemsHash());
             return hashCode.ToHashCode();
         }
 
@@ -232,32 +232,6 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
         }
 
         private string DebuggerDisplay => "DocReferenceCds - " + ToString();
-
-        private static bool ListEquals<T>(List<T> left, List<T> right)
-        {
-            if (left is null || right is null)
-            {
-                return ReferenceEquals(left, right);
-            }
-
-            return left.SequenceEqual(right);
-        }
-
-        private static int ListHash<T>(List<T> list)
-        {
-            if (list is null)
-            {
-                return 0;
-            }
-
-            var hash = new HashCode();
-            foreach (var item in list)
-            {
-                hash.Add(item);
-            }
-
-            return hash.ToHashCode();
-        }
 
         #endregion
     }

@@ -2,8 +2,8 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Xml.Serialization;
+using IXVEVO.Manageability.Data.Extensions;
 
 namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
 {
@@ -47,12 +47,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
             }
 
             // Both lists are compared item by item, in order, after checking for null.
-            return ListsEqual(OsRaw, other.OsRaw) && ListsEqual(Oses, other.Oses);
-        }
-
-        private static bool ListsEqual(List<string> left, List<string> right)
-        {
-            return ReferenceEquals(left, right) || (left != null && right != null && left.SequenceEqual(right));
+            return OsRaw.ItemsEqual(other.OsRaw) && Oses.ItemsEqual(other.Oses);
         }
 
         public override bool Equals(object obj)

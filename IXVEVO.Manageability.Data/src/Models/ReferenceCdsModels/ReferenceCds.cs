@@ -2,8 +2,8 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Xml.Serialization;
+using IXVEVO.Manageability.Data.Extensions;
 
 namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
 {
@@ -52,22 +52,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceCdsModels
 
             // Two catalogs count as equal only if they also carry the same file name, ignoring
             // case.
-            return DocumentsEqual(Documents, other.Documents) && string.Equals(FileName, other.FileName, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static bool DocumentsEqual(List<DocReferenceCds> left, List<DocReferenceCds> right)
-        {
-            if (ReferenceEquals(left, right))
-            {
-                return true;
-            }
-
-            if (left is null || right is null)
-            {
-                return false;
-            }
-
-            return left.SequenceEqual(right);
+            return Documents.ItemsEqual(other.Documents) && string.Equals(FileName, other.FileName, StringComparison.OrdinalIgnoreCase);
         }
 
         public override bool Equals(object obj)

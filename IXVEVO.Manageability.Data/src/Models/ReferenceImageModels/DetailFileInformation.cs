@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
+using IXVEVO.Manageability.Data.Extensions;
 
 namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 {
@@ -76,23 +77,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         /// <summary>
         /// Combines the element hashes of both lists, so lists with equal contents hash alike.
         /// </summary>
-        public override int GetHashCode() => HashCode.Combine(ListHash(FileDetails), ListHash(BiosDetails));
-
-        private static int ListHash<T>(List<T>? list)
-        {
-            if (list == null)
-            {
-                return 0;
-            }
-
-            var hash = new HashCode();
-            foreach (var item in list)
-            {
-                hash.Add(item);
-            }
-
-            return hash.ToHashCode();
-        }
+        public override int GetHashCode() => HashCode.Combine(FileDetails.ItemsHash(), BiosDetails.ItemsHash());
         
         private string DebuggerDisplay => $"DetailFileInformation - {this}";
         

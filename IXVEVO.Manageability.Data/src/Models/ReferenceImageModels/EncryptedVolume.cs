@@ -5,6 +5,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 using JsonIgnore=System.Text.Json.Serialization.JsonIgnoreAttribute;
+using IXVEVO.Manageability.Data.Extensions;
 
 namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 {
@@ -42,13 +43,7 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         {
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
-            return ListsEqual(BitLockerDriveEncryptions, other.BitLockerDriveEncryptions) && ListsEqual(WinMagic, other.WinMagic);
-        }
-
-        private static bool ListsEqual<T>(List<T> left, List<T> right)
-        {
-            if (ReferenceEquals(left, right)) return true;
-            return left != null && right != null && left.SequenceEqual(right);
+            return BitLockerDriveEncryptions.ItemsEqual(other.BitLockerDriveEncryptions) && WinMagic.ItemsEqual(other.WinMagic);
         }
 
         public override bool Equals(object obj)

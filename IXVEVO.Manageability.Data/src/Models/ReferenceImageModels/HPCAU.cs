@@ -6,6 +6,7 @@ using System.Text.Json.Serialization;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 using IXVEVO.Manageability.Data.ComplexDataClasses;
+using IXVEVO.Manageability.Data.Extensions;
 
 namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
 {
@@ -101,31 +102,14 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
             // make two snapshots unequal. Each element is compared by its own Equals, so equality
             // depends on those types comparing by value.
             return EqualityComparer<System>.Default.Equals(System, other.System)
-                   && ListEquals(AntiVirus, other.AntiVirus)
-                   && ListEquals(AntiSpyware, other.AntiSpyware)
-                   && ListEquals(Firewall, other.Firewall)
+                   && AntiVirus.ItemsEqual(other.AntiVirus)
+                   && AntiSpyware.ItemsEqual(other.AntiSpyware)
+                   && Firewall.ItemsEqual(other.Firewall)
                    && EqualityComparer<SecureBoot>.Default.Equals(SecureBoot, other.SecureBoot)
-                   && ListEquals(SoftwareInstalled, other.SoftwareInstalled)
+                   && SoftwareInstalled.ItemsEqual(other.SoftwareInstalled)
                    && EqualityComparer<UwpApplications>.Default.Equals(UwpApp, other.UwpApp)
-                   && ListEquals(Qfe, other.Qfe)
-                   && ListEquals(DotNetFramework, other.DotNetFramework);
-        }
-
-        private static bool ListEquals<T>(List<T> left, List<T> right)
-        {
-            if (left is null || right is null)
-                return ReferenceEquals(left, right);
-            return left.SequenceEqual(right);
-        }
-
-        private static int ListHash<T>(List<T> list)
-        {
-            if (list is null)
-                return 0;
-            var hashCode = new HashCode();
-            foreach (var item in list)
-                hashCode.Add(item);
-            return hashCode.ToHashCode();
+                   && Qfe.ItemsEqual(other.Qfe)
+                   && DotNetFramework.ItemsEqual(other.DotNetFramework);
         }
 
         public override bool Equals(object obj)
@@ -145,14 +129,14 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         {
             var hashCode = new HashCode();
             hashCode.Add(System);
-            hashCode.Add(ListHash(AntiVirus));
-            hashCode.Add(ListHash(AntiSpyware));
-            hashCode.Add(ListHash(Firewall));
+            hashCode.Add(AntiVirus.ItemsHash());
+            hashCode.Add(AntiSpyware.ItemsHash());
+            hashCode.Add(Firewall.ItemsHash());
             hashCode.Add(SecureBoot);
-            hashCode.Add(ListHash(SoftwareInstalled));
+            hashCode.Add(SoftwareInstalled.ItemsHash());
             hashCode.Add(UwpApp);
-            hashCode.Add(ListHash(Qfe));
-            hashCode.Add(ListHash(DotNetFramework));
+            hashCode.Add(Qfe.ItemsHash());
+            hashCode.Add(DotNetFramework.ItemsHash());
             return hashCode.ToHashCode();
         }
 

@@ -7,6 +7,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using System.Text.Json.Serialization;
 using System.Xml.Serialization;
+using IXVEVO.Manageability.Data.Extensions;
 
 #endregion
 
@@ -244,23 +245,19 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
                    && string.Equals(HpReference, other.HpReference, StringComparison.OrdinalIgnoreCase)
                    && string.Equals(FromCapture, other.FromCapture, StringComparison.OrdinalIgnoreCase)
                    && Equals(SystemInfo, other.SystemInfo)
-                   && ListEquals(BiosSettings, other.BiosSettings)
+                   && BiosSettings.ItemsEqual(other.BiosSettings)
                    && Equals(IntelMe, other.IntelMe)
-                   && ListEquals(Disks, other.Disks)
-                   && ListEquals(Firmware, other.Firmware)
+                   && Disks.ItemsEqual(other.Disks)
+                   && Firmware.ItemsEqual(other.Firmware)
                    && Equals(Tpm, other.Tpm)
                    && Equals(EncryptedVolumes, other.EncryptedVolumes)
-                   && ListEquals(Files, other.Files)
-                   && ListEquals(Certificates, other.Certificates)
-                   && ListEquals(Devices, other.Devices)
-                   && ListEquals(Services, other.Services)
-                   && ListEquals(Solutions, other.Solutions)
-                   && ListEquals(SolutionsSuperseded, other.SolutionsSuperseded)
-                   && ListEquals(HpReferenceLogs, other.HpReferenceLogs);
-        }
-
-        private static bool ListEquals<T>(List<T> left, List<T> right) {
-            return ReferenceEquals(left, right) || (left != null && right != null && left.SequenceEqual(right));
+                   && Files.ItemsEqual(other.Files)
+                   && Certificates.ItemsEqual(other.Certificates)
+                   && Devices.ItemsEqual(other.Devices)
+                   && Services.ItemsEqual(other.Services)
+                   && Solutions.ItemsEqual(other.Solutions)
+                   && SolutionsSuperseded.ItemsEqual(other.SolutionsSuperseded)
+                   && HpReferenceLogs.ItemsEqual(other.HpReferenceLogs);
         }
 
         public override bool Equals(object obj) {
