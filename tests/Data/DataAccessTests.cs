@@ -188,6 +188,22 @@ namespace IXVEVO.Tests.Data
         }
 
         [Fact]
+        public void AReferenceImageReadFromTwoPathsIsOneImageAndANullDateReadsAsNone()
+        {
+            string dir = CvaSamples.NewFolder();
+            DataSamples.Write(dir, "a.xml", DataSamples.ReferenceImage("8B4F"));
+            DataSamples.Write(dir, Path.Combine("copy", "a.xml"), DataSamples.ReferenceImage("8B4F"));
+            using (var images = new ReferenceImageDal(new DirectoryInfo(dir)))
+            {
+                Assert.Single(images.GetReferenceImages().Distinct());
+            }
+
+            var image = Newtonsoft.Json.JsonConvert.DeserializeObject<ReferenceImage>("{\"dateCreated\":null,\"dateLastModified\":\"20240315\"}");
+            Assert.Equal("", image.DateCreated);
+            Assert.Equal("2024-03-15", image.DateLastModified);
+        }
+
+        [Fact]
         public void AReferenceImageStreamThatIsNeitherArchiveNorXmlIsRejected()
         {
             string path = DataSamples.Write(CvaSamples.NewFolder(), "bad.xml", "not xml");
@@ -209,6 +225,9 @@ namespace IXVEVO.Tests.Data
 
             Assert.Equal("Saved", new SoftpaqInfoDal(new DirectoryInfo(dir)).GetSoftpaqInfo(61002).Name);
             Assert.Equal("Renamed", new SoftpaqInfoDal(new DirectoryInfo(dir)).GetSoftpaqInfo(60723).Name);
+            var listed = new SoftpaqInfoDal(new[] { new FileInfo(Path.Combine(dir, "Spinfo-60500-60999.xml")) });
+            listed.Save(new SoftpaqInfo { SoftpaqId = 60911, Name = "Listed" });
+            Assert.Equal("Listed", listed.GetSoftpaqInfo(60911).Name);
             Assert.Throws<ArgumentOutOfRangeException>(() => softpaqInfo.GetSoftpaqInfo(39999));
         }
 

@@ -58,6 +58,8 @@ internal sealed class DirectoryInfoSoftpaqInfo : ISoftpaqInfoApi
     {
         _logger = logger ?? NullLogger.Instance;
         _files = files;
+        // Save writes a block file into the folder of the listed files.
+        _directory = files.FirstOrDefault()?.Directory;
     }
 
     /// <summary>

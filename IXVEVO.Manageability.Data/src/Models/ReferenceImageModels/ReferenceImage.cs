@@ -279,7 +279,6 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         /// </summary>
         public override int GetHashCode() {
             var hashCode = default(HashCode);
-            hashCode.Add(FileName ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(Version);
             hashCode.Add(ToolVersion ?? string.Empty, StringComparer.OrdinalIgnoreCase);
             hashCode.Add(HpReference ?? string.Empty, StringComparer.OrdinalIgnoreCase);
@@ -344,17 +343,16 @@ namespace IXVEVO.Manageability.Data.Models.ReferenceImageModels
         /// <summary>
         /// Turns an eight-character compact date into dashed form, for example "12345678" becomes
         /// "1234-56-78". A value already in dashed form is kept, so a saved image reads back with
-        /// its dates; input of any other length yields an empty string. The characters are not
-        /// checked to be digits.
+        /// its dates; null or input of any other length yields an empty string. The characters are
+        /// not checked to be digits.
         /// </summary>
         private string FixDate(string date)
         {
             string returnValue = string.Empty;
-            // The length is read before any check, so the input is expected to be non-null.
-            if (date.Length == 8) {
+            if (date?.Length == 8) {
                 returnValue = date.Substring(0, 4) + "-" + date.Substring(4, 2) + "-" + date.Substring(6, 2);
             }
-            else if (date.Length == 10 && date[4] == '-' && date[7] == '-') {
+            else if (date?.Length == 10 && date[4] == '-' && date[7] == '-') {
                 returnValue = date;
             }
             return returnValue;
