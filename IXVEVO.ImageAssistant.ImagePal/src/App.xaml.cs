@@ -205,8 +205,9 @@ namespace IXVEVO.ImageAssistant.ImagePal
             commandLine = commandLineArray.Where(q => !q.StartsWith("/ipc:", StringComparison.OrdinalIgnoreCase)).StringJoin(" ");
             // Masks the value after /BIOSPwdData: before the command line is logged, keeping the
             // switch name. For example, /BIOSPwdData:abc123 is logged as /BIOSPwdData:*****. The
-            // value ends at whitespace or a double quote.
-            commandLine = Regex.Replace(commandLine, @"(/BIOSPwdData:)[^\s""]+", @"$1*****", RegexOptions.IgnoreCase);
+            // value ends at whitespace outside double quotes, or at the closing quote of an
+            // argument that opens with one ("/BIOSPwdData:my pass").
+            commandLine = Regex.Replace(commandLine, @"(?<=""/BIOSPwdData:)[^""]*|(?<=/BIOSPwdData:)(?:[^\s""]+|""[^""]*""?)+", "*****", RegexOptions.IgnoreCase);
             Logger.Default.WriteLine("Command-Line: {0}", commandLine);
             if (ipc.IsNotNullOrEmpty())
             {

@@ -331,6 +331,13 @@ namespace IXVEVO.ImageAssistant.ImagePal.Common
             X509Certificate2 _certificate = null;
             try
             {
+                // The signature over the file's content is verified first; the certificate read
+                // below is only the one the file carries.
+                if (!WinTrust.VerifyEmbeddedSignature(filename))
+                {
+                    return false;
+                }
+
                 _certificate = new X509Certificate2(X509Certificate.CreateFromSignedFile(filename));
 
                 // Check DLL specific public key certificate

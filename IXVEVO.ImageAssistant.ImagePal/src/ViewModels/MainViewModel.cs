@@ -1204,8 +1204,8 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         {
             IsExportToCsvEnabled = false;
 
-            // An interactive run with no connection returns before any analysis. A silent run
-            // instead shuts the application down with a distinct exit code.
+            // A run with no connection returns before any analysis: an interactive one after a
+            // message, a silent one after shutting the application down with a distinct exit code.
             if (!CurrentWorkFlow.WorkflowViewModel.SkipInternetCheck())
             {
                 if (!CheckInternetConnection(out var errorEnum) && !Settings.Default.UseRepository)
@@ -1234,6 +1234,7 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                             Logger.Default.WriteLine("Exiting with exit code: {0}", ExitCodeType.NoInternetConnection);
                             PopupMsg.TheApp.Shutdown((int)ExitCodeType.NoInternetConnection);
                         }
+                        return;
                     }
                 }
                 else

@@ -182,8 +182,11 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
                     SupportedProductList = new ProductInfoCollection(prodInfos, OnSupportListItemSelectedCommand, OnSearchListItemOSSelectedCommand);
                     isHandlingSupportedPlatformListReady = false;
                     // Set only after the list is published, so SupportedProductList stays empty to
-                    // readers until the build completes.
+                    // readers until the build completes; the lists are announced again now that
+                    // they read the new one.
                     isInitialized = true;
+                    OnPropertyChanged(nameof(SupportedProductList));
+                    OnPropertyChanged(nameof(SearchResultsList));
                     OnPropertyChanged(nameof(SupportedProductListHasItems));
 
 

@@ -18,10 +18,9 @@ namespace IXVEVO.ImageAssistant.ImagePal.ViewModels
         /// <param name="notification">Possible notification to the user</param>
         public override void SaveResults(ResultsHTML s, string targetConfig, string baseConfig, string notification = null)
         {
-            // Only the header is written, because this workflow has no result cards. Here the
-            // notification goes in the third argument rather than the fourth, as the other
-            // summaries do.
-            s.BeginHTML(Strings.DOWNLOAD_SOFTPAQS, true, notification, null);
+            // Only the header is written, because this workflow has no result cards. The
+            // notification goes in the fourth argument, as the other summaries do.
+            s.BeginHTML(Strings.DOWNLOAD_SOFTPAQS, true, null, notification);
         }
 
         /// <summary>
